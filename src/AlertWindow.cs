@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using Facebook.Unity;
-using Facebook.MiniJSON;
 
 using EvleTra;
 
@@ -113,7 +112,7 @@ public class AlertWindow : MonoBehaviour
         GemConverPanel.gameObject.SetActive(true);
     }
 
-    public void ShowAlertYesNo(string headerStr, string descriptionStr, UnityAction yesAction, UnityAction noAction)
+    public void ShowAlertYesNo(string headerStr, string descriptionStr, UnityAction yesAction, UnityAction noAction = null)
     {
         if (this == null || gameObject == null)
         {
@@ -151,7 +150,7 @@ public class AlertWindow : MonoBehaviour
         GemConverPanel.gameObject.SetActive(false);
     }
 
-    public void ShowAlertOk(string headerStr, string descriptionStr, UnityAction okAction)
+    public void ShowAlertOk(string headerStr, string descriptionStr, UnityAction okAction = null)
     {
         if (this == null || gameObject == null)
         {
@@ -323,7 +322,7 @@ public class AlertWindow : MonoBehaviour
     /// Only the sign-in and cancel buttons are shown. The sign-in label comes from button1Text.
     /// </summary>
     public void ShowRegisterWithFacebook(string headerStr, string descriptionStr, string button1Text, 
-        UnityAction fbAction, UnityAction cancelAction)
+        UnityAction fbAction, UnityAction cancelAction = null)
     {
         if (this == null || gameObject == null)
         {

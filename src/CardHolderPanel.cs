@@ -52,7 +52,7 @@ public class CardHolderPanel : MonoBehaviour, IDropRuleValidator,IDropHandler
         get { return gameObject; }
     }
 
-    public void Initialize(CardPanel card, Deck deck, Action<CardPanel, IDropRuleValidator> cardDropped, Func<CardPanel, Transform, bool> cardDragged)
+    public void Initialize(CardPanel card, Deck deck, Action<CardPanel, IDropRuleValidator> cardDropped = null, Func<CardPanel, Transform, bool> cardDragged = null)
     {
         DropZone = OKConstants.DropZone.Deck;
         CardPanel = card;

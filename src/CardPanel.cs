@@ -60,11 +60,11 @@ public class CardPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         Show();
     }
 
-    public void Initialize(Card card, bool isDraggable, Func<CardPanel, Transform, bool> cardDragged, Action<CardPanel> cardDoubleTapped = null, bool isReversed = false, int cardTheme = -1)
+    public void Initialize(Card card, bool isDraggable = false, Func<CardPanel, Transform, bool> cardDragged = null, Action<CardPanel> cardDoubleTapped = null, bool isReversed = false, int back = -1)
     {
         // -1 means use the current profile's card theme id. Any other value is used as the theme
         // as given. The theme becomes the suffix of both sprite names.
-        CardTheme = (cardTheme == -1) ? Singleton<ProfileViewModel>.Instance.MyProfile.Card.Id : cardTheme;
+        CardTheme = (back == -1) ? Singleton<ProfileViewModel>.Instance.MyProfile.Card.Id : back;
         IsDraggable = isDraggable;
         this.card = card;
         OnCardDragged = cardDragged;
@@ -255,7 +255,7 @@ public class CardPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         MoveToPosition(target);
     }
 
-    public void MoveToSide(SidePanel side, Action onAnimationComplete)
+    public void MoveToSide(SidePanel side, Action onAnimationComplete = null)
     {
         isMovingToSide = true;
         // Speed persists on this panel after the move.

@@ -8,9 +8,9 @@ using EvleTra;
 /// Maps sliders and the sort dropdown to and from CommunityListCriteria parameters.
 /// </summary>
 public class CommunityFilter : TELSAREXBaseMonoBehaviour {
-    public Slider OnlineSlider;
-    public Slider GenderSlider;
-    public Slider VIPSlider;
+    public UnityEngine.UI.Slider OnlineSlider;
+    public UnityEngine.UI.Slider GenderSlider;
+    public UnityEngine.UI.Slider VIPSlider;
 
     public Text OnlineSliderText;
     public Text GenderSliderText;

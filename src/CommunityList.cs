@@ -301,8 +301,8 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 				for (int i = 0; i < 4; i++) {
 					int index = row * 4 + i;
 					if (index <= this.CommunityListViewModel.CommunityList.Count - 1) {
-						Profile profile = this.CommunityListViewModel.CommunityList [index];
-						profiles [i] = this.CommunityListViewModel.CommunityList [index];
+						Profile profile = (Profile)this.CommunityListViewModel.CommunityList [index];
+						profiles [i] = (Profile)this.CommunityListViewModel.CommunityList [index];
 					} else {
 						break;
 					}
@@ -329,8 +329,8 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 				for (int i = 0; i < 4; i++) {
 					int index = row * 4 + i;
 					if (index <= this.CommunityListViewModel.SearchList.Count - 1) {
-						Profile profile = this.CommunityListViewModel.SearchList [index];
-						profiles [i] = this.CommunityListViewModel.SearchList [index];
+						Profile profile = (Profile)this.CommunityListViewModel.SearchList [index];
+						profiles [i] = (Profile)this.CommunityListViewModel.SearchList [index];
 					} else {
 						break;
 					}

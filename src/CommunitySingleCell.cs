@@ -1,10 +1,8 @@
 using UnityEngine;
 using EvleTra;
 using UnityEngine.UI;
-using BaseClasses;
 using Assets.Scripts.BaseObjects;
 using UnityEngine.Events;
-using Assets.Scripts.NewLobby;
 
 /// <summary>
 /// Row cell for the community list; it fills avatar, deck, win rate, coins, level, VIP look and

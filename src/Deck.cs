@@ -5,7 +5,6 @@ using Assets.Scripts;
 using Assets.Scripts.BaseObjects;
 using Assets.Scripts.Model;
 using EvleTra;
-using EvleTra.BaseObjects;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -314,7 +313,7 @@ public class Deck : MonoBehaviour
         
     }
 
-    public void ThrowToSide(SidePanel side, Action OnAnimComplete)
+    public void ThrowToSide(SidePanel side, Action OnAnimComplete = null)
     {
         // Needs LastCardTaken to be set. It is cleared once the move starts, not when the
         // animation finishes.

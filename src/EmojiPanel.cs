@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BaseClasses;
 using System;
 
 /// <summary>

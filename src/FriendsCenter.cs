@@ -1,5 +1,4 @@
 using UnityEngine;
-using BaseClasses;
 using Assets.Scripts.BaseObjects;
 using Prinovio;
 using EvleTra;

@@ -1,5 +1,6 @@
 using GameAnalyticsSDK;
 using EvleTra;
+using Assets.Scripts.BaseObjects;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -27,7 +28,7 @@ public class GameAnalyticsManager : Singleton<GameAnalyticsManager>
     {
     }
 
-    public void TrackPurchaseEvent(string currency, int amount, string itemType, string itemId, string cartType, string receipt, string signature)
+    public void TrackPurchaseEvent(string currency, int amount, string itemType, string itemId, string cartType, string receipt = null, string signature = null)
     {
         GameAnalytics.NewBusinessEventGooglePlay(currency, amount, itemType, itemId, cartType, receipt, signature);
     }

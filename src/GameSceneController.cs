@@ -1509,6 +1509,9 @@ public class GameSceneController : SceneController {
         East.Prev = SouthEast;
         East.Next = NorthEast;
         North.Prev = NorthEast;
+        // Me stands in for South when I am seated, so it throws and draws on South's piles.
+        Me.Next = SouthEast;
+        Me.Prev = SouthWest;
 
         NorthEast.ClearData();
         NorthWest.ClearData();

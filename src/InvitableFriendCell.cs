@@ -47,7 +47,7 @@ public class InvitableFriendCell : TELSAREXBaseMonoBehaviour
         var profile = new Profile();
         profile.AvatarURL = friendData.AvatarURL;
         friendName.text = friendData.Name.ToUpperTR(); ;
-        avatarLoader.SetAvatar(profile, isFacebookData:true);
+        avatarLoader.SetAvatar(profile, preset: true);
 
         SetVisual();
         

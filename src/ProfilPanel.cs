@@ -699,6 +699,10 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
 
     private void openPotBreakPopup(EvleTra.Item item)
     {
+        // Pot items 5, 6 and 7 are the three pot levels, as in ProfilePanelViewModel.
+        PotOpenPanel potOpenPanel = Instantiate(Resources.Load<PotOpenPanel>("PotOpenPanel"));
+        potOpenPanel.SetData(item.Id == 7 ? OKConstants.PotType.L3 : (item.Id == 6 ? OKConstants.PotType.L2 : OKConstants.PotType.L1));
+        potOpenPanel.Show();
     }
 
     private void ItemUpgraded(Notification notification)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Collections;
 using Newtonsoft.Json;
 using OKConstants;
 using UnityThreading;
-using FullSerializer;
 using Assets.Scripts.BaseObjects;
 
 

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class SettingRow : MonoBehaviour, IPointerClickHandler
 {
-    public Slider ToggleButton;
+    public UnityEngine.UI.Slider ToggleButton;
 
     public Action<float> OnClick;
 

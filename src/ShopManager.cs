@@ -3,6 +3,7 @@ using Assets.Scripts.BaseObjects;
 using EvleTra;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Product = UnityEngine.Purchasing.Product;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Assets.Scripts.BaseObjects;
-using Assets.Scripts.UI;
 using EvleTra;
 using System;
 using UnityEngine;

@@ -107,7 +107,7 @@ public class SidePanel : MonoBehaviour, IDropRuleValidator, IDropHandler {
         stack.Push(panel);
     }
 
-    public void RemoveCard(PlayerGamePanel player, Action OnAnimComplete) {
+    public void RemoveCard(PlayerGamePanel player, Action OnAnimComplete = null) {
         // Pops even when no player is given. Stack.Pop throws on an empty pile.
         var card = stack.Pop();
         if (player != null) {

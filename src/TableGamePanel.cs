@@ -135,7 +135,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
     /// <summary>
     /// The drawn tile can be dragged only when it goes to the local player.
     /// </summary>
-    public void GetCard(PlayerGamePanel player, Action OnAnimComplete) {
+    public void GetCard(PlayerGamePanel player, Action OnAnimComplete = null) {
         var panel = Instantiate((Resources.Load("CardPanel") as GameObject));
         var panelScript = panel.GetComponent<CardPanel>();
         var val = player.GetPlayer().IsMe();
@@ -148,7 +148,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
     /// <summary>
     /// A tile thrown to a side is never draggable.
     /// </summary>
-    public void ThrowToSide(SidePanel side, Action OnAnimComplete) {
+    public void ThrowToSide(SidePanel side, Action OnAnimComplete = null) {
         var panel = Instantiate((Resources.Load("CardPanel") as GameObject));
         var panelScript = panel.GetComponent<CardPanel>();
         panelScript.Initialize(top, false, OnCardDragged, null, false);

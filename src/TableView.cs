@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TableView : EvleTra.TELSAREXBaseMonoBehaviour
+public class StaggeredTableView : EvleTra.TELSAREXBaseMonoBehaviour
 {
     public GameObject CellInstance;
     public GameObject Content;

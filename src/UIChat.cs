@@ -47,7 +47,7 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 	[SerializeField]
 	private UnityEngine.UI.Text _loadingText;
 
-	public Slider ChatCloseSlider;
+	public UnityEngine.UI.Slider ChatCloseSlider;
 	public Toggle ChatToggle;
 	public Toggle SpectatorsToggle;
 	public Toggle PrivateChatToggle;

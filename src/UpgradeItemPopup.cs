@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using EvleTra;
-using Assets.Scripts.Main;
 using Assets.Scripts.BaseObjects;
 
 /// <summary>

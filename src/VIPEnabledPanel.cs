@@ -19,7 +19,7 @@ public class VIPEnabledPanel : TELSAREXBaseMonoBehaviour
     /// </summary>
     private bool CanClose;
 
-    public void SetData(long coins, string header, Sprite icon)
+    public void SetData(long coins, string header, Sprite icon = null)
     {
         HeaderText.text = header;
         CoinText.text = coins.FormatTR();

@@ -105,7 +105,7 @@ namespace EvleTra
         /// <summary>
         /// data is only read for AudioCardToDeck. Every other type ignores it.
         /// </summary>
-        public void PlaySound(OKConstants.AudioType type, int data)
+        public void PlaySound(OKConstants.AudioType type, int data = 0)
         {
             // When sound is disabled in settings, nothing is chosen or played, so an invalid type
             // throws nothing here either.

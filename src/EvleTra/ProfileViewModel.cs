@@ -122,7 +122,7 @@ namespace EvleTra{
 				}
 				// An item reward counts only if it is a pot; other item rewards leave the profile
 				// unchanged.
-				if(onlineReward.reward.type == "item" && ((Item)onlineReward.reward.item).Category == ItemCategory.Pot){
+				if(onlineReward.reward.type == "item" && ((Item)onlineReward.reward.item).Category == OKConstants.ItemCategory.Pot){
 					MyProfile.PotItems++;
 				}
 				Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, NotificationType.ProfileChanged, MyProfile);
@@ -215,10 +215,10 @@ namespace EvleTra{
 			Item item = (Item)not.Data;
 			// Category wins over Wearable: a wearable cue or card goes to Cue or Card, not
 			// SelectedItem.
-			if(item.Category == ItemCategory.Cue){
+			if(item.Category == OKConstants.ItemCategory.Cue){
 				MyProfile.Cue = item;
 			}
-			else if(item.Category == ItemCategory.Card){
+			else if(item.Category == OKConstants.ItemCategory.Card){
 				MyProfile.Card = item;
 			}
 			else if(item.Wearable){

@@ -17,21 +17,21 @@ namespace EvleTra
         {
         }
 
-        public void Start()
+        protected virtual void Start()
         {
 
         }
 
-        public void Awake()
+        protected virtual void Awake()
         {
         }
 
-        public void Update()
+        protected virtual void Update()
         {
 
         }
 
-        public void OnDestroy()
+        protected virtual void OnDestroy()
         {
             // This should take care of all notifications we've observed
             removeObservers();

@@ -18,7 +18,7 @@ namespace EvleTra
         {
         }
 
-        public void OnDestroy()
+        public virtual void OnDestroy()
         {
             // This should take care of all notifications we've observed
             removeObservers();

@@ -1,0 +1,26 @@
+// Sign-in stand-in's own identity: the one Facebook user it signs in as (not part of the SDK).
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// Who FB signs in as, and that user's friends. Set the fields before login (tests), or start
+    /// the player with FB_USER_ID / FB_USER_NAME in the environment.
+    /// </summary>
+    public static class LocalFacebookUser
+    {
+        public static string Id = Environment.GetEnvironmentVariable("FB_USER_ID") ?? "100000000000001";
+
+        public static string Name = Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "Yerel Oyuncu";
+
+        public static string Email = string.Empty;
+
+        public static string Locale = "tr_TR";
+
+        /// <summary>
+        /// Friend id to name, answered by "me/friends" in this order.
+        /// </summary>
+        public static readonly List<KeyValuePair<string, string>> Friends = new List<KeyValuePair<string, string>>();
+    }
+}
