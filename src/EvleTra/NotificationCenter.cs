@@ -82,7 +82,7 @@ namespace EvleTra
 
         private void Post(Notification notification)
         {
-            if (false)
+            if (Thread.CurrentThread.ManagedThreadId != mainThreadId)
             {
                 UnityThreadHelper.Dispatcher.Dispatch(() => Deliver(notification));
                 return;

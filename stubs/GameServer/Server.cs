@@ -76,6 +76,17 @@ namespace GameServer
         public ServerState State { get; }
         public ServerSettings Settings { get { return State.Settings; } }
 
+        /// <summary>
+        /// Runs an arrange or assert step under the state's lock (e.g. push a friend request).
+        /// </summary>
+        public void Do(Action<ServerState> step)
+        {
+            lock (State)
+            {
+                step(State);
+            }
+        }
+
         public void Stop()
         {
             lock (State)

@@ -357,7 +357,7 @@ namespace GameServer
             {
                 t = Rooms.Where(r => !r.IsVip || u.IsVip).SelectMany(r => r.Tables)
                     .Where(x => !x.InPlay && !x.Starting && x.Status != "ended" && x.SeatedCount < 4 && x.Bet <= u.Coin)
-                    .OrderByDescending(x => x.Bet).ThenByDescending(x => x.SeatedCount).FirstOrDefault();
+                    .OrderByDescending(x => x.Bet * 10 <= u.Coin).ThenByDescending(x => x.Bet).ThenByDescending(x => x.SeatedCount).FirstOrDefault();
                 if (t == null)
                 {
                     int lowest = Rooms.SelectMany(r => r.Tables).Min(x => x.Bet);

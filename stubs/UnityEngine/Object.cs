@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => $"{objectName} ({GetType().Name})";
+        public override string ToString() => $"{name} ({GetType().Name})";
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
