@@ -118,13 +118,18 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        /// <summary>A child by name, or by a path "a/b" of names.</summary>
+        /// <summary>A child by name, or by a path "a/b" of names; a blank prefab object lacking it gets it.</summary>
         public Transform Find(string n)
         {
             Transform t = this;
             foreach (string part in n.Split('/'))
             {
+                Transform parentNode = t;
                 t = t.children.Find(c => c.gameObject.name == part);
+                if (t == null && parentNode.gameObject.blank)
+                {
+                    t = Engine.Child(parentNode, part).transform;
+                }
                 if (t == null)
                 {
                     return null;

@@ -81,9 +81,16 @@ namespace UnityEngine
                 DestroyNow(go);
             }
             ActiveScene = name;
+            bool found;
             building++;
-            bool found = SceneBuilder != null && SceneBuilder(name);
-            building--;
+            try
+            {
+                found = SceneBuilder != null && SceneBuilder(name);
+            }
+            finally
+            {
+                building--;
+            }
             WakePending();
             if (!found)
             {
@@ -500,24 +507,30 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             building++;
-            GameObject copy = CopyTree(source, map);
-            foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+            try
             {
-                if (pair.Key is Component from && !(from is Transform))
+                GameObject copy = CopyTree(source, map);
+                foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 {
-                    CopyFields(from, (Component)pair.Value, map);
+                    if (pair.Key is Component from && !(from is Transform))
+                    {
+                        CopyFields(from, (Component)pair.Value, map);
+                    }
+                }
+                copy.name = source.name + "(Clone)";
+                if (parent != null)
+                {
+                    copy.transform.SetParent(parent, worldPositionStays);
+                }
+                if (position.HasValue)
+                {
+                    copy.transform.position = position.Value;
                 }
             }
-            copy.name = source.name + "(Clone)";
-            if (parent != null)
+            finally
             {
-                copy.transform.SetParent(parent, worldPositionStays);
+                building--;
             }
-            if (position.HasValue)
-            {
-                copy.transform.position = position.Value;
-            }
-            building--;
             WakePending();
             return map[original];
         }
@@ -683,14 +696,21 @@ namespace UnityEngine
             {
                 return null;
             }
-            var child = new GameObject(name, owner.owner.asset) { blank = true };
-            child.transform.parentTransform = owner.transform;
-            owner.transform.children.Add(child.transform);
+            GameObject child = Child(owner.transform, name);
             if (make == typeof(GameObject))
             {
                 return child;
             }
             return typeof(Transform).IsAssignableFrom(make) ? (Object)child.transform : Create(child, make, true);
+        }
+
+        /// <summary>A new blank child, part of a prefab when its parent is.</summary>
+        internal static GameObject Child(Transform parent, string name)
+        {
+            var child = new GameObject(name, parent.gameObject.asset) { blank = true };
+            child.transform.parentTransform = parent;
+            parent.children.Add(child.transform);
+            return child;
         }
 
         /// <summary>A component type that can be made for a request of this type: itself, or the one project type implementing it.</summary>

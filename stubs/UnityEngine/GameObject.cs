@@ -104,7 +104,11 @@ namespace UnityEngine
             {
                 if (go.name == path[0] && go.activeInHierarchy)
                 {
-                    Transform t = path.Length == 1 ? go.transform : go.transform.Find(string.Join("/", path.Skip(1)));
+                    Transform t = go.transform;
+                    foreach (string part in path.Skip(1))
+                    {
+                        t = t?.children.Find(c => c.gameObject.name == part);
+                    }
                     if (t != null && t.gameObject.activeInHierarchy)
                     {
                         return t.gameObject;

@@ -36,7 +36,7 @@ namespace UnityEngine
                 case Coroutine other: return other.done;
                 case AsyncOperation operation: return operation.isDone;
                 case CustomYieldInstruction custom: return !custom.keepWaiting;
-                case WaitForSeconds _: return Time.time >= readyTime;
+                case WaitForSeconds _: return Engine.FrameCount >= readyFrame && Time.time >= readyTime;
                 case WaitForEndOfFrame _: return false;
                 default: return Engine.FrameCount >= readyFrame;
             }
