@@ -116,6 +116,7 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 	public void StartConnection()
 	{
 		ws = new WebSocket (LaunchManager.Instance.GetWSURL());
+		ws.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
 		ws.OnOpen += (sender, e) =>
 		{
 			IsConnected = true;			
@@ -178,7 +179,7 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 	{
 		if (IsConnected || !shouldConnectToSocket)
 			yield break;
-		ws.ConnectAsync();
+		System.Threading.Tasks.Task.Run(ws.Connect);
 
 		yield return new WaitForSeconds (3.0f);
 

@@ -197,6 +197,12 @@ namespace GameServer
             switch (name)
             {
                 case "my_profile":
+                    JsonObject reward = u.LeaderboardReward;
+                    if (reward != null)
+                    {
+                        u.Coin += (string)reward["reward_type"] == "coin" ? (int)reward["reward"] : 0;
+                        u.Gem += (string)reward["reward_type"] == "gem" ? (int)reward["reward"] : 0;
+                    }
                     Ok(s, name, new JsonObject
                     {
                         ["profile"] = ProfileJson(u, u),
@@ -208,6 +214,7 @@ namespace GameServer
                         ["extra"] = new JsonObject { ["daily_login_bonus_claimed_at"] = u.DlbClaimedAt, ["vip_ends_at"] = u.VipEndsAt },
                         ["blocked"] = new JsonArray(u.Blocked.Select(b => (JsonNode)b).ToArray())
                     });
+                    u.LeaderboardReward = null;
                     return true;
                 case "get_friends_data":
                     Ok(s, name, new JsonObject { ["friends"] = Profiles(FriendsOf(u, d["installed_friends"] as JsonArray), u) });
@@ -262,7 +269,7 @@ namespace GameServer
                     Ok(s, name);
                     return true;
                 case "get_like_list":
-                    Ok(s, name, Profiles(u.LikedBy.Select(id => Users[id]).Skip(20 * (int)d["page"]).Take(20), u));
+                    Ok(s, name, Profiles(u.LikedBy.Select(id => Users[id]).Skip(50 * (int)d["page"]).Take(50), u));
                     return true;
                 case "report":
                     Report(s, u, FindUser((string)d["reported_id"]));

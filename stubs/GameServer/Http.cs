@@ -206,7 +206,7 @@ namespace GameServer
                 ["asset_bundle_version"] = 1, ["privacy_url"] = "https://okey.example/gizlilik", ["terms_url"] = "https://okey.example/kosullar",
                 ["contact_mail"] = "destek@okey.example", ["group_gifts"] = true, ["banner_video_timeout"] = s.BannerTimeout,
                 ["nickname_update_period"] = s.NicknamePeriod, ["avatar_upload_period"] = 86400,
-                ["min_bet"] = state.Rooms.SelectMany(r => r.Tables).Min(t => t.Bet), ["daily_active_session_limit"] = s.DailyActiveSessionLimit,
+                ["min_bet"] = state.Rooms.SelectMany(r => r.Tables).Select(t => t.Bet).DefaultIfEmpty(0).Min(), ["daily_active_session_limit"] = s.DailyActiveSessionLimit,
                 ["min_level_for_private_chat"] = s.MinLevelForPrivateChat, ["min_level_for_table_chat"] = s.MinLevelForTableChat,
                 ["pot_reward_data"] = ServerState.PotRewardData()
             };

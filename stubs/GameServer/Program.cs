@@ -1,7 +1,6 @@
 // The game server stand-in: `dotnet run --project stubs/GameServer [--Setting value ...]` starts it
-// standalone until Ctrl+C or the end of standard input's "quit".
+// standalone until Ctrl+C or SIGTERM.
 using System;
-using System.Threading;
 
 namespace GameServer
 {
@@ -15,14 +14,7 @@ namespace GameServer
             ServerSettings settings = ServerSettings.FromArgs(args);
             ServerHandle server = Server.Start(settings);
             Console.WriteLine("game server stand-in on https://game-api.example:" + settings.ApiPort + "/ and https://cdn.example:" + settings.CdnPort + "/ (" + settings.Address + ")");
-            ManualResetEventSlim stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) =>
-            {
-                e.Cancel = true;
-                stop.Set();
-            };
-            stop.Wait();
-            server.Stop();
+            server.WaitForShutdown();
         }
     }
 }

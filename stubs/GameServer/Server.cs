@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace GameServer
@@ -87,10 +88,23 @@ namespace GameServer
             }
         }
 
+        /// <summary>
+        /// Blocks until the process is told to stop (Ctrl+C or SIGTERM), then stops.
+        /// </summary>
+        public void WaitForShutdown()
+        {
+            app.WaitForShutdownAsync().GetAwaiter().GetResult();
+            Stop();
+        }
+
         public void Stop()
         {
             lock (State)
             {
+                if (State.Stopped)
+                {
+                    return;
+                }
                 State.Stopped = true;
             }
             app.StopAsync().GetAwaiter().GetResult();
@@ -155,21 +169,33 @@ namespace GameServer
                     }
                     string message = text.ToString();
                     text.Clear();
-                    JsonNode cmd = JsonNode.Parse(message);
+                    JsonNode cmd;
+                    try
+                    {
+                        cmd = JsonNode.Parse(message);
+                    }
+                    catch (System.Text.Json.JsonException)
+                    {
+                        Console.Error.WriteLine("gameserver: not JSON: " + message);
+                        continue;
+                    }
                     lock (state)
                     {
-                        state.Handle(this, (string)cmd["name"], cmd["data"] as JsonObject ?? new JsonObject());
+                        state.Handle(this, (string)cmd?["name"], cmd?["data"] as JsonObject ?? new JsonObject());
                     }
                 }
             }
             catch (Exception e) when (e is WebSocketException || e is OperationCanceledException)
             {
             }
-            lock (state)
+            finally
             {
-                state.Disconnected(this);
+                lock (state)
+                {
+                    state.Disconnected(this);
+                }
+                outbox.Writer.TryComplete();
             }
-            outbox.Writer.TryComplete();
             await writer;
         }
 

@@ -360,7 +360,7 @@ namespace GameServer
                     .OrderByDescending(x => x.Bet * 10 <= u.Coin).ThenByDescending(x => x.Bet).ThenByDescending(x => x.SeatedCount).FirstOrDefault();
                 if (t == null)
                 {
-                    int lowest = Rooms.SelectMany(r => r.Tables).Min(x => x.Bet);
+                    int lowest = Rooms.SelectMany(r => r.Tables).Select(x => x.Bet).DefaultIfEmpty(0).Min();
                     if (u.Coin < lowest)
                     {
                         Afford(s, name, u, "coin", lowest);

@@ -225,7 +225,6 @@ namespace Assets.Scripts.APIs
         private IEnumerator Send<T>(WWW www, Func<JToken, T> parse, Action<T> success, Action<string> error)
         {
             yield return www;
-            Debug.Log("H6DEBUG " + www.error + " | " + www.text);
 
             JToken body = null;
             try
