@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -29,6 +30,7 @@ namespace GameServer
             X509Certificate2 cert = LoadCertificate(settings);
             WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
+            builder.Services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(2));
             builder.WebHost.ConfigureKestrel(k =>
             {
                 IPAddress address = IPAddress.Parse(settings.Address);
@@ -106,6 +108,10 @@ namespace GameServer
                     return;
                 }
                 State.Stopped = true;
+                foreach (Session session in State.Sessions)
+                {
+                    session.Close();
+                }
             }
             app.StopAsync().GetAwaiter().GetResult();
             app.DisposeAsync().AsTask().GetAwaiter().GetResult();
@@ -150,6 +156,10 @@ namespace GameServer
 
         public async Task Run()
         {
+            lock (state)
+            {
+                state.Sessions.Add(this);
+            }
             Task writer = WriteLoop();
             byte[] buffer = new byte[16384];
             StringBuilder text = new StringBuilder();
@@ -192,6 +202,7 @@ namespace GameServer
             {
                 lock (state)
                 {
+                    state.Sessions.Remove(this);
                     state.Disconnected(this);
                 }
                 outbox.Writer.TryComplete();

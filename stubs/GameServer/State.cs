@@ -212,6 +212,7 @@ namespace GameServer
         public ServerSettings Settings;
         public Dictionary<string, User> Users = new Dictionary<string, User>();
         public List<Room> Rooms = new List<Room>();
+        public HashSet<Session> Sessions = new HashSet<Session>();
         public Dictionary<string, ChatSession> Chats = new Dictionary<string, ChatSession>();
         public Dictionary<string, byte[]> Uploads = new Dictionary<string, byte[]>();
         public HashSet<string> GuestTokens = new HashSet<string>();
