@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using EvleTra;
 using GameServer;
 using UnityEngine;
@@ -12,34 +11,12 @@ using Xunit;
 /// </summary>
 public class LoginManagerTests
 {
-    static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
-
-    /// <summary>
-    /// A fresh engine and PlayerPrefs file; a guest account on the server whose credentials are
-    /// stored the way UserManager stores them.
-    /// </summary>
-    static User StoreGuest(ServerHandle server, string name)
-    {
-        Engine.Reset();
-        PlayerPrefs.FilePath = Path.GetTempFileName();
-        User user = null;
-        server.Do(s =>
-        {
-            user = s.NewUser(name);
-            user.DeviceId = SystemInfo.deviceUniqueIdentifier;
-            user.GuestToken = Guid.NewGuid().ToString("N");
-        });
-        UserManager.Instance.Credentials = new Credentials { LoginType = OKConstants.LoginType.Guest, Credential1 = user.DeviceId, Credential2 = user.GuestToken };
-        return user;
-    }
-
-    [Fact]
+        [Fact]
     public void TheLaunchWaitsForTheNetworkAndGoesOnWhenItComesBack()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
         {
-            Engine.Reset();
-            PlayerPrefs.FilePath = Path.GetTempFileName();
+            Play.FreshWorld();
             Application.internetReachability = NetworkReachability.NotReachable;
             try
             {
@@ -49,7 +26,7 @@ public class LoginManagerTests
                 Assert.Equal("LaunchScene", Engine.ActiveScene);
 
                 Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
-                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Timeout));
+                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
             }
             finally
             {
@@ -63,10 +40,10 @@ public class LoginManagerTests
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
         {
-            User user = StoreGuest(server, "Kemal");
+            User user = Play.StoreGuest(server, "Kemal");
             var player = new Runner();
             player.Boot();
-            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene", Timeout));
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene", Play.Timeout));
             Session first = null;
             server.Do(s => first = user.Session);
             Assert.NotNull(first);
@@ -78,8 +55,8 @@ public class LoginManagerTests
             {
                 server.Do(s => again = user.Session);
                 return again != null && again != first;
-            }, Timeout));
-            Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Timeout));
+            }, Play.Timeout));
+            Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Play.Timeout));
         }
     }
 
@@ -88,13 +65,13 @@ public class LoginManagerTests
     {
         using (ServerHandle server = Server.Start(new ServerSettings { BanDays = 3 }))
         {
-            User user = StoreGuest(server, "Sinan");
+            User user = Play.StoreGuest(server, "Sinan");
             server.Do(s => s.Settings.Banned.Add(user.Id));
             var player = new Runner();
             player.Boot();
 
             string end = DateTime.Now.AddDays(3).ToString("dd MMMM yyyy", new System.Globalization.CultureInfo("tr-TR"));
-            Assert.True(player.RunFrames(() => player.Execute("screen").Contains("ERİŞİMİNİZ ENGELLENDİ!"), Timeout));
+            Assert.True(player.RunFrames(() => player.Execute("screen").Contains("ERİŞİMİNİZ ENGELLENDİ!"), Play.Timeout));
             Assert.Contains(end, player.Execute("screen"));
             Assert.Equal("LaunchScene", Engine.ActiveScene);
         }

@@ -30,6 +30,15 @@ namespace UnityPlayer
             ["GameScene"] = typeof(GameSceneController)
         };
 
+        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element.</summary>
+        public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+        {
+            ["Deck.TopCells"] = 13,
+            ["Deck.BottomCells"] = 13,
+            ["SevenDayPupop.States"] = 7,
+            ["HintsPanel.Arrows"] = 12
+        };
+
         readonly Stopwatch pace = Stopwatch.StartNew();
         TimeSpan nextFrame;
 
@@ -37,6 +46,7 @@ namespace UnityPlayer
         public void Boot()
         {
             Engine.SceneBuilder = Build;
+            Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
             Engine.LoadSceneNow("LaunchScene");
         }
 
