@@ -666,17 +666,29 @@ namespace GameServer
             ("coin", 500, 0, 0), ("coin", 1000, 0, 0), ("gem", 5, 0, 0), ("coin", 2000, 0, 0), ("item", 0, 8, 3), ("gem", 10, 0, 0), ("item", 0, 5, 1)
         };
 
+        /// <summary>What the last day's slot can give; the claim picks one.</summary>
+        static readonly (string Type, int Amount, int ItemId, int Count)[] DlbMystic =
+        {
+            ("item", 0, 5, 1), ("item", 0, 6, 1), ("item", 0, 7, 1)
+        };
+
+        JsonObject DlbJson((string Type, int Amount, int ItemId, int Count) r)
+        {
+            return new JsonObject
+            {
+                ["amount"] = r.Amount, ["count"] = r.Count, ["mystic_index"] = -1, ["item"] = r.ItemId != 0 ? Item(r.ItemId).Json(r.Count) : "undefined",
+                ["item_possibilities"] = new JsonArray(), ["type"] = r.Type, ["possibility"] = 100 / DlbMystic.Length
+            };
+        }
+
         JsonObject DlbStatesJson()
         {
             JsonArray rewards = new JsonArray();
             foreach (var r in DlbRewards)
             {
-                rewards.Add(new JsonObject
-                {
-                    ["amount"] = r.Amount, ["count"] = r.Count, ["mystic_index"] = -1, ["item"] = r.ItemId != 0 ? Item(r.ItemId).Json(r.Count) : "undefined",
-                    ["item_possibilities"] = new JsonArray(), ["type"] = r.Type
-                });
+                rewards.Add(DlbJson(r));
             }
+            rewards[rewards.Count - 1]["item_possibilities"] = new JsonArray(DlbMystic.Select(m => (JsonNode)DlbJson(m)).ToArray());
             return new JsonObject { ["max_day"] = DlbRewards.Length, ["state_rewards"] = rewards };
         }
 
@@ -755,6 +767,11 @@ namespace GameServer
                         return true;
                     }
                     var r = DlbRewards[u.DlbState];
+                    int mystic = u.DlbState == DlbRewards.Length - 1 ? Rng.Next(DlbMystic.Length) : -1;
+                    if (mystic >= 0)
+                    {
+                        r = DlbMystic[mystic];
+                    }
                     if (r.Type == "coin")
                     {
                         u.Coin += r.Amount;
@@ -767,7 +784,8 @@ namespace GameServer
                     {
                         AddItem(u, r.ItemId, r.Count);
                     }
-                    JsonObject claimed = (JsonObject)DlbStatesJson()["state_rewards"][u.DlbState].DeepClone();
+                    JsonObject claimed = DlbJson(r);
+                    claimed["mystic_index"] = mystic;
                     u.DlbState = (u.DlbState + 1) % DlbRewards.Length;
                     u.DlbClaimedAt = Now();
                     Ok(s, name, new JsonObject { ["dlb_state"] = u.DlbState, ["reward"] = claimed, ["states_data"] = DlbStatesJson() });

@@ -36,7 +36,36 @@ namespace UnityPlayer
             ["Deck.TopCells"] = 13,
             ["Deck.BottomCells"] = 13,
             ["SevenDayPupop.States"] = 7,
-            ["HintsPanel.Arrows"] = 12
+            ["HintsPanel.Arrows"] = 12,
+            ["DBPopup.States"] = 7,
+            ["DBStatePanel.StateChests"] = 7
+        };
+
+        /// <summary>Objects, by "Type.field", that a scene file holds inactive until the game shows them.</summary>
+        public static readonly HashSet<string> Inactive = new HashSet<string>
+        {
+            "MainSceneController.DBPopup", "MainSceneController.SDayPopup", "MainSceneController.SettingsPopup",
+            "MainSceneController.DailybonusHint", "MainSceneController.PotPanelHint", "MainSceneController.CommunityHint",
+            "GameSceneController.GoDoubleHint", "GameSceneController.DisplayThrownCardsHint", "GameSceneController.PotNotAvailableHint",
+            "ProfilPanel.UpgradeHint", "ProfilPanel.PotHint", "DBPopup.RewardPanel", "SevenDayPupop.RewardPanel", "AdPanel.GoldImage"
+        };
+
+        /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
+        public static readonly HashSet<string> Prefabs = new HashSet<string> { "SettingsPanel.ContactPanelInstance" };
+
+        /// <summary>Fields, by "Type.field", that refer to another object of the scene, by its name.</summary>
+        public static readonly Dictionary<string, string> Links = new Dictionary<string, string> { ["OKDBPanel.Popup"] = "DBPopup" };
+
+        /// <summary>Tags of prefabs, by prefab name.</summary>
+        public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>
+        {
+            ["JugCruseInfoPanel"] = "PotJugCruse", ["PotJugPanel"] = "Notification"
+        };
+
+        /// <summary>Parts a scene file holds beside the controller that no field names (the header's panels).</summary>
+        public static readonly Dictionary<string, Type[]> SceneParts = new Dictionary<string, Type[]>
+        {
+            ["MainScene"] = new[] { typeof(OKDBPanel), typeof(OkCrusePanel) }
         };
 
         readonly Stopwatch pace = Stopwatch.StartNew();
@@ -47,6 +76,10 @@ namespace UnityPlayer
         {
             Engine.SceneBuilder = Build;
             Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
+            Engine.StartsInactive = f => Inactive.Contains(f.DeclaringType.Name + "." + f.Name);
+            Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
+            Engine.LinkedTo = f => Links.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string name) ? name : null;
+            Engine.PrefabTag = name => Tags.TryGetValue(name, out string tag) ? tag : null;
             Engine.LoadSceneNow("LaunchScene");
         }
 
@@ -61,6 +94,12 @@ namespace UnityPlayer
             var holder = new GameObject(controller.Name);
             holder.transform.SetParent(canvas.transform, false);
             Engine.AddFilled(holder, controller);
+            foreach (Type part in SceneParts.TryGetValue(scene, out Type[] parts) ? parts : System.Type.EmptyTypes)
+            {
+                var go = new GameObject(part.Name);
+                go.transform.SetParent(canvas.transform, false);
+                Engine.AddFilled(go, part);
+            }
             return true;
         }
 
@@ -150,6 +189,7 @@ namespace UnityPlayer
                     case Text label: text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"'); break;
                     case InputField field: text.Append(" [input \"").Append(field.text).Append("\"]"); break;
                     case Toggle toggle: text.Append(toggle.isOn ? " [on]" : " [off]"); break;
+                    case UnityEngine.UI.Slider slider: text.Append(" [").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(']'); break;
                     case Button _: text.Append(" [button]"); break;
                 }
             }
@@ -172,6 +212,7 @@ namespace UnityPlayer
                 return Missing("object", name);
             }
             Component[] parts = Engine.Components(go);
+            Engine.PressMouse();
             var pointer = new PointerEventData { position = go.transform.position, pressPosition = go.transform.position };
             bool done = false;
             foreach (Component c in parts)

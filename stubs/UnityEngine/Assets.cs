@@ -125,7 +125,7 @@ namespace UnityEngine
         {
             if (!loaded.TryGetValue("prefab:" + path, out Object found))
             {
-                var prefab = new GameObject(path, true) { blank = true };
+                var prefab = new GameObject(path, true) { blank = true, tag = Engine.PrefabTag(path) ?? "Untagged" };
                 Type type = Engine.ProjectType(path);
                 if (type != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                 {

@@ -35,6 +35,18 @@ namespace UnityEngine
         /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
+        /// <summary>Serialized fields whose new object a scene file holds inactive (a popup shown later).</summary>
+        public static Func<FieldInfo, bool> StartsInactive = f => false;
+
+        /// <summary>Serialized fields that hold a prefab (the one named after the field's type) rather than a scene object.</summary>
+        public static Func<FieldInfo, bool> HoldsPrefab = f => false;
+
+        /// <summary>Serialized fields that refer to another object of the scene, by that object's name (null: none).</summary>
+        public static Func<FieldInfo, string> LinkedTo = f => null;
+
+        /// <summary>The tag a prefab of this name carries (null: untagged).</summary>
+        public static Func<string, string> PrefabTag = name => null;
+
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -50,6 +62,11 @@ namespace UnityEngine
 
         /// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
         public static void PressKey(KeyCode key) => KeysDown.Add(key);
+
+        internal static bool MouseDown;
+
+        /// <summary>A touch: Input.GetMouseButtonDown(0) is true during the next frame.</summary>
+        public static void PressMouse() => MouseDown = true;
 
         /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
         public static void Pause(bool paused)
@@ -148,6 +165,7 @@ namespace UnityEngine
                 }
             }
             KeysDown.Clear();
+            MouseDown = false;
             Object[] dying = doomed.ToArray();
             doomed.Clear();
             foreach (Object o in dying)
@@ -192,6 +210,11 @@ namespace UnityEngine
                 {
                     Send(b, "OnApplicationQuit");
                 }
+            }
+            // Quitting unloads every object, as Unity does: OnDisable and OnDestroy run.
+            foreach (GameObject go in objects.Where(o => o.transform.parentTransform == null).ToArray())
+            {
+                DestroyNow(go);
             }
             PlayerPrefs.Save();
         }
@@ -662,7 +685,9 @@ namespace UnityEngine
                     }
                     else if (Fillable(type))
                     {
-                        f.SetValue(c, Make(c, type, f.Name));
+                        GameObject linked = LinkedTo(f) is string link ? objects.FirstOrDefault(o => o.name == link && !o.destroyed) : null;
+                        f.SetValue(c, linked != null ? (type == typeof(GameObject) ? linked : (Object)linked.components.FirstOrDefault(type.IsInstanceOfType))
+                            : HoldsPrefab(f) ? Resources.Load(type.Name, type) : Make(c, type, f.Name, StartsInactive(f)));
                     }
                 }
             }
@@ -674,7 +699,7 @@ namespace UnityEngine
                 || typeof(Component).IsAssignableFrom(type);
         }
 
-        static Object Make(Component owner, Type type, string name)
+        static Object Make(Component owner, Type type, string name, bool inactive = false)
         {
             if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
             {
@@ -697,6 +722,7 @@ namespace UnityEngine
                 return null;
             }
             GameObject child = Child(owner.transform, name);
+            child.activeSelf = !inactive;
             if (make == typeof(GameObject))
             {
                 return child;

@@ -54,7 +54,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => Engine.KeysDown.Contains(key);
 
-        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonDown(int button) => button == 0 && Engine.MouseDown;
     }
 
     /// <summary>Logs to standard error.</summary>
