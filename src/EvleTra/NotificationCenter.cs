@@ -7,8 +7,8 @@ namespace EvleTra
 {
     /// <summary>
     /// The hub behind every notification. Observers register one action per type and are called
-    /// in the order they registered. A post made on the main thread is delivered at once; a post
-    /// from another thread, such as the socket's, is handed to the main thread through
+    /// in the order they registered. A post made on the main thread is delivered at once, or, when a
+    /// handler makes it, right after the delivery under way ends; a post from another thread, such as the socket's, is handed to the main thread through
     /// UnityThreadHelper.Dispatcher, because handlers work on Unity objects.
     /// </summary>
     public class NotificationCenter : Singleton<NotificationCenter>
@@ -30,6 +30,10 @@ namespace EvleTra
         /// The thread that created the hub, which is the main thread.
         /// </summary>
         private readonly int mainThreadId = Thread.CurrentThread.ManagedThreadId;
+
+        private readonly Queue<Notification> pending = new Queue<Notification>();
+
+        private bool delivering;
 
         private NotificationCenter()
         {
@@ -84,11 +88,28 @@ namespace EvleTra
         {
             if (Thread.CurrentThread.ManagedThreadId != mainThreadId)
             {
-                UnityThreadHelper.Dispatcher.Dispatch(() => Deliver(notification));
+                UnityThreadHelper.Dispatcher.Dispatch(() => Post(notification));
                 return;
             }
 
-            Deliver(notification);
+            pending.Enqueue(notification);
+            if (delivering)
+            {
+                return;
+            }
+
+            delivering = true;
+            try
+            {
+                while (pending.Count > 0)
+                {
+                    Deliver(pending.Dequeue());
+                }
+            }
+            finally
+            {
+                delivering = false;
+            }
         }
 
         /// <summary>
