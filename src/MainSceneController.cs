@@ -124,6 +124,11 @@ public class MainSceneController : SceneController
 			}
 			subscribeToNotificationWithSelector (OKConstants.NotificationType.CruseJugDataRecieved, CruseDataRecieved);
 			subscribeToNotificationWithSelector (OKConstants.NotificationType.CruseJugDataReady, CruseDataReady);
+			// Where a push notification sends the player (LaunchManager.HandleRemoteNotification).
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.DisplayLeaderboard, n => GotoLeaderboard ());
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.DisplayShop, n => ShowShop ());
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.DisplayFriends, n => ShowFriends ());
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.DisplayProfile, DisplayProfile);
 	});
 
 		SettingsPopup.FBClicked = GuestRegisterWithFacebook;
@@ -197,6 +202,11 @@ public class MainSceneController : SceneController
 		prefabPotJugCruse.SetData (data.Profile, OKConstants.JackPotType.CRUSE, PotJugPanel.SnapType.SNAP_TO_BOTTOM_RIGHT);
 
 		prefabPotJugCruse.GetComponent<RectTransform> ().SetSiblingIndex (DBPopup.GetComponent<RectTransform> ().GetSiblingIndex ()-1);
+	}
+
+	private void DisplayProfile(Notification notification){
+		ProfilPanel panel = Instantiate<ProfilPanel> (Resources.Load<ProfilPanel> ("ProfilPanel"), CanvasInstance.transform, false);
+		panel.SetData ((string)notification.Data ?? ProfileViewModel.Instance.MyProfile.Id);
 	}
 
 	private void CruseDataRecieved(Notification notification){

@@ -56,6 +56,12 @@ namespace UnityPlayer
         /// <summary>Fields, by "Type.field", that refer to another object of the scene, by its name.</summary>
         public static readonly Dictionary<string, string> Links = new Dictionary<string, string> { ["OKDBPanel.Popup"] = "DBPopup" };
 
+        /// <summary>Values, by field name, that a scene file sets on the object of a field, by "Type.field".</summary>
+        public static readonly Dictionary<string, IDictionary<string, object>> Values = new Dictionary<string, IDictionary<string, object>>
+        {
+            ["GameSceneController.Cruse"] = new Dictionary<string, object> { ["Type"] = OKConstants.JackPotType.CRUSE }
+        };
+
         /// <summary>Tags of prefabs, by prefab name.</summary>
         public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>
         {
@@ -79,6 +85,7 @@ namespace UnityPlayer
             Engine.StartsInactive = f => Inactive.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.LinkedTo = f => Links.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string name) ? name : null;
+            Engine.SceneValues = f => Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out IDictionary<string, object> v) ? v : null;
             Engine.PrefabTag = name => Tags.TryGetValue(name, out string tag) ? tag : null;
             Engine.LoadSceneNow("LaunchScene");
         }
@@ -153,8 +160,9 @@ namespace UnityPlayer
                     case "pause": Engine.Pause(true); return "";
                     case "resume": Engine.Pause(false); return "";
                     case "wait": return Wait(rest);
+                    case "push": return Push(rest);
                     case "quit": Application.Quit(); return "";
-                    default: return $"Unknown command '{words[0]}' (screen, click, call, type, drag, key, pause, resume, wait, quit)\n";
+                    default: return $"Unknown command '{words[0]}' (screen, click, call, type, drag, key, pause, resume, wait, push, quit)\n";
                 }
             }
             catch (Exception e)
@@ -313,6 +321,15 @@ namespace UnityPlayer
             }
             Engine.PressKey(key);
             Frame();
+            return "";
+        }
+
+        /// <summary>A push notification arrives on the device with the given KEY=VALUE data.</summary>
+        static string Push(string text)
+        {
+            var data = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(w => w.Split(new[] { '=' }, 2))
+                .ToDictionary(kv => kv[0], kv => kv.Length > 1 ? kv[1] : "");
+            UTNotifications.Manager.Instance.Receive(new UTNotifications.ReceivedNotification("", "", 0, data, "", 0));
             return "";
         }
 

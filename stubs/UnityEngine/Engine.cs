@@ -44,6 +44,9 @@ namespace UnityEngine
         /// <summary>Serialized fields that refer to another object of the scene, by that object's name (null: none).</summary>
         public static Func<FieldInfo, string> LinkedTo = f => null;
 
+        /// <summary>Serialized values (by field name) a scene file sets on the component made for a field (null: none).</summary>
+        public static Func<FieldInfo, IDictionary<string, object>> SceneValues = f => null;
+
         /// <summary>The tag a prefab of this name carries (null: untagged).</summary>
         public static Func<string, string> PrefabTag = name => null;
 
@@ -688,6 +691,10 @@ namespace UnityEngine
                         GameObject linked = LinkedTo(f) is string link ? objects.FirstOrDefault(o => o.name == link && !o.destroyed) : null;
                         f.SetValue(c, linked != null ? (type == typeof(GameObject) ? linked : (Object)linked.components.FirstOrDefault(type.IsInstanceOfType))
                             : HoldsPrefab(f) ? Resources.Load(type.Name, type) : Make(c, type, f.Name, StartsInactive(f)));
+                        foreach (KeyValuePair<string, object> v in SceneValues(f) ?? new Dictionary<string, object>())
+                        {
+                            type.GetField(v.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(f.GetValue(c), v.Value);
+                        }
                     }
                 }
             }
