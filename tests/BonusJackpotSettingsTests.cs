@@ -213,7 +213,7 @@ public class BonusJackpotSettingsTests
             Assert.False(main.CommunityHint.gameObject.activeInHierarchy);
             Assert.False(HintsManager.Instance.ShouldSeePotPanelTip);
 
-            player.Execute("click PotPanelHint");
+            player.Execute("click ActiveUserCount");
             Assert.True(player.RunFrames(() => main.CommunityHint.gameObject.activeInHierarchy, Play.Timeout));
             Assert.False(main.PotPanelHint.gameObject.activeInHierarchy);
             Assert.False(main.DailybonusHint.gameObject.activeInHierarchy);

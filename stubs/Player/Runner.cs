@@ -220,7 +220,7 @@ namespace UnityPlayer
                 return Missing("object", name);
             }
             Component[] parts = Engine.Components(go);
-            Engine.PressMouse();
+            Engine.PressMouse(go);
             var pointer = new PointerEventData { position = go.transform.position, pressPosition = go.transform.position };
             bool done = false;
             foreach (Component c in parts)

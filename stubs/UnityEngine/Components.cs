@@ -194,10 +194,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Screen-space helpers; nothing is laid out here, so no point falls inside a rect.</summary>
+    /// <summary>Screen-space helpers; nothing is laid out here, so the pointer is inside a rect when the object last touched lies within it.</summary>
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => false;
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            for (Transform t = Engine.Touched?.transform; t != null && rect != null; t = t.parent)
+            {
+                if (t == rect)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 
     /// <summary>The root of a UI tree.</summary>

@@ -68,8 +68,15 @@ namespace UnityEngine
 
         internal static bool MouseDown;
 
-        /// <summary>A touch: Input.GetMouseButtonDown(0) is true during the next frame.</summary>
-        public static void PressMouse() => MouseDown = true;
+        /// <summary>The object last touched; a rect "contains the touch" when it is that object or one above it.</summary>
+        internal static GameObject Touched;
+
+        /// <summary>A touch on an object: Input.GetMouseButtonDown(0) is true during the next frame.</summary>
+        public static void PressMouse(GameObject target)
+        {
+            MouseDown = true;
+            Touched = target;
+        }
 
         /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
         public static void Pause(bool paused)
@@ -197,6 +204,7 @@ namespace UnityEngine
             doomed.Clear();
             Exceptions.Clear();
             KeysDown.Clear();
+            Touched = null;
             Resources.Clear();
             pendingScene = null;
             ActiveScene = null;
