@@ -8,8 +8,9 @@ namespace EvleTra
     /// <summary>
     /// The hub behind every notification. Observers register one action per type and are called
     /// in the order they registered. A post made on the main thread is delivered at once, or, when a
-    /// handler makes it, right after the delivery under way ends; a post from another thread, such as the socket's, is handed to the main thread through
-    /// UnityThreadHelper.Dispatcher, because handlers work on Unity objects.
+    /// handler makes it, right after the delivery under way ends; a post from another thread, such
+    /// as the socket's, is handed to the main thread through UnityThreadHelper.Dispatcher, because
+    /// handlers work on Unity objects.
     /// </summary>
     public class NotificationCenter : Singleton<NotificationCenter>
     {
