@@ -111,6 +111,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
         subscribeToNotificationWithSelector(OKConstants.NotificationType.ProfileChanged, ProfileChanged);
         subscribeToNotificationWithSelector(OKConstants.NotificationType.StorePurchase, StorePurchaseComplete);
         subscribeToNotificationWithSelector(OKConstants.NotificationType.IAPurchase, HandleIAPurchase);
+        subscribeToNotificationWithSelector(OKConstants.NotificationType.StorePurchaseFailed, CloseIndicator);
 
         // If the shop data is not loaded yet, TrySetupLayout checks again every second. Its tween
         // id is kept so closeShop can stop the polling.

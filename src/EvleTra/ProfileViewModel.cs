@@ -510,7 +510,7 @@ namespace EvleTra{
 			}
 			else if(purchaseData.Type == SectionType.Campaign){
 
-				int total_gem = MyProfile.Gem - purchaseData.Gem;
+				int total_gem = purchaseData.Gem - MyProfile.Gem;
 				// Only gains are applied and logged; if the balance stays level or drops, the
 				// local value is kept.
 				if(total_gem > 0){

@@ -36,7 +36,7 @@ namespace GameServer
             new ProductDef { Id = "pot_1", Section = "pot", Title = "KÜÇÜK ÇANAK", CostType = "gem", Cost = 10, Amount = 1, ItemId = 5 },
             new ProductDef { Id = "pot_2", Section = "pot", Title = "ORTA ÇANAK", CostType = "gem", Cost = 25, Amount = 1, ItemId = 6 },
             new ProductDef { Id = "pot_3", Section = "pot", Title = "BÜYÜK ÇANAK", CostType = "gem", Cost = 50, Amount = 1, ItemId = 7 },
-            new ProductDef { Id = "vip_d", Section = "vip", Title = "1 GÜN VIP", CostType = "gem", Cost = 20, Amount = 1, AmountType = "d" },
+            new ProductDef { Id = "vip_d", Section = "vip", Title = "1 GÜN VIP", CostType = "coin", Cost = 20000, Amount = 1, AmountType = "d" },
             new ProductDef { Id = "vip_w", Section = "vip", Title = "1 HAFTA VIP", CostType = "gem", Cost = 100, Amount = 1, AmountType = "w" },
             new ProductDef { Id = "vip_m", Section = "vip", Title = "1 AY VIP", CostType = "gem", Cost = 300, Amount = 1, AmountType = "m" },
             new ProductDef { Id = "premium_10", Section = "item", Title = "Altın Istaka", CostType = "gem", Cost = 100, LevelLimit = 5, Contents = new[] { 3 } },

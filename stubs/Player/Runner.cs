@@ -39,6 +39,19 @@ namespace UnityPlayer
             ["HintsPanel.Arrows"] = 12
         };
 
+        /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
+        public static readonly HashSet<string> Prefabs = new HashSet<string>
+        {
+            "ShopPanel.sectionPrefab", "ShopPanel.itemsSectionPrefab", "ShopPanel.potDetailInstance", "ShopPanel.BoughtItemPanel",
+            "ShopSectionItems.shopItemPrefab", "ItemSectionItems.itemPrefab", "ShopVIPContainer.shopVIPPrefab"
+        };
+
+        /// <summary>Parts a scene file holds beside the controller that no field names (the header's panels).</summary>
+        public static readonly Dictionary<string, Type[]> SceneParts = new Dictionary<string, Type[]>
+        {
+            ["MainScene"] = new[] { typeof(EvleTra.OKGemPanel), typeof(EvleTra.OKPotPanel) }
+        };
+
         readonly Stopwatch pace = Stopwatch.StartNew();
         TimeSpan nextFrame;
 
@@ -47,6 +60,7 @@ namespace UnityPlayer
         {
             Engine.SceneBuilder = Build;
             Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
+            Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.LoadSceneNow("LaunchScene");
         }
 
@@ -61,6 +75,12 @@ namespace UnityPlayer
             var holder = new GameObject(controller.Name);
             holder.transform.SetParent(canvas.transform, false);
             Engine.AddFilled(holder, controller);
+            foreach (Type part in SceneParts.TryGetValue(scene, out Type[] parts) ? parts : System.Type.EmptyTypes)
+            {
+                var go = new GameObject(part.Name);
+                go.transform.SetParent(canvas.transform, false);
+                Engine.AddFilled(go, part);
+            }
             return true;
         }
 

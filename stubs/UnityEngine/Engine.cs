@@ -35,6 +35,9 @@ namespace UnityEngine
         /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
+        /// <summary>Serialized fields that hold a prefab (the one named after the field's type) rather than a scene object.</summary>
+        public static Func<FieldInfo, bool> HoldsPrefab = f => false;
+
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -662,7 +665,7 @@ namespace UnityEngine
                     }
                     else if (Fillable(type))
                     {
-                        f.SetValue(c, Make(c, type, f.Name));
+                        f.SetValue(c, HoldsPrefab(f) ? Resources.Load(type.Name, type) : Make(c, type, f.Name));
                     }
                 }
             }

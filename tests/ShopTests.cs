@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using EvleTra;
+using GameServer;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using UnityPlayer;
+using Xunit;
+
+/// <summary>
+/// The shop, opened from the main scene against the server stand-in: a pot bought with gems, a
+/// real-money purchase the billing stand-in leaves unpaid, the special offer paid for by a test,
+/// and the refusals ShopPanel gives before anything is sent.
+/// </summary>
+public class ShopTests
+{
+    public ShopTests()
+    {
+        // A fresh start of the app: the store connection ShopManager keeps in static fields goes with the old world.
+        foreach (string name in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(ShopManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    static ShopPanel OpenShop(Runner player)
+    {
+        player.Execute("call MainSceneController.ShowShop");
+        Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<ShopItem>().Length > 0, Play.Timeout));
+        return UnityEngine.Object.FindObjectOfType<ShopPanel>();
+    }
+
+    static T Shown<T>(Func<T, Text> title, string text) where T : MonoBehaviour
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Single(i => title(i).text == text);
+    }
+
+    static string AlertHeader()
+    {
+        return AlertWindow.Instance().header.text;
+    }
+
+    [Fact]
+    public void BuyingAPotWithGemsOpensThePotAndTakesItsGems()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Ayse", out User user);
+            OpenShop(player);
+
+            Shown<ShopItem>(i => i.localizedTitle, "KÜÇÜK ÇANAK").BuyItem();
+            PotDetail detail = UnityEngine.Object.FindObjectOfType<PotDetail>();
+            Assert.Equal("10", detail.PrizeText.text);
+            detail.BuyItem();
+
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<PotOpenPanel>() != null, Play.Timeout));
+            Assert.Equal(10, ProfileViewModel.Instance.MyProfile.Gem);
+            server.Do(s =>
+            {
+                Assert.Equal(10, user.Gem);
+                Assert.Equal(1, user.Inventory[5]);
+            });
+        }
+    }
+
+    [Fact]
+    public void AnUnpaidGemPurchaseClosesTheSpinnerAndSendsNoReceipt()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Burak", out User user);
+            ShopPanel shop = OpenShop(player);
+
+            Shown<ShopItem>(i => i.localizedTitle, "GEM_100").BuyItem();
+            Assert.False(shop.indicator.activeInHierarchy);
+
+            // Back from the store's own screen the profile arrives again: nothing is left to send.
+            Session first = null;
+            server.Do(s => first = user.Session);
+            Engine.Pause(true);
+            player.Frame();
+            Engine.Pause(false);
+            Assert.True(player.RunFrames(() =>
+            {
+                bool again = false;
+                server.Do(s => again = user.Session != null && user.Session != first);
+                return again && RegisterLoginManager.Instance.isLoggedIn;
+            }, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(1));
+
+            Assert.Equal(20, ProfileViewModel.Instance.MyProfile.Gem);
+            server.Do(s =>
+            {
+                Assert.Empty(s.Purchases);
+                Assert.Equal(20, user.Gem);
+            });
+        }
+    }
+
+    [Fact]
+    public void APaidSpecialOfferReachesTheServerWithTheNextProfileAndIsRemoved()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Cem", out User user);
+            MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
+            Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+            player.Execute("call MainSceneController.ShowSpecialOffer");
+            player.Frame();
+
+            UnityPurchasing.SetPaidForTests(true);
+            try
+            {
+                player.Execute("call SpecialOfferPanel.Buy");
+            }
+            finally
+            {
+                UnityPurchasing.SetPaidForTests(false);
+            }
+            server.Do(s => Assert.Empty(s.Purchases));
+
+            // The store's screen sends the game to the background; back again, the profile brings the receipt.
+            Engine.Pause(true);
+            player.Frame();
+            Engine.Pause(false);
+            Assert.True(player.RunFrames(() => ShopManager.Instance.GetCampaign() == null, Play.Timeout));
+
+            Assert.False(main.SpecialOfferButton.gameObject.activeInHierarchy);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEnabledPanel>());
+            Assert.Equal(120, ProfileViewModel.Instance.MyProfile.Gem);
+            server.Do(s =>
+            {
+                Assert.True(user.CampaignBought);
+                Assert.Single(s.Purchases);
+            });
+        }
+    }
+
+    [Fact]
+    public void TheShopRefusesLowLevelVipOnlyAndUnaffordableProductsWithoutAskingTheServer()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Deniz", out User user);
+            ShopPanel shop = OpenShop(player);
+
+            Shown<ShopItemsItem>(i => i.localizedTitle, "Altın Istaka").BuyItem();
+            Assert.Equal("YETERSİZ SEVİYE", AlertHeader());
+            player.Execute("click yesButton");
+
+            Shown<ShopItemsItem>(i => i.localizedTitle, "Gece Taşı").BuyItem();
+            Assert.Equal("SADECE VIP", AlertHeader());
+            player.Execute("click yesButton");
+            Assert.True(shop.vipScrollRect.gameObject.activeInHierarchy);
+            Assert.False(shop.itemsScrollRect.gameObject.activeInHierarchy);
+
+            Shown<ShopVIPItem>(i => i.localizedTitle, "1 GÜN VIP").BuyItem();
+            Assert.Equal("YETERSİZ ALTIN", AlertHeader());
+            player.Execute("click yesButton");
+            Assert.True(shop.productsScrollRect.gameObject.activeInHierarchy);
+            Assert.False(shop.vipScrollRect.gameObject.activeInHierarchy);
+
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            server.Do(s =>
+            {
+                Assert.Equal(10000, user.Coin);
+                Assert.Equal(20, user.Gem);
+                Assert.DoesNotContain(user.Inventory.Keys, k => k == 3 || k == 17);
+            });
+        }
+    }
+}
