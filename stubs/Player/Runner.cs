@@ -51,7 +51,12 @@ namespace UnityPlayer
         };
 
         /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
-        public static readonly HashSet<string> Prefabs = new HashSet<string> { "SettingsPanel.ContactPanelInstance" };
+        public static readonly HashSet<string> Prefabs = new HashSet<string>
+        {
+            "SettingsPanel.ContactPanelInstance",
+            "ShopPanel.sectionPrefab", "ShopPanel.itemsSectionPrefab", "ShopPanel.potDetailInstance", "ShopPanel.BoughtItemPanel",
+            "ShopSectionItems.shopItemPrefab", "ItemSectionItems.itemPrefab", "ShopVIPContainer.shopVIPPrefab"
+        };
 
         /// <summary>Fields, by "Type.field", that refer to another object of the scene, by its name.</summary>
         public static readonly Dictionary<string, string> Links = new Dictionary<string, string> { ["OKDBPanel.Popup"] = "DBPopup" };
@@ -71,7 +76,7 @@ namespace UnityPlayer
         /// <summary>Parts a scene file holds beside the controller that no field names (the header's panels).</summary>
         public static readonly Dictionary<string, Type[]> SceneParts = new Dictionary<string, Type[]>
         {
-            ["MainScene"] = new[] { typeof(OKDBPanel), typeof(OkCrusePanel) }
+            ["MainScene"] = new[] { typeof(OKDBPanel), typeof(OkCrusePanel), typeof(EvleTra.OKGemPanel), typeof(EvleTra.OKPotPanel) }
         };
 
         readonly Stopwatch pace = Stopwatch.StartNew();
