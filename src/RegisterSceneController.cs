@@ -24,6 +24,9 @@ public class RegisterSceneController : EvleTra.SceneController
 		base.Start();
 
 		GameAnalyticsManager.Instance.TrackDesignEvent ("Funnel:FirstSession:RegisterScene");
+		// Made here as in the other scenes, so that its Start, which hides it, runs before the
+		// first alert of this scene.
+		AlertWindow.Instance ();
 		Girl.sprite = AssetBundleManager.Instance.GetSprite("okey_girl");
 		Girl.gameObject.SetActive (true);
 	}

@@ -53,10 +53,17 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Grants every permission asked for and starts a session for the local user.
+        /// Grants every permission asked for and starts a session for the local user, behind a
+        /// dialog. With the device offline it fails with a connection failure.
         /// </summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                callback?.Invoke(Result.Failed("CONNECTION_FAILURE: CONNECTION_FAILURE"));
+                return;
+            }
+            Dialog();
             string token = LocalFacebookUser.Id + ":" + Guid.NewGuid().ToString("N");
             AccessToken.CurrentAccessToken = new AccessToken(token, LocalFacebookUser.Id);
             PlayerPrefs.SetString(TokenKey, token);
@@ -145,8 +152,18 @@ namespace Facebook.Unity
                 callback?.Invoke(Result.Failed("Not logged in."));
                 return;
             }
+            Dialog();
             lastPostId++;
             callback?.Invoke(new Result("{\"id\":" + Json(LocalFacebookUser.Id + "_" + lastPostId) + "}"));
+        }
+
+        /// <summary>
+        /// A dialog over the game: as on a device, the app goes to the background while it shows.
+        /// </summary>
+        private static void Dialog()
+        {
+            Engine.Pause(true);
+            Engine.Pause(false);
         }
 
         private static string Fields(string[] fields, string id, string name, bool me)

@@ -148,7 +148,8 @@ namespace GameServer
                 Session old = u.Session;
                 old.User = null;
                 old.Send(Event("disconnect", null));
-                old.Close();
+                // Closed a moment later: a client socket drops a message that comes with the close.
+                After(1000, old.Close);
             }
             s.User = u;
             u.Session = s;

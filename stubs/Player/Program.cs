@@ -40,6 +40,7 @@ namespace UnityPlayer
                     runner.Frame();
                 }
             }
+            Engine.Shutdown();
             return 0;
         }
     }

@@ -30,13 +30,14 @@ namespace UnityPlayer
             ["GameScene"] = typeof(GameSceneController)
         };
 
-        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element.</summary>
+        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element; 0 is a field the scene leaves empty.</summary>
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
             ["Deck.TopCells"] = 13,
             ["Deck.BottomCells"] = 13,
             ["SevenDayPupop.States"] = 7,
-            ["HintsPanel.Arrows"] = 12
+            ["HintsPanel.Arrows"] = 12,
+            ["RegisterSceneController.nickInputPanel"] = 0
         };
 
         readonly Stopwatch pace = Stopwatch.StartNew();

@@ -32,7 +32,7 @@ namespace UnityEngine
         /// <summary>Builds the named scene's objects; false when the scene is unknown.</summary>
         public static Func<string, bool> SceneBuilder;
 
-        /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
+        /// <summary>How many elements a serialized array or list of objects gets when filled; 0 leaves a single object field empty.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
@@ -183,9 +183,11 @@ namespace UnityEngine
             building = 0;
         }
 
-        internal static void Quit()
+        internal static void Quit() => QuitRequested = true;
+
+        /// <summary>The player's end, after the frame that asked to quit: OnApplicationQuit to every live script, PlayerPrefs saved.</summary>
+        public static void Shutdown()
         {
-            QuitRequested = true;
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (!b.destroyed && b.awoken)
@@ -660,7 +662,7 @@ namespace UnityEngine
                         }
                         f.SetValue(c, list);
                     }
-                    else if (Fillable(type))
+                    else if (Fillable(type) && ArrayLength(f) > 0)
                     {
                         f.SetValue(c, Make(c, type, f.Name));
                     }

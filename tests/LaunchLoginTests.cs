@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using EvleTra;
+using GameServer;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+/// <summary>
+/// The launch (discovery, bundle, version check, maintenance) and the register and login jobs,
+/// through the player's boot against the server stand-in.
+/// </summary>
+public class LaunchLoginTests
+{
+    /// <summary>A second client's socket, logged in with the user's guest credentials.</summary>
+    static ClientWebSocket LogInElsewhere(User user)
+    {
+        var other = new ClientWebSocket();
+        other.ConnectAsync(new Uri("wss://game-api.example:9999/endpoint"), CancellationToken.None).Wait();
+        string login = "{\"name\":\"login\",\"data\":{\"method\":\"guest\",\"credential1\":\"" + user.DeviceId + "\",\"credential2\":\"" + user.GuestToken + "\"}}";
+        other.SendAsync(Encoding.UTF8.GetBytes(login), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+        return other;
+    }
+
+    static bool Shows(Runner player, string text) => player.Execute("screen").Contains(text);
+
+    [Fact]
+    public void ANewPlayerIsLaunchedThroughDiscoveryAndTheBundleToTheRegisterScene()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Play.FreshWorld();
+            var player = new Runner();
+            player.Boot();
+            string loading = null;
+            Assert.True(player.RunFrames(() =>
+            {
+                loading = UnityEngine.Object.FindObjectOfType<LaunchSceneController>()?.LoadingText.text ?? loading;
+                return Engine.ActiveScene == "RegisterLoginScene";
+            }, Play.Timeout));
+
+            Assert.Equal("Yükleniyor %100", loading);
+            Assert.Equal("9999", LaunchManager.Instance.Port);
+            player.Frame();
+            Assert.Equal("okey_girl", UnityEngine.Object.FindObjectOfType<RegisterSceneController>().Girl.sprite.name);
+        }
+    }
+
+    [Fact]
+    public void MaintenanceShowsItsAlertAndKapatQuits()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { Maintenance = true }))
+        {
+            Play.FreshWorld();
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Shows(player, "BAKIM UYARISI"), Play.Timeout));
+            int errors = Engine.Exceptions.Count;
+
+            player.Execute("click yesButton");
+
+            Assert.True(Engine.QuitRequested);
+            Assert.Equal(errors, Engine.Exceptions.Count);
+            Assert.Equal("LaunchScene", Engine.ActiveScene);
+        }
+    }
+
+    [Fact]
+    public void AnOldVersionIsToldToUpdateAndTheAlertOpensTheStore()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { RequiredVersion = "99" }))
+        {
+            Play.FreshWorld();
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Shows(player, "GÜNCELLEME VAR!"), Play.Timeout));
+            TextWriter console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                player.Execute("click yesButton");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Contains("Application.OpenURL: " + server.Settings.StoreUrl, printed.ToString());
+            Assert.Equal("LaunchScene", Engine.ActiveScene);
+        }
+    }
+
+    [Fact]
+    public void AGuestNamedInTheNickPanelIsRegisteredAndReachesTheMainScene()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Play.FreshWorld();
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+            player.Execute("call RegisterSceneController.RegisterAsGuest");
+            Assert.True(player.RunFrames(() => Shows(player, "Lütfen kullanıcı adınızı giriniz"), Play.Timeout));
+            NickInputPanel panel = UnityEngine.Object.FindObjectOfType<NickInputPanel>();
+
+            panel.inputField.text = "   ";
+            player.Execute("call NickInputPanel.didTapToContinue");
+            Assert.DoesNotContain("SceneActivityIndicator", player.Execute("screen"));
+
+            player.Execute("type inputField Deniz");
+            player.Execute("call NickInputPanel.didTapToContinue");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            Assert.Equal("Deniz", ProfileViewModel.Instance.MyProfile.Name);
+            Assert.Equal(OKConstants.LoginType.Guest, UserManager.Instance.Credentials.LoginType);
+        }
+    }
+
+    [Fact]
+    public void AFacebookSignInThatCannotConnectShowsTheFacebookError()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Play.FreshWorld();
+            Facebook.Unity.FB.LogOut();
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+            player.Execute("wait 0.3");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                player.Execute("call RegisterSceneController.RegisterWithFacebook");
+                Assert.True(player.RunFrames(() => Shows(player, "FACEBOOK HATASI"), Play.Timeout));
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
+    }
+
+    [Fact]
+    public void AStoredLoginTheServerDoesNotKnowIsDroppedForTheRegisterScene()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Play.FreshWorld();
+            UserManager.Instance.Credentials = new Credentials { LoginType = OKConstants.LoginType.Guest, Credential1 = "eski-cihaz", Credential2 = "eski-anahtar" };
+            var player = new Runner();
+            player.Boot();
+
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+            Assert.False(RegisterLoginManager.Instance.IsRegistered);
+        }
+    }
+
+    [Fact]
+    public void AFacebookPlayerLogsOutFromTheSettingsToTheRegisterScene()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Play.FreshWorld();
+            server.Do(s => s.NewUser("Yerel").FbId = Facebook.Unity.LocalFacebookUser.Id);
+            UserManager.Instance.Credentials = new Credentials { LoginType = OKConstants.LoginType.Facebook, Credential1 = Facebook.Unity.LocalFacebookUser.Id, Credential2 = "belirteç" };
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+
+            player.Execute("call MainSceneController.ShowSettings");
+            Assert.NotNull(GameObject.Find("LogoutButton"));
+            player.Execute("call SettingsPanel.OnFBLogoutClick");
+
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+            Assert.False(UserManager.Instance.IsRegistered());
+        }
+    }
+
+    [Fact]
+    public void ASecondSessionShowsTheConnectionAlertAndOkLogsInAgain()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Sevgi", out User user);
+            using (ClientWebSocket other = LogInElsewhere(user))
+            {
+                Assert.True(player.RunFrames(() => Shows(player, "BAĞLANTI SORUNU") && !WSAPI.Instance.IsConnected, Play.Timeout));
+                player.RunFrames(() => false, TimeSpan.FromSeconds(1));
+                Assert.False(WSAPI.Instance.IsConnected);
+
+                player.Execute("click yesButton");
+                Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Play.Timeout));
+            }
+        }
+    }
+}
