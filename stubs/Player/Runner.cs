@@ -30,7 +30,7 @@ namespace UnityPlayer
             ["GameScene"] = typeof(GameSceneController)
         };
 
-        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element.</summary>
+        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element; 0 is a field the scene leaves empty.</summary>
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
             ["Deck.TopCells"] = 13,
@@ -40,6 +40,9 @@ namespace UnityPlayer
             ["DBPopup.States"] = 7,
             ["DBStatePanel.StateChests"] = 7
         };
+
+        /// <summary>Object fields, by "Type.field", that a scene file leaves empty (the code fills them itself).</summary>
+        public static readonly HashSet<string> Empty = new HashSet<string> { "RegisterSceneController.nickInputPanel" };
 
         /// <summary>Objects, by "Type.field", that a scene file holds inactive until the game shows them.</summary>
         public static readonly HashSet<string> Inactive = new HashSet<string>
@@ -53,7 +56,7 @@ namespace UnityPlayer
         /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
         public static readonly HashSet<string> Prefabs = new HashSet<string>
         {
-            "SettingsPanel.ContactPanelInstance",
+            "SettingsPanel.ContactPanelInstance", "RegisterSceneController.nickInputPanelInstance",
             "ShopPanel.sectionPrefab", "ShopPanel.itemsSectionPrefab", "ShopPanel.potDetailInstance", "ShopPanel.BoughtItemPanel",
             "ShopSectionItems.shopItemPrefab", "ItemSectionItems.itemPrefab", "ShopVIPContainer.shopVIPPrefab"
         };
@@ -86,7 +89,7 @@ namespace UnityPlayer
         public void Boot()
         {
             Engine.SceneBuilder = Build;
-            Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
+            Engine.ArrayLength = f => Empty.Contains(f.DeclaringType.Name + "." + f.Name) ? 0 : ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
             Engine.StartsInactive = f => Inactive.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.LinkedTo = f => Links.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string name) ? name : null;

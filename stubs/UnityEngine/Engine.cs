@@ -32,7 +32,7 @@ namespace UnityEngine
         /// <summary>Builds the named scene's objects; false when the scene is unknown.</summary>
         public static Func<string, bool> SceneBuilder;
 
-        /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
+        /// <summary>How many elements a serialized array or list of objects gets when filled; 0 leaves a single object field empty.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
         /// <summary>Serialized fields whose new object a scene file holds inactive (a popup shown later).</summary>
@@ -212,9 +212,11 @@ namespace UnityEngine
             building = 0;
         }
 
-        internal static void Quit()
+        internal static void Quit() => QuitRequested = true;
+
+        /// <summary>The player's end, after the frame that asked to quit: OnApplicationQuit to every live script, PlayerPrefs saved.</summary>
+        public static void Shutdown()
         {
-            QuitRequested = true;
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (!b.destroyed && b.awoken)
@@ -694,7 +696,7 @@ namespace UnityEngine
                         }
                         f.SetValue(c, list);
                     }
-                    else if (Fillable(type))
+                    else if (Fillable(type) && ArrayLength(f) > 0)
                     {
                         GameObject linked = LinkedTo(f) is string link ? objects.FirstOrDefault(o => o.name == link && !o.destroyed) : null;
                         f.SetValue(c, linked != null ? (type == typeof(GameObject) ? linked : (Object)linked.components.FirstOrDefault(type.IsInstanceOfType))
