@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One slot of a profile's inventory strip. A slot never given an item stays an empty
-/// placeholder. On the player's own profile a tap opens a pot, or offers a wearable item to
-/// equip through EquipPanel, and the upgrade button opens UpgradeItemPopup.
+/// placeholder. On the player's own profile a tap opens a pot, offers a wearable item to equip
+/// through EquipPanel or puts a cue or card to use, and the upgrade button opens UpgradeItemPopup.
 /// </summary>
 public class InventoryItem : MonoBehaviour
 {
@@ -90,6 +90,10 @@ public class InventoryItem : MonoBehaviour
             EquipPanel equipPanel = Instantiate(Resources.Load<EquipPanel>("EquipPanel"), GameObject.Find("Canvas").transform, false);
             int itemId = item.Id;
             equipPanel.setData(item, ItemImage.sprite, () => WSAPI.Instance.SelectItem(itemId));
+        }
+        else if (!item.IsEquipped && (item.Category == OKConstants.ItemCategory.Cue || item.Category == OKConstants.ItemCategory.Card))
+        {
+            WSAPI.Instance.SelectItem(item.Id);
         }
     }
 

@@ -31,7 +31,8 @@ namespace GameServer
                 case "join_table":
                 case "go_to_table":
                     t = FindTable((int)d["table_id"]);
-                    if (t == null)
+                    // Following a player: an empty table means they have left it.
+                    if (t == null || t.Users.Count == 0)
                     {
                         Fail(s, name, "table_not_found");
                         return true;

@@ -713,8 +713,8 @@ namespace UnityEngine
             return child;
         }
 
-        /// <summary>A component type that can be made for a request of this type: itself, or the one project type implementing it.</summary>
-        internal static Type Concrete(Type type)
+        /// <summary>A component type that can be made for a request of this type: itself, or the one project type implementing it (of several, the one named like the object).</summary>
+        internal static Type Concrete(Type type, string name = null)
         {
             if (!typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
             {
@@ -725,7 +725,7 @@ namespace UnityEngine
                 return type;
             }
             Type[] makers = ProjectTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && type.IsAssignableFrom(t)).ToArray();
-            return makers.Length == 1 ? makers[0] : null;
+            return makers.Length == 1 ? makers[0] : makers.FirstOrDefault(t => string.Equals(t.Name, name?.Replace("(Clone)", ""), StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>A type of the game's assemblies by its name.</summary>

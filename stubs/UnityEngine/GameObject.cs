@@ -65,7 +65,7 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             object found = components.FirstOrDefault(c => c is T && !c.destroyed);
-            if (found == null && blank && Engine.Concrete(typeof(T)) is Type make)
+            if (found == null && blank && Engine.Concrete(typeof(T), name) is Type make)
             {
                 found = Engine.Create(this, make, true);
             }
