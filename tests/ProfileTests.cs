@@ -39,12 +39,11 @@ public class ProfileTests
         return UnityEngine.Object.FindObjectOfType<ProfilPanel>();
     }
 
-    static GiftList OpenGiftList(Runner player)
+    static void OpenGiftList(Runner player)
     {
         player.Execute("call ProfilPanel.ShowGiftList");
         Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<GiftListItem>() != null, Play.Timeout));
         Settle(player);
-        return UnityEngine.Object.FindObjectOfType<GiftList>();
     }
 
     static void TapGift(string title)
