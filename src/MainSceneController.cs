@@ -91,6 +91,10 @@ public class MainSceneController : SceneController
 
 		WSAPI.Instance.Get7DayState ();
 
+		// The friends badge shows when FriendManager asks for attention and hides once the
+		// friends center opens.
+		FriendCenterNotification.gameObject.SetActive (false);
+		subscribeToNotificationWithSelector (OKConstants.NotificationType.FriendsNeedAttention, n => FriendCenterNotification.gameObject.SetActive (true));
 		FriendManager.Instance.DoesNeedAttention ();
 
 	}
@@ -510,6 +514,7 @@ public class MainSceneController : SceneController
 	}
 
     public void ShowFriends() {
+        FriendCenterNotification.gameObject.SetActive(false);
 
         fbf = GameObject.Instantiate<FriendsCenter>(Resources.Load<FriendsCenter>("FriendsCenter"));
         fbf.transform.SetParent(canvas.transform, false);

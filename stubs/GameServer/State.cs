@@ -375,7 +375,7 @@ namespace GameServer
             }
             JsonObject o = new JsonObject
             {
-                ["id"] = u.Id, ["username"] = u.Name, ["fb_id"] = u.FbId, ["avatar_url"] = u.AvatarUrl, ["country"] = "TR",
+                ["id"] = u.Id, ["username"] = u.Name, ["fb_id"] = u.FbId ?? "undefined", ["avatar_url"] = u.AvatarUrl, ["country"] = "TR",
                 ["coin"] = u.Coin, ["gem"] = u.Gem, ["pot_item_count"] = u.PotItems, ["xp"] = u.Xp, ["level"] = level,
                 ["level_completed_xp"] = u.Xp - User.LevelStart(level), ["level_target_xp"] = User.LevelStart(level + 1) - User.LevelStart(level),
                 ["total_won"] = u.TotalWon, ["total_lost"] = u.TotalLost, ["pot_count"] = u.PotCount,

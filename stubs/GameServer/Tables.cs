@@ -131,7 +131,7 @@ namespace GameServer
                     SendEmoji(u, (int)d["type"]);
                     return true;
                 case "get_table_invite_list":
-                    Ok(s, name, Profiles(Users.Values.Where(x => u.Friends.Contains(x.Id) && x.Online && (t == null || x.Table != t)), u));
+                    Ok(s, name, Profiles(FriendsOf(u, d["installed_friends"] as JsonArray).Where(x => x.Online && (t == null || x.Table != t)), u));
                     return true;
                 case "invite_table":
                     if (t == null)

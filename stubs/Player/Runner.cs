@@ -36,7 +36,17 @@ namespace UnityPlayer
             ["Deck.TopCells"] = 13,
             ["Deck.BottomCells"] = 13,
             ["SevenDayPupop.States"] = 7,
-            ["HintsPanel.Arrows"] = 12
+            ["HintsPanel.Arrows"] = 12,
+            ["LeaderBoard.Top3"] = 3,
+            ["LeaderBoardCell.PrizeSprites"] = 3,
+            ["LeaderBoardCell.CrownSprites"] = 3,
+            ["LeaderBoardCell.IndicatorSprites"] = 3,
+            ["LeaderboardRewardPrefab.CrownSprites"] = 3,
+            ["LeaderboardRewardPrefab.WingSprites0"] = 3,
+            ["LeaderboardRewardPrefab.WingSprites1"] = 3,
+            ["LeaderboardRewardPrefab.WingSprites2"] = 3,
+            ["LeaderboardRewardPrefab.LeftWings"] = 3,
+            ["LeaderboardRewardPrefab.RightWings"] = 3
         };
 
         readonly Stopwatch pace = Stopwatch.StartNew();
@@ -211,7 +221,15 @@ namespace UnityPlayer
             string typeName = words[0].Substring(0, dot);
             string methodName = words[0].Substring(dot + 1);
             string[] args = words.Skip(1).ToArray();
-            MonoBehaviour target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+            // "PATH/TYPE.METHOD" picks the component on that object (a list row), not the first of its type.
+            int slash = typeName.LastIndexOf('/');
+            GameObject on = slash < 0 ? null : Find(typeName.Substring(0, slash));
+            if (slash >= 0 && on == null)
+            {
+                return Missing("object", typeName.Substring(0, slash));
+            }
+            typeName = typeName.Substring(slash + 1);
+            MonoBehaviour target = (on == null ? UnityEngine.Object.FindObjectsOfType<MonoBehaviour>() : Engine.Components(on).OfType<MonoBehaviour>())
                 .FirstOrDefault(b => b.isActiveAndEnabled && (b.GetType().Name == typeName || b.GetType().FullName == typeName));
             if (target == null)
             {
@@ -238,6 +256,12 @@ namespace UnityPlayer
             string[] words = text.Split(new[] { ' ' }, 2);
             GameObject go = Find(words[0]);
             InputField field = go == null ? null : Engine.Components(go).OfType<InputField>().FirstOrDefault();
+            UnityEngine.UI.Slider slider = go == null ? null : Engine.Components(go).OfType<UnityEngine.UI.Slider>().FirstOrDefault();
+            if (field == null && slider != null && words.Length > 1)
+            {
+                slider.value = float.Parse(words[1], CultureInfo.InvariantCulture);
+                return "";
+            }
             if (field == null)
             {
                 return Missing("input field", words[0]);
