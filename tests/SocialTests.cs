@@ -1,0 +1,224 @@
+using System;
+using System.Linq;
+using EvleTra;
+using Facebook.Unity;
+using GameServer;
+using Prinovio;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+/// <summary>
+/// The leaderboard, the friends center and the community, through the player's boot against the
+/// server stand-in: the league and top 100, the friends ranking of a guest and of a Facebook
+/// player, the league reward, a friend request accepted, a community search and its filters.
+/// </summary>
+public class SocialTests
+{
+    static ServerHandle Start()
+    {
+        return Server.Start(new ServerSettings { BotDelayMs = 300 });
+    }
+
+    static T Shown<T>(Runner player) where T : UnityEngine.Object
+    {
+        T shown = null;
+        player.RunFrames(() => (shown = UnityEngine.Object.FindObjectOfType<T>()) != null, Play.Timeout);
+        return shown;
+    }
+
+    static string[] Names(string screen, string label)
+    {
+        return screen.Split('\n').Where(l => l.TrimStart().StartsWith(label + " \"") && !l.EndsWith("\"\"")).Select(l => l.Trim().Substring(label.Length + 2).TrimEnd('"')).ToArray();
+    }
+
+    [Fact]
+    public void TheLeaderboardShowsTheLeagueThenTheTop100()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            int all = 0;
+            server.Do(s =>
+            {
+                user.Xp = 1000000;
+                s.FindUser("1001").League = 2;
+                all = s.Users.Count;
+            });
+
+            player.Execute("call MainSceneController.GotoLeaderboard");
+            LeaderBoard board = Shown<LeaderBoard>(player);
+            Assert.True(player.RunFrames(() => board.HeaderText.text == "İLK 3'E GİR ÖDÜL KAZAN!", Play.Timeout));
+            Assert.Equal("1.\nLİG", board.LeagueText.text);
+            Assert.Equal(all - 1, board.GetNumberOfRowsForTableView(board.TableView));
+            Assert.Equal("YUSUF", board.Top3[0].GetComponent<LeaderBoardCell>().Username.text);
+            Assert.Contains("Username \"YUSUF\"", player.Execute("screen"));
+
+            player.Execute("call LeaderBoardTabPanel.SelectTab 2");
+            Assert.True(player.RunFrames(() => board.GetNumberOfRowsForTableView(board.TableView) == all, Play.Timeout));
+            Assert.Equal("EN İYİLER ARASINDA YERİNİ AL!", board.HeaderText.text);
+        }
+    }
+
+    [Fact]
+    public void AGuestsFriendsRankingHoldsItsServerFriendsWithoutAskingFacebook()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            server.Do(s =>
+            {
+                user.Friends.Add("1007");
+                s.FindUser("1007").Friends.Add(user.Id);
+                s.FindUser("1007").Xp = user.Xp + 100;
+            });
+
+            player.Execute("call MainSceneController.GotoLeaderboard");
+            LeaderBoard board = Shown<LeaderBoard>(player);
+            Assert.True(player.RunFrames(() => board.HeaderText.text == "İLK 3'E GİR ÖDÜL KAZAN!", Play.Timeout));
+            player.Execute("call LeaderBoardTabPanel.SelectTab 1");
+            Assert.True(player.RunFrames(() => board.GetNumberOfRowsForTableView(board.TableView) == 2, Play.Timeout));
+            Assert.Equal("EMRE", board.Top3[0].GetComponent<LeaderBoardCell>().Username.text);
+            Assert.Equal("YUSUF", board.Top3[1].GetComponent<LeaderBoardCell>().Username.text);
+            Assert.DoesNotContain("ARKADAŞ LİSTENE ULAŞAMADIK", player.Execute("screen"));
+        }
+    }
+
+    [Fact]
+    public void AFacebookPlayerRanksAmongItsFacebookFriends()
+    {
+        using (ServerHandle server = Start())
+        {
+            Play.FreshWorld();
+            server.Do(s =>
+            {
+                User friend = s.NewUser("Deniz");
+                friend.FbId = "200000000000002";
+                friend.Xp = 5000;
+            });
+            LocalFacebookUser.Friends.Add(new System.Collections.Generic.KeyValuePair<string, string>("200000000000002", "Deniz Ak"));
+            try
+            {
+                var player = new Runner();
+                player.Boot();
+                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+                player.Execute("call RegisterSceneController.RegisterWithFacebook");
+                Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+
+                player.Execute("call MainSceneController.GotoLeaderboard");
+                LeaderBoard board = Shown<LeaderBoard>(player);
+                Assert.True(player.RunFrames(() => board.HeaderText.text == "İLK 3'E GİR ÖDÜL KAZAN!", Play.Timeout));
+                player.Execute("call LeaderBoardTabPanel.SelectTab 1");
+                Assert.True(player.RunFrames(() => board.GetNumberOfRowsForTableView(board.TableView) == 2, Play.Timeout));
+                Assert.Equal("DENİZ", board.Top3[0].GetComponent<LeaderBoardCell>().Username.text);
+            }
+            finally
+            {
+                LocalFacebookUser.Friends.Clear();
+                FB.LogOut();
+            }
+        }
+    }
+
+    [Fact]
+    public void TheLeagueRewardTheProfileCarriesIsShownOnce()
+    {
+        using (ServerHandle server = Start())
+        {
+            User user = Play.StoreGuest(server, "Yusuf");
+            server.Do(s => user.LeaderboardReward = new System.Text.Json.Nodes.JsonObject { ["league"] = 3, ["rank"] = 2, ["reward"] = 2500, ["reward_type"] = "gem" });
+            var player = new Runner();
+            player.Boot();
+
+            LeaderboardRewardPrefab reward = Shown<LeaderboardRewardPrefab>(player);
+            Assert.True(player.RunFrames(() => reward.RankText.text == "2.", Play.Timeout));
+            Assert.Equal("3. LİG", reward.HeaderText.text);
+            Assert.Equal("2.500", reward.PrizeText.text);
+            Assert.Null(ProfileViewModel.Instance.MyProfile.LeaderboardReward);
+        }
+    }
+
+    [Fact]
+    public void AFriendRequestLightsTheBadgeAndIsAcceptedInTheFriendsCenter()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            server.Do(s => s.SendFriendRequest(s.FindUser("1007"), user));
+            Assert.True(player.RunFrames(() => GameObject.Find("FriendCenterNotification") != null, Play.Timeout));
+
+            player.Execute("call MainSceneController.ShowFriends");
+            Assert.Null(GameObject.Find("FriendCenterNotification"));
+            const string row = "TVMain/content/friendsCenterCellPrefab(Clone)";
+            Assert.True(player.RunFrames(() => GameObject.Find(row + "/ActionButtonPanel") != null, Play.Timeout));
+            Assert.Equal(new[] { "EMRE" }, Names(player.Execute("screen"), "nameText"));
+
+            player.Execute("call " + row + "/FriendsCenterCell.AcceptFriendRequest");
+            Assert.True(player.RunFrames(() => GameObject.Find(row + "/ActionButtonPanel") == null, Play.Timeout));
+            server.Do(s => Assert.Contains("1007", user.Friends));
+            Assert.NotNull(GameObject.Find(row));
+        }
+    }
+
+    [Fact]
+    public void AGuestInvitingFacebookFriendsIsAskedToConnectFacebook()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            player.Execute("call MainSceneController.ShowFriends");
+            Shown<FriendsCenter>(player);
+            player.Execute("call FriendsCenter.InviteFacebookFriends");
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Contains("fbButtonText \"FACEBOOK İLE BAĞLAN\"", player.Execute("screen"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FriendsInvite>());
+        }
+    }
+
+    [Fact]
+    public void ACommunitySearchShowsTheMatchesAndAnEmptySearchTheListAgain()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            player.Execute("call MainSceneController.ShowCommunity");
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").Length == 8, Play.Timeout));
+
+            player.Execute("type SearchField er");
+            player.Execute("call CommunityList.DidTapToSearch");
+            string[] expected = { "DERYA", "MERVE", "SERKAN" };
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").OrderBy(n => n).SequenceEqual(expected), Play.Timeout));
+
+            player.Execute("type SearchField");
+            player.Execute("call CommunityList.DidTapToSearch");
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").Length == 8, Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void TheCommunityFiltersAskForTheirPlayersAndShowThemAgainWhenReopened()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            string[] expected = null;
+            server.Do(s => expected = s.Users.Values.Where(x => x.Gender == "female" && x.IsVip).OrderByDescending(x => x.Coin).Select(x => x.Name.ToUpperTR()).ToArray());
+            player.Execute("call MainSceneController.ShowCommunity");
+            Shown<CommunityList>(player);
+            player.Execute("call CommunityList.ShowFilter");
+            player.Execute("type GenderSlider 0");
+            player.Execute("type VIPSlider 0");
+            player.Execute("call CommunityFilterDropDown.SelectItem 1");
+            player.Execute("call CommunityFilter.SearchCommunity");
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").SequenceEqual(expected), Play.Timeout));
+
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            player.Execute("call CommunityList.ShowFilter");
+            string screen = player.Execute("screen");
+            Assert.Contains("GenderSliderText \"KADIN\"", screen);
+            Assert.Contains("VIPSliderText \"VIP\"", screen);
+            Assert.Contains("OnlineSliderText \"HEPSİ\"", screen);
+            Assert.Contains("DrowDownText \"ALTIN\"", screen);
+        }
+    }
+}
