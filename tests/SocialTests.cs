@@ -3,7 +3,6 @@ using System.Linq;
 using EvleTra;
 using Facebook.Unity;
 using GameServer;
-using Prinovio;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
