@@ -134,6 +134,8 @@ namespace GameServer
         public List<Tile>[] Hands = new List<Tile>[4];
         public List<Tile>[] Sides = { new List<Tile>(), new List<Tile>(), new List<Tile>(), new List<Tile>() };
         public List<Tile> Deck = new List<Tile>();
+        /// <summary>The next deal's tiles in order, the indicator first (a test's arrange step); null shuffles.</summary>
+        public List<Tile> NextDeck;
         public Tile? Sign;
         public string Status = "not_started";
         public bool Starting;

@@ -500,7 +500,8 @@ namespace GameServer
                     tiles.Add(new Tile(type, v));
                 }
             }
-            t.Deck = tiles.OrderBy(x => Rng.Next()).ToList();
+            t.Deck = t.NextDeck ?? tiles.OrderBy(x => Rng.Next()).ToList();
+            t.NextDeck = null;
             Tile sign = t.Deck.First(x => x.Type != 0);
             t.Deck.Remove(sign);
             t.Sign = sign;
@@ -824,12 +825,14 @@ namespace GameServer
                     CruisePotCount++;
                 }
             }
+            // The client plays the cruise break when cruse_value is above zero: it is the value this finish broke.
+            long cruise = potTaken && CruisePotCount >= CruiseEvery ? CruiseValue : 0;
             JsonArray paired = groups == null ? null : new JsonArray(groups.Select(g => (JsonNode)Cards(g)).ToArray());
             Func<User, JsonNode> data = x => new JsonObject
             {
                 ["seat"] = seat, ["player"] = PlayerJson(t, result >= 0 ? result : seat, x), ["turn"] = t.Turn, ["result"] = result,
                 ["vault"] = t.Vault, ["pot"] = PotJson(t.PotType, potValue, potTaken ? winner : null), ["type"] = type, ["pot_taken"] = potTaken,
-                ["card"] = card.Json(), ["status"] = "ended", ["cruse_value"] = (long)CruiseValue, ["deck"] = DeckJson(t), ["paired_hand"] = paired?.DeepClone()
+                ["card"] = card.Json(), ["status"] = "ended", ["cruse_value"] = cruise, ["deck"] = DeckJson(t), ["paired_hand"] = paired?.DeepClone()
             };
             User finisher = s?.User;
             if (s != null)
@@ -842,7 +845,7 @@ namespace GameServer
             {
                 BreakJug(t.Room, winner, card);
             }
-            if (potTaken && CruisePotCount >= CruiseEvery)
+            if (cruise > 0)
             {
                 BreakCruise(winner);
             }

@@ -39,15 +39,61 @@ namespace UnityPlayer
             ["HintsPanel.Arrows"] = 12
         };
 
+        /// <summary>Other values a scene file would hold, by the type of the component they are set on once it is filled.</summary>
+        public static readonly Dictionary<string, Action<Component>> SceneValues = new Dictionary<string, Action<Component>>
+        {
+            ["GameSceneController"] = c => SetTable((GameSceneController)c)
+        };
+
+        /// <summary>The function an animation state's clip calls, by state name.</summary>
+        public static readonly Dictionary<string, string> AnimationEvents = new Dictionary<string, string>
+        {
+            ["GameEndAnimation"] = "SetupPotAnimation",
+            ["GameEndReverse"] = "Erdem"
+        };
+
+        /// <summary>
+        /// The rack's cells know their row and column, no tile is taken yet, both sort buttons act on
+        /// the rack, the table chat holds the table's emoji buttons, and the game end panel has its name.
+        /// </summary>
+        static void SetTable(GameSceneController scene)
+        {
+            for (int i = 0; i < scene.Deck.TopCells.Length; i++)
+            {
+                scene.Deck.TopCells[i].IsTop = true;
+                scene.Deck.TopCells[i].Index = scene.Deck.BottomCells[i].Index = i;
+            }
+            foreach (OrderPanel order in new[] { scene.OrderSerial, scene.OrderDouble })
+            {
+                UnityEngine.Object.Destroy(order.Deck.gameObject);
+                order.Deck = scene.Deck;
+            }
+            scene.OrderDouble.Type = (OKConstants.OrderType)1;
+            UnityEngine.Object.Destroy(scene.Deck.LastCardTaken.gameObject);
+            scene.Deck.LastCardTaken = null;
+            var emojis = new GameObject("TableEmojiChatPanel");
+            emojis.transform.SetParent(scene.ChatUI.ChatPanel.transform, false);
+            Engine.AddFilled(emojis, typeof(EmojiChatPanel));
+            scene.GameOverPopup.gameObject.name = "GameEndPanel";
+        }
+
         readonly Stopwatch pace = Stopwatch.StartNew();
         TimeSpan nextFrame;
 
         /// <summary>Installs the scene table and loads LaunchScene.</summary>
         public void Boot()
         {
+            Install();
+            Engine.LoadSceneNow("LaunchScene");
+        }
+
+        /// <summary>Hands the engine the scene table and what scene files would hold.</summary>
+        public static void Install()
+        {
             Engine.SceneBuilder = Build;
             Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
-            Engine.LoadSceneNow("LaunchScene");
+            Engine.Filled = c => SceneValues.GetValueOrDefault(c.GetType().Name)?.Invoke(c);
+            Engine.AnimationEvent = state => AnimationEvents.GetValueOrDefault(state);
         }
 
         static bool Build(string scene)
@@ -151,6 +197,7 @@ namespace UnityPlayer
                     case InputField field: text.Append(" [input \"").Append(field.text).Append("\"]"); break;
                     case Toggle toggle: text.Append(toggle.isOn ? " [on]" : " [off]"); break;
                     case Button _: text.Append(" [button]"); break;
+                    case Image image when image.enabled && (image.overrideSprite ?? image.sprite) != null: text.Append(" <").Append((image.overrideSprite ?? image.sprite).name).Append('>'); break;
                 }
             }
             text.Append('\n');
@@ -258,9 +305,11 @@ namespace UnityPlayer
             }
             var pointer = new PointerEventData { pointerDrag = source, pressPosition = source.transform.position, position = target.transform.position };
             Engine.Components(source).OfType<IBeginDragHandler>().ToList().ForEach(h => h.OnBeginDrag(pointer));
-            Engine.Components(source).OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(pointer));
+            // A begin-drag handler may hand the drag to another object, which gets the rest of it.
+            GameObject dragged = pointer.pointerDrag ?? source;
+            Engine.Components(dragged).OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(pointer));
             Engine.Components(target).OfType<IDropHandler>().ToList().ForEach(h => h.OnDrop(pointer));
-            Engine.Components(source).OfType<IEndDragHandler>().ToList().ForEach(h => h.OnEndDrag(pointer));
+            Engine.Components(dragged).OfType<IEndDragHandler>().ToList().ForEach(h => h.OnEndDrag(pointer));
             return "";
         }
 

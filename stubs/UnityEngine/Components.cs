@@ -1,6 +1,7 @@
 // Engine stand-in: Component, Behaviour, MonoBehaviour, Transform and the plain engine components.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -232,7 +233,25 @@ namespace UnityEngine
 
         internal string state;
 
-        public void Play(string stateName) => state = stateName;
+        /// <summary>Plays a state; the function its clip calls (Engine.AnimationEvent) is called on the object's scripts a frame later.</summary>
+        public void Play(string stateName)
+        {
+            state = stateName;
+            MonoBehaviour script = owner.components.OfType<MonoBehaviour>().FirstOrDefault();
+            if (Engine.AnimationEvent(stateName) is string function && script != null && owner.activeInHierarchy)
+            {
+                Engine.StartCoroutine(script, Event(function));
+            }
+        }
+
+        IEnumerator Event(string function)
+        {
+            yield return null;
+            foreach (MonoBehaviour script in owner.components.OfType<MonoBehaviour>().ToArray())
+            {
+                Engine.Send(script, function);
+            }
+        }
 
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
 

@@ -35,6 +35,12 @@ namespace UnityEngine
         /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
+        /// <summary>Called once a component's serialized fields are filled, for the values a scene file would hold.</summary>
+        public static Action<Component> Filled = c => { };
+
+        /// <summary>The function an animation state's clip calls as it plays (an animation event), or null.</summary>
+        public static Func<string, string> AnimationEvent = state => null;
+
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -271,6 +277,7 @@ namespace UnityEngine
                 if (fill)
                 {
                     Fill(c);
+                    Filled(c);
                 }
                 if (c is MonoBehaviour b && !go.asset)
                 {

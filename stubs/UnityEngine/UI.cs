@@ -15,7 +15,12 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => (RectTransform)transform;
 
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => this.alpha = alpha;
+        /// <summary>Fades the object's CanvasRenderer, at once (nothing is drawn).</summary>
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            this.alpha = alpha;
+            (gameObject.GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>()).SetAlpha(alpha);
+        }
 
         public virtual void SetNativeSize()
         {
