@@ -106,6 +106,32 @@ public class PlayHandTests
     }
 
     [Fact]
+    public void ATimeoutThrowsTheTileTheRackLosesAndTheLastTileEndsTheHandWithNoWinner()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { TableBots = 3, BotDelayMs = 300, CountdownMs = 300, TurnTimeoutMs = 3000 }))
+        {
+            Runner player = Play.BootToMain(server, "Ali", out User user);
+            server.Do(s => s.Rooms.SelectMany(r => r.Tables).ToList().ForEach(t => t.Dealer = 2));
+            player.Execute("call MainSceneController.QuickPlay");
+            GameSceneController scene = null;
+            Assert.True(player.RunFrames(() => (scene = Object.FindObjectOfType<GameSceneController>()) != null && scene.Deck.GetHand().Count == 15, Play.Timeout));
+            Assert.True(scene.Deck.timerPanel.activeInHierarchy);
+
+            Assert.True(player.RunFrames(() => scene.SouthEast.stack.Count == 1 && scene.Deck.GetHand().Count == 14, Play.Timeout));
+            string thrown = null, hand = null;
+            server.Do(s => { thrown = Key(user.Table.Sides[0][0]); hand = string.Join(" ", user.Table.Hands[0].Select(Key).OrderBy(k => k)); });
+            Assert.Equal(thrown, scene.SouthEast.stack.Peek().GetCard().Key());
+            Assert.Equal(hand, string.Join(" ", scene.Deck.GetHand().Select(p => p.GetCard().Key()).OrderBy(k => k)));
+            Assert.False(scene.Deck.timerPanel.activeInHierarchy);
+
+            // Down to its last tile, the deck ends the hand at the next throw with no winner.
+            server.Do(s => user.Table.Deck.RemoveRange(1, user.Table.Deck.Count - 1));
+            Assert.True(player.RunFrames(() => player.Execute("screen").Contains("MAÇ BİTTİ"), Play.Timeout));
+            Assert.Empty(scene.Deck.GetHand());
+        }
+    }
+
+    [Fact]
     public void SortingLaysOutRunsSetsAndPairsWithTheFalseJokerAsTheOkey()
     {
         GameSceneController scene = Scene();
@@ -233,6 +259,11 @@ public class PlayHandTests
     static IEnumerable<string> Groups(Card[][] groups)
     {
         return groups.Select(g => string.Join(" ", g.Select(c => c.Key())));
+    }
+
+    static string Key(Tile tile)
+    {
+        return C(tile.Type, tile.Value).Key();
     }
 
     static string Row(CardHolderPanel[] cells)

@@ -530,7 +530,9 @@ namespace GameServer
             t.Status = "inplay";
             t.Turn = starter;
             t.UpdatedAt = Now();
-            t.LastTaken = null;
+            // The client takes the starter's first tile for the one drawn (a timeout throws it).
+            t.LastTaken = t.Hands[starter][0];
+            t.TakenFromLeft = false;
             ToTable(t, null, "start_game", x => TableJson(t, x));
             ToRoom(t.Room, null, "room_table_game_started", TableJson(t, null));
             ScheduleTurn(t);
