@@ -501,7 +501,8 @@ namespace GameServer
                     tiles.Add(new Tile(type, v));
                 }
             }
-            t.Deck = tiles.OrderBy(x => Rng.Next()).ToList();
+            t.Deck = t.NextDeck ?? tiles.OrderBy(x => Rng.Next()).ToList();
+            t.NextDeck = null;
             Tile sign = t.Deck.First(x => x.Type != 0);
             t.Deck.Remove(sign);
             t.Sign = sign;
@@ -530,7 +531,9 @@ namespace GameServer
             t.Status = "inplay";
             t.Turn = starter;
             t.UpdatedAt = Now();
-            t.LastTaken = null;
+            // The client takes the starter's first tile for the one drawn (a timeout throws it).
+            t.LastTaken = t.Hands[starter][0];
+            t.TakenFromLeft = false;
             ToTable(t, null, "start_game", x => TableJson(t, x));
             ToRoom(t.Room, null, "room_table_game_started", TableJson(t, null));
             ScheduleTurn(t);
@@ -825,12 +828,14 @@ namespace GameServer
                     CruisePotCount++;
                 }
             }
+            // The client plays the cruise break when cruse_value is above zero: it is the value this finish broke.
+            long cruise = potTaken && CruisePotCount >= CruiseEvery ? CruiseValue : 0;
             JsonArray paired = groups == null ? null : new JsonArray(groups.Select(g => (JsonNode)Cards(g)).ToArray());
             Func<User, JsonNode> data = x => new JsonObject
             {
                 ["seat"] = seat, ["player"] = PlayerJson(t, result >= 0 ? result : seat, x), ["turn"] = t.Turn, ["result"] = result,
                 ["vault"] = t.Vault, ["pot"] = PotJson(t.PotType, potValue, potTaken ? winner : null), ["type"] = type, ["pot_taken"] = potTaken,
-                ["card"] = card.Json(), ["status"] = "ended", ["cruse_value"] = (long)CruiseValue, ["deck"] = DeckJson(t), ["paired_hand"] = paired?.DeepClone()
+                ["card"] = card.Json(), ["status"] = "ended", ["cruse_value"] = cruise, ["deck"] = DeckJson(t), ["paired_hand"] = paired?.DeepClone()
             };
             User finisher = s?.User;
             if (s != null)
@@ -843,7 +848,7 @@ namespace GameServer
             {
                 BreakJug(t.Room, winner, card);
             }
-            if (potTaken && CruisePotCount >= CruiseEvery)
+            if (cruise > 0)
             {
                 BreakCruise(winner);
             }

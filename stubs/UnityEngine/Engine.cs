@@ -50,6 +50,12 @@ namespace UnityEngine
         /// <summary>The tag a prefab of this name carries (null: untagged).</summary>
         public static Func<string, string> PrefabTag = name => null;
 
+        /// <summary>Called once a component's serialized fields are filled, for the values a scene file would hold.</summary>
+        public static Action<Component> Filled = c => { };
+
+        /// <summary>The function an animation state's clip calls as it plays (an animation event), or null.</summary>
+        public static Func<string, string> AnimationEvent = state => null;
+
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -307,6 +313,7 @@ namespace UnityEngine
                 if (fill)
                 {
                     Fill(c);
+                    Filled(c);
                 }
                 if (c is MonoBehaviour b && !go.asset)
                 {
