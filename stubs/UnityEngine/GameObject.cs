@@ -74,7 +74,14 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
 
+        /// <summary>The first component of the type here or below; a blank prefab object lacking one is given one.</summary>
         public Component GetComponentInChildren(Type type)
+        {
+            Component found = FindInChildren(type);
+            return found == null && blank && activeInHierarchy && Engine.Concrete(type) is Type make ? Engine.Create(this, make, true) : found;
+        }
+
+        Component FindInChildren(Type type)
         {
             if (!activeInHierarchy)
             {
@@ -87,7 +94,7 @@ namespace UnityEngine
             }
             foreach (Transform child in transform.children.ToArray())
             {
-                Component found = child.gameObject.GetComponentInChildren(type);
+                Component found = child.gameObject.FindInChildren(type);
                 if (found != null)
                 {
                     return found;
