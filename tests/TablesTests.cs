@@ -225,7 +225,7 @@ public class TablesTests
             server.Do(s => Assert.Equal(-1, user.Seat));
             Game.Menu.LeaveTable();
             player.Execute("click yesButton");
-            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RoomsScene", Play.Timeout));
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RoomsScene" && GameObject.Find("BetText") != null, Play.Timeout));
             server.Do(s => Assert.Null(user.Table));
         }
     }

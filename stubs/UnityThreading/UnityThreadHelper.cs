@@ -7,7 +7,7 @@ using UnityThreading;
 /// </summary>
 public class UnityThreadHelper : MonoBehaviour
 {
-    private static readonly Dispatcher dispatcher = new Dispatcher();
+    private static Dispatcher dispatcher = new Dispatcher();
     private static readonly object gate = new object();
     private static UnityThreadHelper helper;
 
@@ -35,6 +35,8 @@ public class UnityThreadHelper : MonoBehaviour
             {
                 return;
             }
+            // The queue belongs to the helper: a new one (a test's fresh world) starts empty.
+            dispatcher = new Dispatcher();
             GameObject go = new GameObject("[UnityThreadHelper]");
             DontDestroyOnLoad(go);
             helper = go.AddComponent<UnityThreadHelper>();
