@@ -32,7 +32,7 @@ namespace GameServer
                 case "go_to_table":
                     t = FindTable((int)d["table_id"]);
                     // Following a player: an empty table means they have left it.
-                    if (t == null || t.Users.Count == 0)
+                    if (t == null || name == "go_to_table" && t.Users.Count == 0)
                     {
                         Fail(s, name, "table_not_found");
                         return true;

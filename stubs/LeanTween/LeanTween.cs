@@ -172,6 +172,8 @@ public static class LeanTween
     {
         if (runner == null)
         {
+            // The tweens went with the runner's world (a fresh start has none).
+            tweens.Clear();
             GameObject go = new GameObject("~LeanTween");
             UnityEngine.Object.DontDestroyOnLoad(go);
             runner = go.AddComponent<LeanTweenRunner>();

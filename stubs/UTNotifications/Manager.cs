@@ -11,13 +11,26 @@ namespace UTNotifications
     /// </summary>
     public class Manager
     {
-        private static readonly Manager instance = new Manager();
+        private static Manager instance;
         private readonly string registrationId = Guid.NewGuid().ToString("N");
         private bool handlesReceived;
+        private GameObject world;
 
+        /// <summary>
+        /// Kept by a hidden object, as the plug-in's state lives with the app: a fresh world
+        /// (after Engine.Reset) gets a fresh manager with no handlers.
+        /// </summary>
         public static Manager Instance
         {
-            get { return instance; }
+            get
+            {
+                if (instance == null || instance.world == null)
+                {
+                    instance = new Manager { world = new GameObject("[UTNotifications]") };
+                    UnityEngine.Object.DontDestroyOnLoad(instance.world);
+                }
+                return instance;
+            }
         }
 
         public event Action<IList<ReceivedNotification>> OnNotificationsReceived;
