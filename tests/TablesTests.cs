@@ -181,8 +181,7 @@ public class TablesTests
         {
             Runner player = Boot(server, "Cansu", out User user);
             ToRooms(player);
-            // The room tab's own handler, as its toggle calls it.
-            GameObject.Find("TabBar(Clone)").GetComponent<ScrollableTabBar>().TabChanged(GameObject.Find("room4").GetComponent<RoomTabButton>());
+            player.Execute("click room4");
             Assert.True(player.RunFrames(() => Shows(player, "1.000</color>"), Play.Timeout));
 
             player.Execute("click EastSitButton");

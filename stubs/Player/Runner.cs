@@ -60,7 +60,8 @@ namespace UnityPlayer
             "MainSceneController.DBPopup", "MainSceneController.SDayPopup", "MainSceneController.SettingsPopup",
             "MainSceneController.DailybonusHint", "MainSceneController.PotPanelHint", "MainSceneController.CommunityHint",
             "GameSceneController.GoDoubleHint", "GameSceneController.DisplayThrownCardsHint", "GameSceneController.PotNotAvailableHint",
-            "ProfilPanel.UpgradeHint", "ProfilPanel.PotHint", "DBPopup.RewardPanel", "SevenDayPupop.RewardPanel", "AdPanel.GoldImage"
+            "ProfilPanel.UpgradeHint", "ProfilPanel.PotHint", "DBPopup.RewardPanel", "SevenDayPupop.RewardPanel", "AdPanel.GoldImage",
+            "ProfilPanel.reportPopup", "ProfilPanel.SettingsPopup", "ShopPanel.itemsScrollRect", "ShopPanel.vipScrollRect"
         };
 
         /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
@@ -68,17 +69,15 @@ namespace UnityPlayer
         {
             "SettingsPanel.ContactPanelInstance", "RegisterSceneController.nickInputPanelInstance",
             "ShopPanel.sectionPrefab", "ShopPanel.itemsSectionPrefab", "ShopPanel.potDetailInstance", "ShopPanel.BoughtItemPanel",
-            "ShopSectionItems.shopItemPrefab", "ItemSectionItems.itemPrefab", "ShopVIPContainer.shopVIPPrefab"
+            "ShopSectionItems.shopItemPrefab", "ItemSectionItems.itemPrefab", "ShopVIPContainer.shopVIPPrefab",
+            "RoomSceneController.TabBar", "ScrollableTabBar.TabItemInstance", "AvatarPanel.AvatarItemPrefab",
+            "ProfilPanel.inventoryItemPrefab", "ProfilPanel.inventoryItemVipPrefab", "ProfilPanel.inventorySeparator",
+            "ProfilPanel.inventorySeparatorVip", "ProfilPanel.upgradedItemReward", "GiftList.SectionInstance", "ProfilPanel.SectionInstance",
+            "GiftListSection.ItemInstance", "Dropdown.DropdownItem"
         };
 
         /// <summary>Fields, by "Type.field", that refer to another object of the scene, by its name.</summary>
         public static readonly Dictionary<string, string> Links = new Dictionary<string, string> { ["OKDBPanel.Popup"] = "DBPopup" };
-
-        /// <summary>Values, by field name, that a scene file sets on the object of a field, by "Type.field".</summary>
-        public static readonly Dictionary<string, IDictionary<string, object>> Values = new Dictionary<string, IDictionary<string, object>>
-        {
-            ["GameSceneController.Cruse"] = new Dictionary<string, object> { ["Type"] = OKConstants.JackPotType.CRUSE }
-        };
 
         /// <summary>Tags of prefabs, by prefab name.</summary>
         public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>
@@ -89,13 +88,14 @@ namespace UnityPlayer
         /// <summary>Parts a scene file holds beside the controller that no field names (the header's panels).</summary>
         public static readonly Dictionary<string, Type[]> SceneParts = new Dictionary<string, Type[]>
         {
-            ["MainScene"] = new[] { typeof(OKDBPanel), typeof(OkCrusePanel), typeof(EvleTra.OKGemPanel), typeof(EvleTra.OKPotPanel) }
+            ["MainScene"] = new[] { typeof(OKDBPanel), typeof(OkCrusePanel), typeof(EvleTra.OKGemPanel), typeof(EvleTra.OKPotPanel), typeof(EvleTra.LevelPanel) }
         };
 
         /// <summary>Other values a scene file would hold, by the type of the component they are set on once it is filled.</summary>
         public static readonly Dictionary<string, Action<Component>> SceneValues = new Dictionary<string, Action<Component>>
         {
-            ["GameSceneController"] = c => SetTable((GameSceneController)c)
+            ["GameSceneController"] = c => SetTable((GameSceneController)c),
+            ["RoomTabButton"] = c => c.gameObject.AddComponent<Toggle>().isOn = false
         };
 
         /// <summary>The function an animation state's clip calls, by state name.</summary>
@@ -107,10 +107,12 @@ namespace UnityPlayer
 
         /// <summary>
         /// The rack's cells know their row and column, no tile is taken yet, both sort buttons act on
-        /// the rack, the table chat holds the table's emoji buttons, and the game end panel has its name.
+        /// the rack, the table chat holds the table's emoji buttons, the game end panel has its name,
+        /// and the header's jackpot panel is the cruise one.
         /// </summary>
         static void SetTable(GameSceneController scene)
         {
+            scene.Cruse.Type = OKConstants.JackPotType.CRUSE;
             for (int i = 0; i < scene.Deck.TopCells.Length; i++)
             {
                 scene.Deck.TopCells[i].IsTop = true;
@@ -148,7 +150,6 @@ namespace UnityPlayer
             Engine.StartsInactive = f => Inactive.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.LinkedTo = f => Links.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string name) ? name : null;
-            Engine.SceneValues = f => Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out IDictionary<string, object> v) ? v : null;
             Engine.PrefabTag = name => Tags.TryGetValue(name, out string tag) ? tag : null;
             Engine.Filled = c => SceneValues.GetValueOrDefault(c.GetType().Name)?.Invoke(c);
             Engine.AnimationEvent = state => AnimationEvents.GetValueOrDefault(state);

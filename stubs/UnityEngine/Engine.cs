@@ -38,14 +38,11 @@ namespace UnityEngine
         /// <summary>Serialized fields whose new object a scene file holds inactive (a popup shown later).</summary>
         public static Func<FieldInfo, bool> StartsInactive = f => false;
 
-        /// <summary>Serialized fields that hold a prefab (the one named after the field's type) rather than a scene object.</summary>
+        /// <summary>Serialized fields that hold a prefab (the one named after the field's type, a GameObject's after the field) rather than a scene object.</summary>
         public static Func<FieldInfo, bool> HoldsPrefab = f => false;
 
         /// <summary>Serialized fields that refer to another object of the scene, by that object's name (null: none).</summary>
         public static Func<FieldInfo, string> LinkedTo = f => null;
-
-        /// <summary>Serialized values (by field name) a scene file sets on the component made for a field (null: none).</summary>
-        public static Func<FieldInfo, IDictionary<string, object>> SceneValues = f => null;
 
         /// <summary>The tag a prefab of this name carries (null: untagged).</summary>
         public static Func<string, string> PrefabTag = name => null;
@@ -707,11 +704,7 @@ namespace UnityEngine
                     {
                         GameObject linked = LinkedTo(f) is string link ? objects.FirstOrDefault(o => o.name == link && !o.destroyed) : null;
                         f.SetValue(c, linked != null ? (type == typeof(GameObject) ? linked : (Object)linked.components.FirstOrDefault(type.IsInstanceOfType))
-                            : HoldsPrefab(f) ? Resources.Load(type.Name, type) : Make(c, type, f.Name, StartsInactive(f)));
-                        foreach (KeyValuePair<string, object> v in SceneValues(f) ?? new Dictionary<string, object>())
-                        {
-                            type.GetField(v.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(f.GetValue(c), v.Value);
-                        }
+                            : HoldsPrefab(f) ? Resources.Load(type == typeof(GameObject) ? f.Name : type.Name, type) : Make(c, type, f.Name, StartsInactive(f)));
                     }
                 }
             }
