@@ -30,9 +30,10 @@ namespace UnityPlayer
             ["GameScene"] = typeof(GameSceneController)
         };
 
-        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element.</summary>
+        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element; 0 on an object field: the scene leaves it empty (the code fills it itself).</summary>
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
+            ["RegisterSceneController.nickInputPanel"] = 0,
             ["Deck.TopCells"] = 13,
             ["Deck.BottomCells"] = 13,
             ["SevenDayPupop.States"] = 7,
@@ -50,9 +51,6 @@ namespace UnityPlayer
             ["LeaderboardRewardPrefab.LeftWings"] = 3,
             ["LeaderboardRewardPrefab.RightWings"] = 3
         };
-
-        /// <summary>Object fields, by "Type.field", that a scene file leaves empty (the code fills them itself).</summary>
-        public static readonly HashSet<string> Empty = new HashSet<string> { "RegisterSceneController.nickInputPanel" };
 
         /// <summary>Objects, by "Type.field", that a scene file holds inactive until the game shows them.</summary>
         public static readonly HashSet<string> Inactive = new HashSet<string>
@@ -73,7 +71,8 @@ namespace UnityPlayer
             "RoomSceneController.TabBar", "ScrollableTabBar.TabItemInstance", "AvatarPanel.AvatarItemPrefab",
             "ProfilPanel.inventoryItemPrefab", "ProfilPanel.inventoryItemVipPrefab", "ProfilPanel.inventorySeparator",
             "ProfilPanel.inventorySeparatorVip", "ProfilPanel.upgradedItemReward", "GiftList.SectionInstance", "ProfilPanel.SectionInstance",
-            "GiftListSection.ItemInstance", "Dropdown.DropdownItem"
+            "GiftListSection.ItemInstance", "Dropdown.DropdownItem", "GameSceneController.ChatBalloonInstance",
+            "GameSceneController.SendingGift", "GameSceneController.GameStartingPopup"
         };
 
         /// <summary>Fields, by "Type.field", that refer to another object of the scene, by its name.</summary>
@@ -146,7 +145,7 @@ namespace UnityPlayer
         public static void Install()
         {
             Engine.SceneBuilder = Build;
-            Engine.ArrayLength = f => Empty.Contains(f.DeclaringType.Name + "." + f.Name) ? 0 : ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
+            Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
             Engine.StartsInactive = f => Inactive.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.HoldsPrefab = f => Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.LinkedTo = f => Links.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string name) ? name : null;
