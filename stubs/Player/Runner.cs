@@ -39,6 +39,12 @@ namespace UnityPlayer
             ["HintsPanel.Arrows"] = 12
         };
 
+        /// <summary>Values a scene file would set on what a field holds, by "Type.field.member".</summary>
+        public static readonly Dictionary<string, object> FieldValues = new Dictionary<string, object>
+        {
+            ["UIPrivateChat.EmojiChatPanel.IsPrivate"] = true
+        };
+
         readonly Stopwatch pace = Stopwatch.StartNew();
         TimeSpan nextFrame;
 
@@ -47,6 +53,13 @@ namespace UnityPlayer
         {
             Engine.SceneBuilder = Build;
             Engine.ArrayLength = f => ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : 1;
+            Engine.Filled = (f, o) =>
+            {
+                foreach (KeyValuePair<string, object> v in FieldValues.Where(v => o != null && v.Key.StartsWith(f.DeclaringType.Name + "." + f.Name + ".")))
+                {
+                    o.GetType().GetField(v.Key.Substring(v.Key.LastIndexOf('.') + 1)).SetValue(o, v.Value);
+                }
+            };
             Engine.LoadSceneNow("LaunchScene");
         }
 
@@ -237,7 +250,7 @@ namespace UnityPlayer
         {
             string[] words = text.Split(new[] { ' ' }, 2);
             GameObject go = Find(words[0]);
-            InputField field = go == null ? null : Engine.Components(go).OfType<InputField>().FirstOrDefault();
+            InputField field = go == null ? null : Engine.Components(go).OfType<InputField>().FirstOrDefault(f => f.enabled);
             if (field == null)
             {
                 return Missing("input field", words[0]);

@@ -35,6 +35,9 @@ namespace UnityEngine
         /// <summary>How many elements a serialized array or list of objects gets when filled.</summary>
         public static Func<FieldInfo, int> ArrayLength = f => 1;
 
+        /// <summary>Called with each object field filled and what it holds, so that values a scene file would set can be set.</summary>
+        public static Action<FieldInfo, Object> Filled = (f, o) => { };
+
         /// <summary>Exceptions the engine caught from game code (and logged), as Unity's console shows them.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -663,6 +666,7 @@ namespace UnityEngine
                     else if (Fillable(type))
                     {
                         f.SetValue(c, Make(c, type, f.Name));
+                        Filled(f, (Object)f.GetValue(c));
                     }
                 }
             }

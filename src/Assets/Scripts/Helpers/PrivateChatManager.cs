@@ -6,7 +6,8 @@ namespace Assets.Scripts.Helpers
 {
     /// <summary>
     /// Keeps the private chat session list. It is asked for once the profile is known (sessions
-    /// compare senders with the player's id) and again whenever a message comes in or goes out.
+    /// compare senders with the player's id) and again whenever a message comes in or goes out or a
+    /// session is deleted.
     /// Every new list, and every session marked read, is announced with ChatSessionsChanged.
     /// </summary>
     public class PrivateChatManager : Singleton<PrivateChatManager>
@@ -30,6 +31,7 @@ namespace Assets.Scripts.Helpers
             subscribeToNotificationWithSelector(OKConstants.NotificationType.ProfileReceived, RequestSessions);
             subscribeToNotificationWithSelector(OKConstants.NotificationType.ChatMessageReceived, RequestSessions);
             subscribeToNotificationWithSelector(OKConstants.NotificationType.ChatMesssageSent, RequestSessions);
+            subscribeToNotificationWithSelector(OKConstants.NotificationType.ChatSessionDeleted, RequestSessions);
             subscribeToNotificationWithSelector(OKConstants.NotificationType.ChatSessionsReceived, ChatSessionsReceived);
         }
 
