@@ -94,7 +94,8 @@ namespace UnityPlayer
         public static readonly Dictionary<string, Action<Component>> SceneValues = new Dictionary<string, Action<Component>>
         {
             ["GameSceneController"] = c => SetTable((GameSceneController)c),
-            ["RoomTabButton"] = c => c.gameObject.AddComponent<Toggle>().isOn = false
+            ["RoomTabButton"] = c => c.gameObject.AddComponent<Toggle>().isOn = false,
+            ["UIPrivateChat"] = c => ((UIPrivateChat)c).EmojiChatPanel.IsPrivate = true
         };
 
         /// <summary>The function an animation state's clip calls, by state name.</summary>
@@ -359,7 +360,7 @@ namespace UnityPlayer
         {
             string[] words = text.Split(new[] { ' ' }, 2);
             GameObject go = Find(words[0]);
-            InputField field = go == null ? null : Engine.Components(go).OfType<InputField>().FirstOrDefault();
+            InputField field = go == null ? null : Engine.Components(go).OfType<InputField>().FirstOrDefault(f => f.enabled);
             UnityEngine.UI.Slider slider = go == null ? null : Engine.Components(go).OfType<UnityEngine.UI.Slider>().FirstOrDefault();
             if (field == null && slider != null && words.Length > 1)
             {
