@@ -324,11 +324,11 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             indicator.SetActive(false);
         string s = string.Empty;
         s += "id : " + id;
-        s += "profile.Id : " + profile?.Id;
+        s += "profile.Id : " + profile.Id;
 
-        // Ignores a response for a profile other than the current one (or for a cleared avatar). A
-        // reused cell can receive a late reply for its previous player.
-        if (this.playerAvatar != null && !playerAvatar.IsDestroyed() && id == profile?.Id)
+        // Ignores a response for a profile other than the current one. A reused cell can receive a
+        // late reply for its previous player.
+        if (this.playerAvatar != null && !playerAvatar.IsDestroyed() && id == profile.Id)
         {
             playerAvatarCanvasGroup.alpha = 0;
             playerAvatar.sprite = sprite;
