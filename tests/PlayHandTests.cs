@@ -132,6 +132,31 @@ public class PlayHandTests
     }
 
     [Fact]
+    public void AnOpponentWhoFinishesIsNamedWithItsHand()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { TableBots = 2, BotDelayMs = 300, CountdownMs = 300, BotFinishTurns = 1 }))
+        {
+            Runner player = Play.BootToMain(server, "Ali", out User user);
+            // The deal passes from the empty seat 3 to me, so the bot after me starts and finishes at its first turn.
+            server.Do(s => s.Rooms.SelectMany(r => r.Tables).ToList().ForEach(t => t.Dealer = 3));
+            player.Execute("call MainSceneController.QuickPlay");
+            GameSceneController scene = null;
+            Assert.True(player.RunFrames(() => (scene = Object.FindObjectOfType<GameSceneController>()) != null && scene.Deck.StartGamePanel.activeInHierarchy && scene.North.GetPlayer() != null, Play.Timeout));
+            player.Execute("call Deck.OnStartClicked");
+            Assert.True(player.RunFrames(() => scene.GameOverPopup.gameObject.activeInHierarchy, Play.Timeout));
+
+            string name = null, hand = null;
+            server.Do(s => { name = user.Table.Seats[1].Name; hand = string.Join(" ", user.Table.Hands[1].Select(Key).OrderBy(k => k)); });
+            Assert.Equal(name.ToUpperTR() + " KAZANDI!", scene.GameOverPopup.WinText.text);
+            Deck winning = scene.GameOverPopup.WinnerDeck;
+            IEnumerable<CardPanel> shown = winning.TopCells.Concat(winning.BottomCells).Select(c => c.CardPanel).Where(c => c != null).Append(scene.GameOverPopup.ThrownCard);
+            Assert.Equal(hand, string.Join(" ", shown.Select(c => c.GetCard().Key()).OrderBy(k => k)));
+            // It declared pairs: the room's jug is its, told at the table.
+            Assert.True(player.RunFrames(() => player.Execute("screen").Contains(name.ToUpperTR() + " ÇÖMLEĞİ KIRDI."), Play.Timeout));
+        }
+    }
+
+    [Fact]
     public void SortingLaysOutRunsSetsAndPairsWithTheFalseJokerAsTheOkey()
     {
         GameSceneController scene = Scene();

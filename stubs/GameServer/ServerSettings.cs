@@ -47,6 +47,10 @@ namespace GameServer
         public int SeatHoldMs { get; set; } = 120000;
         /// <summary>Stand-in opponents that sit beside a seated player (1 to 3; 3 fills the table and starts by itself).</summary>
         public int TableBots { get; set; } = 2;
+        /// <summary>A stand-in opponent finishes its hand at this many of its turns (0: never).</summary>
+        public int BotFinishTurns { get; set; }
+        /// <summary>Pots broken between two cruise breaks: the pot that reaches it breaks the cruise.</summary>
+        public int CruiseEvery { get; set; } = 10;
 
         public int StartCoins { get; set; } = 10000;
         public int StartGems { get; set; } = 20;

@@ -131,6 +131,7 @@ namespace GameServer
         public bool IsVip;
         public User[] Seats = new User[4];
         public bool[] Double = new bool[4];
+        public int[] BotTurns = new int[4];
         public List<Tile>[] Hands = new List<Tile>[4];
         public List<Tile>[] Sides = { new List<Tile>(), new List<Tile>(), new List<Tile>(), new List<Tile>() };
         public List<Tile> Deck = new List<Tile>();
@@ -224,7 +225,6 @@ namespace GameServer
         public int CruiseLastPotCount;
         public int CruiseLastValue;
         public User CruiseBreaker;
-        public int CruiseEvery = 10;
         public Random Rng = new Random();
         public bool Stopped;
         int nextId = 1000;

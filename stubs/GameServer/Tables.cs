@@ -514,6 +514,7 @@ namespace GameServer
             {
                 t.Sides[i].Clear();
                 t.Double[i] = false;
+                t.BotTurns[i] = 0;
                 t.Hands[i] = null;
                 if (t.Seats[i] != null)
                 {
@@ -566,6 +567,15 @@ namespace GameServer
                             List<Tile> hand = t.Hands[seat];
                             Tile okey = Okey(t);
                             List<Tile> plain = hand.Where(x => x.Type != 0 && x != okey).ToList();
+                            if (Settings.BotFinishTurns > 0 && ++t.BotTurns[seat] >= Settings.BotFinishTurns)
+                            {
+                                // It declares its hand finished: with an okey when it holds one, the rest in pairs.
+                                Tile card = hand.Count > plain.Count ? hand.First(x => !plain.Contains(x)) : plain[Rng.Next(plain.Count)];
+                                List<Tile> rest = new List<Tile>(hand);
+                                rest.Remove(card);
+                                GameOver(t, seat, seat, card, rest.OrderBy(x => x.Type).ThenBy(x => x.Value).Chunk(2).Select(g => g.ToList()).ToList(), "finish", null);
+                                return;
+                            }
                             Throw(t, seat, plain.Count > 0 ? plain[Rng.Next(plain.Count)] : hand[0], null);
                         }
                     });
@@ -829,7 +839,7 @@ namespace GameServer
                 }
             }
             // The client plays the cruise break when cruse_value is above zero: it is the value this finish broke.
-            long cruise = potTaken && CruisePotCount >= CruiseEvery ? CruiseValue : 0;
+            long cruise = potTaken && CruisePotCount >= Settings.CruiseEvery ? CruiseValue : 0;
             JsonArray paired = groups == null ? null : new JsonArray(groups.Select(g => (JsonNode)Cards(g)).ToArray());
             Func<User, JsonNode> data = x => new JsonObject
             {

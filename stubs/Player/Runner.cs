@@ -49,7 +49,8 @@ namespace UnityPlayer
             ["LeaderboardRewardPrefab.WingSprites1"] = 3,
             ["LeaderboardRewardPrefab.WingSprites2"] = 3,
             ["LeaderboardRewardPrefab.LeftWings"] = 3,
-            ["LeaderboardRewardPrefab.RightWings"] = 3
+            ["LeaderboardRewardPrefab.RightWings"] = 3,
+            ["GameEndPanel.PotSprites"] = 4
         };
 
         /// <summary>Objects, by "Type.field", that a scene file holds inactive until the game shows them.</summary>
