@@ -534,7 +534,7 @@ namespace GameServer
         string ChatCheck(User u, User other, out string reason)
         {
             ChatSession c = other == null ? null : Chat(u.Id, other.Id, false);
-            if (other == null || other == u)
+            if (other == null)
             {
                 reason = "participant_not_found";
             }

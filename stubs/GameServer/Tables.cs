@@ -53,8 +53,9 @@ namespace GameServer
                         Fail(s, name, "not_seated");
                         return true;
                     }
-                    Stand(u);
+                    // The answer comes before what the table hears (a bot taking the seat).
                     Ok(s, name);
+                    Stand(u);
                     return true;
                 case "sit_table":
                     int seat = (int)d["seat"];
