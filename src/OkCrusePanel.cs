@@ -142,6 +142,8 @@ public class OkCrusePanel : TELSAREXBaseMonoBehaviour
 
     public void OnCruseDetailsButtonClick()
     {
+        JugCruiseDetailsPanel jugCruiseDetailsPanel = Instantiate(Resources.Load<JugCruiseDetailsPanel>("JugCruiseDetailsPanel"), GameObject.Find("Canvas").transform, false);
+        jugCruiseDetailsPanel.SetData(CruseJugManager.Instance.GetData().Cruse);
     }
 
     /// <summary>

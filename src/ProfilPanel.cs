@@ -189,12 +189,14 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
             case "added_friend":
                 // Only a confirmed new friendship changes the count; "already_friend" just fixes
                 // the button, and any other status means the request is pending.
+                profile.IsFriend = true;
                 profile.FriendCount++;
                 friendText.text = profile.FriendCount.FormatTR();
                 friendButton.GetComponent<Image>().sprite = Remove;
                 InfoMessageManager.Instance.DisplayPositiveMessage("Arkadaş eklendi.", OKConstants.InfoMessageType.AvatarUploadSuccess);
                 break;
             case "already_friend":
+                profile.IsFriend = true;
                 friendButton.GetComponent<Image>().sprite = Remove;
 
                 break;

@@ -171,6 +171,22 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void TheHeaderCruiseDetailsButtonOpensTheCruiseDetails()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Tarık");
+            server.Do(s => s.CruiseValue = 123456);
+            Runner player = Boot(server, user);
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<OkCrusePanel>().CruseText.text == "123.456", Play.Timeout));
+
+            player.Execute("call OkCrusePanel.OnCruseDetailsButtonClick");
+            Assert.True(Seen(player, "HeaderText \"KÜP DETAY\""));
+            Assert.Equal("123.456", UnityEngine.Object.FindObjectOfType<JugCruiseDetailsPanel>().CoinText.text);
+        }
+    }
+
+    [Fact]
     public void ToastsWaitForACanvasAndComeOneAtATimeOnePerKind()
     {
         Play.FreshWorld();

@@ -73,6 +73,31 @@ public class ProfileTests
     }
 
     [Fact]
+    public void AFriendAddedInAnOpenProfileIsRemovedThereWithTheNextTap()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Kerem", out User me);
+            User other = null;
+            server.Do(s =>
+            {
+                other = s.NewUser("Burcu");
+                me.RequestsIn.Add(other.Id);
+            });
+            ProfilPanel profile = OpenProfile(player, "Burcu");
+            Assert.Equal("0", profile.friendText.text);
+
+            player.Execute("call ProfilPanel.SendFriendRequest");
+            Assert.True(player.RunFrames(() => profile.friendText.text == "1", Play.Timeout));
+            server.Do(s => Assert.Contains(other.Id, me.Friends));
+
+            player.Execute("call ProfilPanel.SendFriendRequest");
+            Assert.True(player.RunFrames(() => profile.friendText.text == "0", Play.Timeout));
+            server.Do(s => Assert.DoesNotContain(other.Id, me.Friends));
+        }
+    }
+
+    [Fact]
     public void AGiftSentFromAProfileReachesThePlayerAndIsPaidFor()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
