@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using EvleTra;
 using GameServer;
@@ -98,6 +99,7 @@ public class BonusJackpotSettingsTests
             SevenDayPupop popup = Main.SDayPopup;
             Assert.True(player.RunFrames(() => popup.gameObject.activeInHierarchy && popup.ButtonText.text == "ÖDÜLÜ AL", Play.Timeout));
             Assert.Equal("1 KÜÇÜK ÇANAK", popup.States[6].AmountText.text);
+            Assert.Equal(6, popup.States.Count(d => d.ClaimedOverlay.gameObject.activeInHierarchy));
             int pots = ProfileViewModel.Instance.MyProfile.PotItems;
 
             player.Execute("call SevenDayPupop.ClaimClicked");
@@ -123,6 +125,33 @@ public class BonusJackpotSettingsTests
             Assert.Equal(coins + 500, ProfileViewModel.Instance.MyProfile.Coin);
             Assert.Matches("^(30:00|29:5[0-9])$", ad.StateLabel.text);
             Assert.False(ad.StateButton.interactable);
+        }
+    }
+
+    [Fact]
+    public void AContactMessageTypedInTheFormOpensTheMail()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Ayla");
+            Runner player = Boot(server, user);
+            player.Execute("call MainSceneController.ShowSettings");
+            player.Execute("call SettingsPanel.ShowContactPanel");
+            player.Execute("type SubjectText Masa donuyor");
+            TextWriter console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                player.Execute("call ContactPanel.Send");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Contains("Application.OpenURL: mailto:", printed.ToString());
+            Assert.Contains("&body=Masa%20donuyor", printed.ToString());
         }
     }
 

@@ -119,7 +119,7 @@ public class ChatTests
     }
 
     [Fact]
-    public void APrivateMessageAndAnEmojiFromAProfileOpenItsSession()
+    public void APrivateConversationFromAProfileKeepsItsPlayerAfterATapElsewhere()
     {
         using (ServerHandle server = Server.Start(new ServerSettings { BotDelayMs = 300 }))
         {
@@ -129,9 +129,10 @@ public class ChatTests
             string[] names = null;
             Assert.True(player.RunFrames(() => (names = player.Execute("screen").Split('\n').Where(l => l.Contains("playerName \"")).ToArray()).Any(l => l.Contains("\"AYŞE\"")), Play.Timeout));
             player.Execute("call CommunityList.DidTapProfile " + Array.FindIndex(names, l => l.Contains("\"AYŞE\"")));
-            Assert.True(player.RunFrames(() => Shows(player, "MessageHeader \"AYŞE\""), Play.Timeout));
+            Assert.True(player.RunFrames(() => Shows(player, "nameText \"AYŞE\"") && !Shows(player, "MessageHeader"), Play.Timeout));
 
             player.Execute("call PrivateChatButtonScript.ShowChatPanel");
+            Assert.True(player.RunFrames(() => Shows(player, "MessageHeader \"AYŞE\"") && !Shows(player, "SessionContainer"), Play.Timeout));
             UIPrivateChat chat = UnityEngine.Object.FindObjectOfType<UIPrivateChat>();
             chat.InputField.text = "   ";
             player.Execute("call UIPrivateChat.OnClickSendMessageButton");
@@ -143,13 +144,20 @@ public class ChatTests
                 server.Do(s => messages = s.Chats.Values.Where(c => c.Starter == me.Id).SelectMany(c => c.Messages).ToArray());
                 return messages.Length == n;
             };
-            Assert.True(player.RunFrames(() => sent(2) && Shows(player, "_labelMessage \"Selam Ayşe\"") && Shows(player, "UserName \"AYŞE\"")
-                && Shows(player, "LastMessage \"" + (string)messages[1]["body"] + "\""), Play.Timeout));
+            Assert.True(player.RunFrames(() => sent(2) && Shows(player, "_labelMessage \"Selam Ayşe\"")
+                && Shows(player, "_labelMessage \"" + (string)messages[1]["body"] + "\""), Play.Timeout));
 
             server.Do(s => s.Settings.BotDelayMs = 60000);
+            player.Execute("click nameText");
+            Assert.True(player.RunFrames(() => !chat.Self.activeInHierarchy, Play.Timeout));
+            player.Execute("call PrivateChatButtonScript.ShowChatPanel");
+            player.Execute("type InputField Yine ben");
+            player.Execute("call UIPrivateChat.OnClickSendMessageButton");
+            Assert.True(player.RunFrames(() => sent(3), Play.Timeout));
             chat.EmojiChatPanel.EmojiBtns[0].onClick.Invoke();
-            Assert.True(player.RunFrames(() => sent(3) && Shows(player, "LastEmoji") && !Shows(player, "LastMessage"), Play.Timeout));
-            Assert.Equal("emoji", (string)messages[2]["type"]);
+            Assert.True(player.RunFrames(() => sent(4), Play.Timeout));
+            Assert.Equal("Yine ben", (string)messages[2]["body"]);
+            Assert.Equal("emoji", (string)messages[3]["type"]);
         }
     }
 

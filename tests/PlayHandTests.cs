@@ -57,6 +57,7 @@ public class PlayHandTests
             player.Execute("click TableEmojiChatPanel/EmojiBtns0");
             var emojis = new HashSet<EmojiPanel>();
             Assert.True(player.RunFrames(() => { emojis.UnionWith(Object.FindObjectsOfType<EmojiPanel>()); return emojis.Count == 2; }, Play.Timeout));
+            Assert.Equal("", player.Execute("call ChatButtonScript.ShowChatPanel"));
 
             // Their turns: each opponent draws and throws; the one before me throws on my left pile.
             Assert.True(player.RunFrames(() => scene.Middle.TurnState == TurnState.CardDraw && scene.SouthWest.stack.Count == 1, Play.Timeout));

@@ -72,6 +72,7 @@ public class ShopTests
         {
             Runner player = Play.BootToMain(server, "Burak", out User user);
             ShopPanel shop = OpenShop(player);
+            Assert.False(shop.indicator.activeInHierarchy);
 
             Shown<ShopItem>(i => i.localizedTitle, "GEM_100").BuyItem();
             Assert.False(shop.indicator.activeInHierarchy);

@@ -60,7 +60,8 @@ namespace UnityPlayer
             "MainSceneController.DailybonusHint", "MainSceneController.PotPanelHint", "MainSceneController.CommunityHint",
             "GameSceneController.GoDoubleHint", "GameSceneController.DisplayThrownCardsHint", "GameSceneController.PotNotAvailableHint",
             "ProfilPanel.UpgradeHint", "ProfilPanel.PotHint", "DBPopup.RewardPanel", "SevenDayPupop.RewardPanel", "AdPanel.GoldImage",
-            "ProfilPanel.reportPopup", "ProfilPanel.SettingsPopup", "ShopPanel.itemsScrollRect", "ShopPanel.vipScrollRect"
+            "ProfilPanel.reportPopup", "ProfilPanel.SettingsPopup", "ShopPanel.itemsScrollRect", "ShopPanel.vipScrollRect",
+            "ProfilPanel.PrivateChatPanel", "SDStatePanel.ClaimedOverlay", "ShopPanel.indicator"
         };
 
         /// <summary>Fields, by "Type.field", that hold a prefab rather than an object of the scene.</summary>
@@ -96,7 +97,8 @@ namespace UnityPlayer
         {
             ["GameSceneController"] = c => SetTable((GameSceneController)c),
             ["RoomTabButton"] = c => c.gameObject.AddComponent<Toggle>().isOn = false,
-            ["UIPrivateChat"] = c => ((UIPrivateChat)c).EmojiChatPanel.IsPrivate = true
+            ["UIPrivateChat"] = c => SetPrivateChat((UIPrivateChat)c),
+            ["ContactPanel"] = c => SetContactForm((ContactPanel)c)
         };
 
         /// <summary>The function an animation state's clip calls, by state name.</summary>
@@ -106,10 +108,29 @@ namespace UnityPlayer
             ["GameEndReverse"] = "Erdem"
         };
 
+        /// <summary>The private emoji panel is flagged as such; a profile's chat panel holds one conversation, not the session list.</summary>
+        static void SetPrivateChat(UIPrivateChat chat)
+        {
+            chat.EmojiChatPanel.IsPrivate = true;
+            if (Engine.Components(chat.transform.parent.gameObject).OfType<ProfilPanel>().Any())
+            {
+                chat.PanelMode = (OKConstants.ChatMode)1;
+            }
+        }
+
+        /// <summary>The contact form's name, e-mail and subject are the texts of its input fields.</summary>
+        static void SetContactForm(ContactPanel contact)
+        {
+            foreach (Text text in new[] { contact.NameText, contact.EmailText, contact.SubjectText })
+            {
+                text.gameObject.AddComponent<InputField>().textComponent = text;
+            }
+        }
+
         /// <summary>
         /// The rack's cells know their row and column, no tile is taken yet, both sort buttons act on
-        /// the rack, the table chat holds the table's emoji buttons, the game end panel has its name,
-        /// and the header's jackpot panel is the cruise one.
+        /// the rack, the table chat holds the table's emoji buttons and has its open button beside it,
+        /// the game end panel has its name, and the header's jackpot panel is the cruise one.
         /// </summary>
         static void SetTable(GameSceneController scene)
         {
@@ -130,6 +151,7 @@ namespace UnityPlayer
             var emojis = new GameObject("TableEmojiChatPanel");
             emojis.transform.SetParent(scene.ChatUI.ChatPanel.transform, false);
             Engine.AddFilled(emojis, typeof(EmojiChatPanel));
+            scene.ChatUI.ChatButton.transform.SetParent(scene.ChatUI.transform.parent, false);
             scene.GameOverPopup.gameObject.name = "GameEndPanel";
         }
 
@@ -382,6 +404,11 @@ namespace UnityPlayer
             string[] words = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             GameObject source = words.Length > 0 ? Find(words[0]) : null;
             GameObject target = words.Length > 1 ? Find(words[1]) : null;
+            // A touch reaches the object drawn on top: of active siblings named like the source, the last one.
+            if (source != null && source.transform.parent != null)
+            {
+                source = source.transform.parent.Cast<Transform>().Last(t => t.name == source.name && t.gameObject.activeInHierarchy).gameObject;
+            }
             if (source == null || target == null)
             {
                 return Missing("object", source == null ? words.FirstOrDefault() : words[1]);

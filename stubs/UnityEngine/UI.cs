@@ -133,6 +133,9 @@ namespace UnityEngine.UI
 
         public bool readOnly { get; set; }
 
+        /// <summary>The Text that shows what is typed.</summary>
+        public Text textComponent { get; set; }
+
         public string text
         {
             get { return value; }
@@ -142,6 +145,10 @@ namespace UnityEngine.UI
                 if (this.value != text)
                 {
                     this.value = text;
+                    if (textComponent != null)
+                    {
+                        textComponent.text = text;
+                    }
                     onValueChanged.Invoke(text);
                 }
             }
