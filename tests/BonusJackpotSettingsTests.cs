@@ -216,6 +216,24 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void TheDetailsOfARoomJugNeverBrokenShowNoWinner()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Tarık");
+            Runner player = Boot(server, user);
+            player.Execute("call MainSceneController.SelectRoom");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RoomsScene" && UnityEngine.Object.FindObjectOfType<JugCruseInfoPanel>() != null, Play.Timeout));
+            int errors = Engine.Exceptions.Count;
+
+            player.Execute("call JugCruseInfoPanel.OnDetailsButtonClick");
+            Assert.True(Seen(player, "HeaderText \"ÇÖMLEK DETAY\""));
+            Assert.Equal("-", UnityEngine.Object.FindObjectOfType<JugCruiseDetailsPanel>().SubTitleText1.text);
+            Assert.Equal(errors, Engine.Exceptions.Count);
+        }
+    }
+
+    [Fact]
     public void ToastsWaitForACanvasAndComeOneAtATimeOnePerKind()
     {
         Play.FreshWorld();

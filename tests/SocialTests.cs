@@ -120,20 +120,27 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheLeagueRewardTheProfileCarriesIsShownOnce()
+    public void ThePlayerSecondInTheLeagueWhenItEndsIsShownTheRewardOnce()
     {
         using (ServerHandle server = Start())
         {
             User user = Play.StoreGuest(server, "Yusuf");
-            server.Do(s => user.LeaderboardReward = new System.Text.Json.Nodes.JsonObject { ["league"] = 3, ["rank"] = 2, ["reward"] = 2500, ["reward_type"] = "gem" });
+            server.Do(s =>
+            {
+                s.Users.Values.First(x => x.IsBot).Xp = 1000000;
+                user.Xp = 999999;
+                s.Settings.LeagueEndsAt = DateTime.UtcNow;
+            });
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { bool ended = false; server.Do(s => ended = user.LeaderboardReward != null); return ended; }, Play.Timeout));
             var player = new Runner();
             player.Boot();
 
             LeaderboardRewardPrefab reward = Shown<LeaderboardRewardPrefab>(player);
             Assert.True(player.RunFrames(() => reward.RankText.text == "2.", Play.Timeout));
-            Assert.Equal("3. LİG", reward.HeaderText.text);
-            Assert.Equal("2.500", reward.PrizeText.text);
+            Assert.Equal("1. LİG", reward.HeaderText.text);
+            Assert.Equal("20", reward.PrizeText.text);
             Assert.Null(ProfileViewModel.Instance.MyProfile.LeaderboardReward);
+            server.Do(s => Assert.True(s.Settings.LeagueEndsAt > DateTime.UtcNow.AddDays(6)));
         }
     }
 

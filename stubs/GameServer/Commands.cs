@@ -799,8 +799,7 @@ namespace GameServer
                     }
                     JsonObject league = Ranking(Users.Values.Where(x => x.League == u.League), u);
                     league["league"] = u.League;
-                    DateTime today = DateTime.UtcNow.Date;
-                    league["ends_at"] = new DateTimeOffset(today.AddDays(((int)DayOfWeek.Monday - (int)today.DayOfWeek + 7) % 7 + 1)).ToUnixTimeSeconds();
+                    league["ends_at"] = new DateTimeOffset(Settings.LeagueEndsAt.ToUniversalTime()).ToUnixTimeSeconds();
                     Ok(s, name, league);
                     return true;
                 case "get_top_100":
@@ -862,6 +861,32 @@ namespace GameServer
             {
                 Push(x, "cruse_broken", cruise.DeepClone());
             }
+        }
+
+        /// <summary>
+        /// Looks once a second whether the league has ended: then the three players with the most XP
+        /// in each league get their reward on the profile (my_profile pays it), ranked as
+        /// get_leaderboard ranks them, and the next league ends a week later.
+        /// </summary>
+        void WatchLeague()
+        {
+            if (DateTime.UtcNow >= Settings.LeagueEndsAt.ToUniversalTime())
+            {
+                foreach (IGrouping<int, User> league in Users.Values.GroupBy(x => x.League))
+                {
+                    int rank = 0;
+                    foreach (User x in league.OrderByDescending(x => x.Xp).Take(3))
+                    {
+                        rank++;
+                        x.LeaderboardReward = new JsonObject { ["league"] = league.Key, ["rank"] = rank, ["reward"] = (4 - rank) * 10, ["reward_type"] = "gem" };
+                    }
+                }
+                while (DateTime.UtcNow >= Settings.LeagueEndsAt.ToUniversalTime())
+                {
+                    Settings.LeagueEndsAt = Settings.LeagueEndsAt.AddDays(7);
+                }
+            }
+            After(1000, WatchLeague);
         }
     }
 }

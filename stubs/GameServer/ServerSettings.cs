@@ -34,6 +34,8 @@ namespace GameServer
         public int BanDays { get; set; } = 7;
         /// <summary>get_leaderboard answers an error while the league is being rebuilt.</summary>
         public bool LeagueRebuilding { get; set; }
+        /// <summary>When the league ends (e.g. 2026-12-14T09:30:00Z): the top three of each league get their reward, and the next league ends a week later. Default: the end of the coming Monday (UTC).</summary>
+        public DateTime LeagueEndsAt { get; set; } = DateTime.UtcNow.Date.AddDays(((int)DayOfWeek.Monday - (int)DateTime.UtcNow.Date.DayOfWeek + 7) % 7 + 1);
 
         /// <summary>Pause before each move of a stand-in opponent.</summary>
         public int BotDelayMs { get; set; } = 1000;

@@ -290,6 +290,7 @@ namespace GameServer
                 bot.Inventory[bot.CueId] = 1;
                 bot.Inventory[bot.CardId] = 1;
             }
+            WatchLeague();
         }
 
         public static long Now()
@@ -468,9 +469,9 @@ namespace GameServer
         {
             if (last)
             {
-                return r.JugBreaker == null ? null : new JsonObject
+                return new JsonObject
                 {
-                    ["profile"] = ProfileJson(r.JugBreaker, null), ["value"] = r.JugLastValue,
+                    ["profile"] = r.JugBreaker != null ? ProfileJson(r.JugBreaker, null) : null, ["value"] = r.JugLastValue,
                     ["card"] = r.JugCard.HasValue ? r.JugCard.Value.Json() : null, ["room_name"] = r.Title
                 };
             }
