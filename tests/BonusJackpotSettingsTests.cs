@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using EvleTra;
 using GameServer;
@@ -138,20 +137,9 @@ public class BonusJackpotSettingsTests
             player.Execute("call MainSceneController.ShowSettings");
             player.Execute("call SettingsPanel.ShowContactPanel");
             player.Execute("type SubjectText Masa donuyor");
-            TextWriter console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                player.Execute("call ContactPanel.Send");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            Assert.Contains("Application.OpenURL: mailto:", printed.ToString());
-            Assert.Contains("&body=Masa%20donuyor", printed.ToString());
+            string printed = Play.Printed(player, "call ContactPanel.Send");
+            Assert.Contains("Application.OpenURL: mailto:", printed);
+            Assert.Contains("&body=Masa%20donuyor", printed);
         }
     }
 

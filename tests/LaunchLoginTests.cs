@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -77,19 +76,7 @@ public class LaunchLoginTests
             var player = new Runner();
             player.Boot();
             Assert.True(player.RunFrames(() => Shows(player, "GÜNCELLEME VAR!"), Play.Timeout));
-            TextWriter console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                player.Execute("click yesButton");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            Assert.Contains("Application.OpenURL: " + server.Settings.StoreUrl, printed.ToString());
+            Assert.Contains("Application.OpenURL: " + server.Settings.StoreUrl, Play.Printed(player, "click yesButton"));
             Assert.Equal("LaunchScene", Engine.ActiveScene);
         }
     }

@@ -35,6 +35,23 @@ static class Play
         return user;
     }
 
+    /// <summary>What a command makes the app print on standard output (Application.OpenURL, Quit).</summary>
+    public static string Printed(Runner player, string command)
+    {
+        TextWriter console = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            player.Execute(command);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
+    }
+
     /// <summary>Boots the player with a stored guest and runs it until the main scene has the profile.</summary>
     public static Runner BootToMain(ServerHandle server, string name, out User user)
     {
