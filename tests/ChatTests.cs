@@ -149,13 +149,14 @@ public class ChatTests
 
             server.Do(s => s.Settings.BotDelayMs = 60000);
             player.Execute("click nameText");
-            Assert.True(player.RunFrames(() => !chat.Self.activeInHierarchy, Play.Timeout));
+            Assert.True(player.RunFrames(() => !chat.gameObject.activeInHierarchy, Play.Timeout));
             player.Execute("call PrivateChatButtonScript.ShowChatPanel");
+            Assert.True(player.RunFrames(() => Shows(player, "_labelMessage \"Selam Ayşe\""), Play.Timeout));
             player.Execute("type InputField Yine ben");
             player.Execute("call UIPrivateChat.OnClickSendMessageButton");
             Assert.True(player.RunFrames(() => sent(3), Play.Timeout));
-            chat.EmojiChatPanel.EmojiBtns[0].onClick.Invoke();
-            Assert.True(player.RunFrames(() => sent(4), Play.Timeout));
+            player.Execute("click PrivateChatPanel/EmojiChatPanel/EmojiBtns0");
+            Assert.True(player.RunFrames(() => sent(4) && Shows(player, "_labelMessage \"Yine ben\""), Play.Timeout));
             Assert.Equal("Yine ben", (string)messages[2]["body"]);
             Assert.Equal("emoji", (string)messages[3]["type"]);
         }

@@ -34,6 +34,7 @@ namespace UnityPlayer
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
             ["RegisterSceneController.nickInputPanel"] = 0,
+            ["UIPrivateChat.Self"] = 0,
             ["Deck.TopCells"] = 13,
             ["Deck.BottomCells"] = 13,
             ["SevenDayPupop.States"] = 7,
@@ -108,10 +109,14 @@ namespace UnityPlayer
             ["GameEndReverse"] = "Erdem"
         };
 
-        /// <summary>The private emoji panel is flagged as such; a profile's chat panel holds one conversation, not the session list.</summary>
+        /// <summary>
+        /// The private emoji panel is flagged as such; the panel itself is what slides in and out and
+        /// bounds its own taps; a profile's chat panel holds one conversation, not the session list.
+        /// </summary>
         static void SetPrivateChat(UIPrivateChat chat)
         {
             chat.EmojiChatPanel.IsPrivate = true;
+            chat.Self = chat.gameObject;
             if (Engine.Components(chat.transform.parent.gameObject).OfType<ProfilPanel>().Any())
             {
                 chat.PanelMode = (OKConstants.ChatMode)1;
