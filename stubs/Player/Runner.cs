@@ -30,7 +30,7 @@ namespace UnityPlayer
             ["GameScene"] = typeof(GameSceneController)
         };
 
-        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element; 0 on an object field: the scene leaves it empty (the code fills it itself).</summary>
+        /// <summary>Array lengths that a scene file would hold, by "Type.field"; other arrays get one element; 0 on an object field: the scene leaves it empty (the code, or a scene value below, fills it).</summary>
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
             ["RegisterSceneController.nickInputPanel"] = 0,
