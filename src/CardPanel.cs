@@ -308,6 +308,11 @@ public class CardPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         {
             cardHolder.OnCardDropped(this, cardHolder);
             OnMoveComplete = null;
+
+            if (onAnimationComplete != null)
+            {
+                onAnimationComplete();
+            }
         };
         MoveToPosition(cardHolder.gameObject.transform.position);
     }
@@ -315,6 +320,15 @@ public class CardPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
     public void MoveToDropZone(IDropRuleValidator zone, Action onAnimationComplete)
     {
         speed = 10f;
+        OnMoveComplete = () =>
+        {
+            OnMoveComplete = null;
+
+            if (onAnimationComplete != null)
+            {
+                onAnimationComplete();
+            }
+        };
         MoveToPosition(zone.Zone.transform.position);
     }
 

@@ -1316,10 +1316,15 @@ public class Deck : MonoBehaviour
             // null.
             var emptyPanel = GetEmptyCardHolder();
             var cardPanel = emptyPanel.AddCard(nc);
+            // In a 15-tile hand, the tile new to the rack is the drawn one.
+            if (h.Length == 15)
+            {
+                LastCardTaken = cardPanel;
+            }
         }
 
-        // In a 15-tile hand, the first occupied top cell is taken as the drawn tile.
-        if (h.Length == 15)
+        // In a 15-tile hand with no new tile, the first occupied top cell is taken as the drawn tile.
+        if (h.Length == 15 && LastCardTaken == null)
         {
             for (int i = 0; i < TopCells.Length; i++)
             {

@@ -764,13 +764,12 @@ public class GameSceneController : SceneController {
         // drag state is cleared.
         if (gvm.MySeat == nt.Seat) {
             if (droppedZone != null) {
-                draggedCard.OnMoveComplete = () => {
+                draggedCard.MoveToDropZone(droppedZone, () => {
                     droppedZone.HandleCardDrop(draggedCard, cardOrigin, OnCardMoveComplete);
                     droppedZone = null;
                     OnCardMoveComplete();
                     OnCardDropped();
-                };
-                draggedCard.MoveToDropZone(droppedZone, OnCardMoveComplete);
+                });
             } else {
                 OnCardDropped();
             }

@@ -220,6 +220,35 @@ public class PlayHandTests
     }
 
     [Fact]
+    public void ATileSentToTheRackOrAPileSaysSoOnArrivalAndTheTileTheServerAddsIsTheOneTaken()
+    {
+        GameSceneController scene = Scene();
+        Deck deck = scene.Deck;
+        Card[] hand = Enumerable.Range(1, 14).Select(v => C(1, 1 + v % 13)).ToArray();
+        var dropped = new List<CardHolderPanel>();
+        deck.SetData(hand, (cp, zone) => dropped.Add((CardHolderPanel)zone), null, null);
+        new GameObject("Canvas").AddComponent<Canvas>();
+        var player = new Runner();
+        int done = 0;
+        CardPanel tile = Object.Instantiate(Resources.Load<CardPanel>("CardPanel"));
+        tile.Initialize(C(2, 7));
+
+        tile.MoveToDeck(deck, () => done++);
+        Assert.True(player.RunFrames(() => done == 1, Play.Timeout));
+        Assert.Equal(new[] { deck.BottomCells[1] }, dropped);
+        // A move to a pile started over a move back ends with its own callback only.
+        tile.MoveToOrigin(Vector2.zero, () => done += 100);
+        tile.MoveToDropZone(scene.SouthEast, () => done += 10);
+        Assert.True(player.RunFrames(() => !tile.IsMoving, Play.Timeout));
+        Assert.Equal(11, done);
+
+        // The server's 15-tile hand brings the drawn tile into the first free cell.
+        deck.UpdateHand(hand.Append(C(3, 8)).ToArray());
+        Assert.Same(deck.BottomCells[1].CardPanel, deck.LastCardTaken);
+        Assert.Equal("Red-8", deck.LastCardTaken.GetCard().Key());
+    }
+
+    [Fact]
     public void TheTableTurnsSoIAmSouthAndALeftDrawTakesThePileOfTheSeatBefore()
     {
         Play.FreshWorld();
@@ -233,6 +262,9 @@ public class PlayHandTests
         var gm = ScriptableObject.CreateInstance<Assets.Scripts.Helpers.GameManager>();
         gm.TableJoined = g => { };
         gm.TurnChanged = (g, nt) => { };
+        gm.GoingDouble = (g, p) => { };
+        gm.GameEnded = (g, god) => { };
+        gm.GameStarted = g => { };
         gm.Initialize(table, -1);
         GameViewModel gvm = gm.GetViewModel();
 
@@ -251,6 +283,26 @@ public class PlayHandTests
         NotificationCenter.Instance.PostNotification(null, NotificationType.NextTurn, Turn(3, 0));
         NotificationCenter.Instance.PostNotification(null, NotificationType.NextTurn, Turn(0, 1));
         Assert.Equal(TurnState.CardDraw, gm.TurnState);
+
+        // The seats a player going double and the game's winner come back in are the ones the
+        // compass and the ring show.
+        var doubling = new Player { Id = "a", Seat = 0, GoingDouble = true };
+        NotificationCenter.Instance.PostNotification(null, NotificationType.PlayerGoingDouble, doubling);
+        Assert.Same(doubling, gvm.WestPlayer);
+        Assert.Same(doubling, gvm.Me.Previous.Value);
+        var winner = new Player { Id = "me", Seat = 1, Profile = new Profile { Id = "me", Coin = 900 } };
+        NotificationCenter.Instance.PostNotification(null, NotificationType.GameOver, new GameOverData { Result = 1, Player = winner, Pot = new Pot() });
+        Assert.Same(winner, gvm.SouthPlayer);
+        Assert.Same(winner, gvm.FilledSeats.First.Next.Value);
+
+        // The next game starts on another seat: I wait with my 14 tiles.
+        var next = new EvleTra.Table
+        {
+            Status = 1, Turn = 3, Users = new List<Profile>(), TableSides = new TableSides { Side0 = new Stack<Card>(), Side1 = new Stack<Card>(), Side2 = new Stack<Card>(), Side3 = new Stack<Card>() },
+            TableSeats = new TableSeats { Seat0 = new Player { Id = "a", Seat = 0 }, Seat1 = new Player { Id = "me", Seat = 1, Hand = new Card[14] }, Seat3 = new Player { Id = "c", Seat = 3 } }
+        };
+        NotificationCenter.Instance.PostNotification(null, NotificationType.StartGame, next);
+        Assert.Equal(TurnState.NotMyTurn, gm.TurnState);
     }
 
     /// <summary>The game table as the player builds it, held inactive: no server behind it and nothing started.</summary>

@@ -117,8 +117,7 @@ namespace Assets.Scripts {
 
         /// <summary>
         /// A null player means the local player is going double. Any other player is written into
-        /// their seat as received. SetData is not called afterwards, so the derived seat fields
-        /// stay as they were.
+        /// their seat as received, and SetData rebuilds the derived seat fields from the seats.
         /// </summary>
         public void GoDouble (Player player) {
             if (player == null) {
@@ -128,6 +127,7 @@ namespace Assets.Scripts {
             else {
                 SetSeat (player.Seat, player);
             }
+            SetData ();
         }
 
         public void FinishGame (GameOverData god) {
@@ -154,6 +154,7 @@ namespace Assets.Scripts {
             }
 
             SetSeat (god.Result, god.Player);
+            SetData ();
         }
 
         /// <summary>

@@ -431,15 +431,17 @@ namespace Assets.Scripts.Helpers
         {
             var table = (Table)not.Data;
             gvm.Initialize(table);
-            // At game start the local player is never marked NotMyTurn. A 15-tile hand has already
-            // drawn; any other hand must still draw.
+            // At game start a 15-tile hand has already drawn; any other hand must still draw on its
+            // own turn and waits on another seat's.
             if (gvm.Status == OKConstants.GameStatus.Inplay && gvm.Me != null)
             {
                 Me = gvm.Me.Value;
                 Turn = gvm.Table.Turn;
                 TurnState = Me.Hand.Length == 15
                     ? OKConstants.TurnState.MyTurnAfterDeckOrLeft
-                    : OKConstants.TurnState.MyTurnBeforeDeckOrLeft;
+                    : Turn == Me.Seat
+                        ? OKConstants.TurnState.MyTurnBeforeDeckOrLeft
+                        : OKConstants.TurnState.NotMyTurn;
             }
             GameStarted(gvm);
         }
