@@ -302,10 +302,11 @@ public class GameEndPanel : MonoBehaviour
 
     void DisplayShareScreen()
     {
-        OKConstants.FBWallPostType type = isPotBroken ? OKConstants.FBWallPostType.WonPot : OKConstants.FBWallPostType.Won;
+        // Read from the game over data, since the pot animation clears isPotBroken once it plays.
+        OKConstants.FBWallPostType type = gameOverData.PotTaken ? OKConstants.FBWallPostType.WonPot : OKConstants.FBWallPostType.Won;
         // A broken pot adds the pot value to the shared gold. Example: vault 500, pot 200 shares
         // 700.
-        int gold = isPotBroken ? gameOverData.Vault + gameOverData.Pot.Value : gameOverData.Vault;
+        int gold = gameOverData.PotTaken ? gameOverData.Vault + gameOverData.Pot.Value : gameOverData.Vault;
 
         CleanupBeforeSS();
         StartCoroutine(FacebookManager.Instance.ShareScreen(type,

@@ -107,6 +107,44 @@ public class PlayHandTests
     }
 
     [Fact]
+    public void AFacebookWinnerWhoBreaksThePotWithTheFalseJokerSharesAPotWin()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { TableBots = 3, BotDelayMs = 300, CountdownMs = 500 }))
+        {
+            Play.FreshWorld();
+            server.Do(s => s.NewUser("Yerel").FbId = Facebook.Unity.LocalFacebookUser.Id);
+            UserManager.Instance.Credentials = new Credentials { LoginType = LoginType.Facebook, Credential1 = Facebook.Unity.LocalFacebookUser.Id, Credential2 = "belirteç" };
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            // I start with four runs, the last tile of one and the false joker, and finish at once
+            // by throwing the joker, which stands for the okey.
+            List<Tile> mine = Runs.Append(Last).Append(new Tile(0, 0)).ToList();
+            List<Tile> rest = Enumerable.Range(0, 106).Select(i => i < 2 ? new Tile(0, 0) : new Tile(1 + (i - 2) / 26, 1 + (i - 2) / 2 % 13)).ToList();
+            foreach (Tile t in mine.Append(Sign))
+            {
+                rest.Remove(t);
+            }
+            server.Do(s => s.Rooms.SelectMany(r => r.Tables).ToList().ForEach(t => { t.Dealer = 2; t.NextDeck = mine.Prepend(Sign).Concat(rest).ToList(); }));
+            player.Execute("call MainSceneController.QuickPlay");
+            GameSceneController scene = null;
+            Assert.True(player.RunFrames(() => (scene = Object.FindObjectOfType<GameSceneController>()) != null && scene.Deck.GetHand().Count == 15, Play.Timeout));
+            player.Execute("click OrderSerial");
+            player.Execute("wait 0.1");
+            Assert.Equal("Joker-0", scene.Deck.BottomCells[12].CardPanel.GetCard().Key());
+            player.Execute("drag BottomCells12/CardPanel(Clone) Middle");
+            Assert.True(player.RunFrames(() => player.Execute("screen").Contains("TEBRİKLER, ÇANAĞI KIRDIN!"), Play.Timeout));
+
+            // Once the pot has flown off, the share is still a pot win.
+            Assert.True(player.RunFrames(() => scene.GameOverPopup.WinnerPotAnimated.gameObject.activeInHierarchy, Play.Timeout));
+            player.Execute("call GameEndPanel.ShareClicked");
+            string shared = null;
+            Assert.True(player.RunFrames(() => { server.Do(s => shared = s.Uploads.Keys.SingleOrDefault()); return shared != null; }, Play.Timeout));
+            Assert.EndsWith("-" + FBWallPostType.PotWon, shared);
+        }
+    }
+
+    [Fact]
     public void ATimeoutThrowsTheTileTheRackLosesAndTheLastTileEndsTheHandWithNoWinner()
     {
         using (ServerHandle server = Server.Start(new ServerSettings { TableBots = 3, BotDelayMs = 300, CountdownMs = 300, TurnTimeoutMs = 3000 }))
