@@ -315,12 +315,11 @@ public class HintsManager : Singleton<HintsManager>
     {
         isPaused = false;
 
-        // Resuming shows the head hint again right away, even if it was already showing before the
-        // pause.
+        // Resuming shows the head hint right away, unless it is already showing.
         if (hintQueue.Count > 0)
         {
             var top = hintQueue.Peek();
-            if (top != null)
+            if (top != null && !top.gameObject.activeInHierarchy)
             {
                 top.Show();
             }

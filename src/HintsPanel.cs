@@ -12,6 +12,7 @@ public class HintsPanel : MonoBehaviour
     public Text Header, Description;
     HintLocation location;
     System.Action OnShown;
+    bool isHiding;
 
     public void SetData(string header, string desc, HintLocation loc, System.Action onShown = null)
     {
@@ -35,6 +36,7 @@ public class HintsPanel : MonoBehaviour
 
     public void Show()
     {
+        isHiding = false;
         gameObject.SetActive(true);
         CanvasGroup cg = GetComponent<CanvasGroup>();
 
@@ -63,6 +65,12 @@ public class HintsPanel : MonoBehaviour
 
     public void Hide()
     {
+        // One fade per showing, so the hint is taken off the queue once.
+        if (isHiding)
+        {
+            return;
+        }
+        isHiding = true;
         CanvasGroup cg = GetComponent<CanvasGroup>();
         LeanTween.alphaCanvas(cg, 0f, 0.3f).setOnComplete(() => {
             if (this == null || gameObject == null) return;
@@ -74,7 +82,7 @@ public class HintsPanel : MonoBehaviour
 
     private void Update()
     {
-        // Any press outside the bubble hides it; each further press starts another fade.
+        // Any press outside the bubble hides it; further presses during the fade do nothing.
         if (Input.GetMouseButtonDown(0) && !RectTransformUtility.RectangleContainsScreenPoint(transform.GetComponent<RectTransform>(), Input.mousePosition))
         {
             Hide();

@@ -264,7 +264,10 @@ public class BonusJackpotSettingsTests
             Assert.False(main.CommunityHint.gameObject.activeInHierarchy);
             Assert.False(HintsManager.Instance.ShouldSeePotPanelTip);
 
+            // A second tap while the hint fades hides it no more than once: the next one still shows.
             player.Execute("click ActiveUserCount");
+            player.Execute("wait 0.1");
+            player.Execute("click Canvas");
             Assert.True(player.RunFrames(() => main.CommunityHint.gameObject.activeInHierarchy, Play.Timeout));
             Assert.False(main.PotPanelHint.gameObject.activeInHierarchy);
             Assert.False(main.DailybonusHint.gameObject.activeInHierarchy);
