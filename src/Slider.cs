@@ -84,7 +84,8 @@ public class Slider : MonoBehaviour {
 			// middle panel. 0 is the left panel and 1 is the right one.
 			horizontalNormalizePosition = 1f / ((contentCount) - 1);
 			SortContent (0, 0, true);
-			isTablesCreated = true;
+			// With no panels made, a later, longer list makes them.
+			isTablesCreated = contentData.Length > 1;
 		} else {
 			updateData ();
 		}
@@ -317,9 +318,10 @@ public class Slider : MonoBehaviour {
 	}
 
 	public void stopSliding(){
-		// LeanTween.cancelAll stops every running tween, not only this slider's, so a pending
-		// endTween callback will not fire.
-		LeanTween.cancelAll ();
+		// Only this slider's move tween is cancelled; its endTween will not fire, so scrolling is
+		// turned back on here.
+		LeanTween.cancel (sliderPosition);
 		isMove = false;
+		scrollRect.horizontal = true;
 	}
 }

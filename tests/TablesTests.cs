@@ -123,6 +123,31 @@ public class TablesTests
     }
 
     [Fact]
+    public void AfterARoomOfOneTableTheNextRoomsTablesShowAndAStoppedSlideLetsTheNextOneGo()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            // With 5.000 coins the player is first taken to the second room, here of one table.
+            Runner player = Boot(server, "Ece", out User user, u => u.Coin = 5000);
+            server.Do(s => s.Rooms[1].Tables.RemoveRange(1, 5));
+            player.Execute("call MainSceneController.SelectRoom");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RoomsScene" && GameObject.Find("room1") != null, Play.Timeout));
+            server.Do(s => Assert.Equal(2, user.Room.Id));
+
+            player.Execute("click room1");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<TablePanel>().Any(t => t.id == 101), Play.Timeout));
+
+            // A slide stopped halfway leaves the buttons working: the next one shows the next table.
+            Slider slider = UnityEngine.Object.FindObjectOfType<Slider>();
+            player.Execute("call Slider.toRightButton");
+            player.Execute("call Slider.stopSliding");
+            player.Execute("call Slider.toRightButton");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<TablePanel>().Any(t => t.id == 103), Play.Timeout));
+            Assert.True(slider.scrollRect.horizontal);
+        }
+    }
+
+    [Fact]
     public void WithTooFewCoinsQuickPlayOffersTheShopInsteadOfATable()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
