@@ -292,6 +292,12 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 
 	void TableChatMsgsLoaded (Notification n)
 	{
+		// Subscribed even with the chat switched off, so messages show once it is switched on.
+		UnityThreadHelper.Dispatcher.Dispatch (() => {
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.TableChatMsgReceived, TableChatMsgReceived);
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.TableChatMsgSended, TableChatMsgSended);
+			subscribeToNotificationWithSelector (OKConstants.NotificationType.EmojiSent, EmojiSent);
+		});
 		if (ChatCloseSlider.value == 0f) {
 			return;
 		}
@@ -316,12 +322,6 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 			float newH = MessageLayout.gameObject.GetHeight ();
 			ReloadData (-1, oldH);
 		}
-
-		UnityThreadHelper.Dispatcher.Dispatch (() => {
-			subscribeToNotificationWithSelector (OKConstants.NotificationType.TableChatMsgReceived, TableChatMsgReceived);
-			subscribeToNotificationWithSelector (OKConstants.NotificationType.TableChatMsgSended, TableChatMsgSended);
-			subscribeToNotificationWithSelector (OKConstants.NotificationType.EmojiSent, EmojiSent);
-		});
 	}
 
 	void TableChatMsgSended (Notification n)

@@ -115,6 +115,23 @@ public class ChatTests
             Assert.False(Shows(player, "Duyan var mı?"));
             Assert.StartsWith("No active input field", player.Execute("type _inputField Merhaba"));
             Assert.Equal(0, PlayerPrefs.GetInt("ChatStatus"));
+
+            // Saved off, the chat of the next table is switched on there and shows what it hears.
+            UnityEngine.Object.FindObjectOfType<GameSceneController>().Menu.LeaveTable();
+            player.Execute("click yesButton");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RoomsScene" && GameObject.Find("BetText") != null, Play.Timeout));
+            player.Execute("call RoomSceneController.QuickPlay");
+            User bot = null;
+            Assert.True(player.RunFrames(() =>
+            {
+                server.Do(s => bot = me.Table?.Seats.FirstOrDefault(u => u != null && u.IsBot));
+                return Engine.ActiveScene == "GameScene" && Shows(player, "Kapalı") && bot != null;
+            }, Play.Timeout));
+            player.Execute("wait 1");
+            player.Execute("call ChatButtonScript.ShowChatPanel");
+            player.Execute("call UIChat.ToggleChatSlider");
+            server.Do(s => s.TableSay(bot, "Şimdi duyan var mı?"));
+            Assert.True(player.RunFrames(() => Shows(player, "_labelMessage \"Şimdi duyan var mı?\""), Play.Timeout));
         }
     }
 
