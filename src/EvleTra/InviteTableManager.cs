@@ -27,15 +27,20 @@ namespace EvleTra
             // overwrites the target table.
             tableInvitation = (TableInvitation)notification.Data;
             AlertWindow.Instance().ShowAlertYesNo("DAVET", tableInvitation.Sender.Name.ToUpperTR() + " seni " + tableInvitation.Bet.FormatTR()+" altın girişli bir oyuna davet ediyor. \n Oynamak ister misin?", () => {
+                isInviteReceived = true;
                 Singleton<WSAPI>.Instance.JoinRoom(tableInvitation.Sender.GameState.RoomId);
             }, null);
         }
 
         void JoinedRoom(Notification notification)
         {
-            // Uses the table of the stored invitation. This assumes every JoinedRoom comes after
-            // an accepted invite.
-            Singleton<WSAPI>.Instance.JoinTable(tableInvitation.Sender.GameState.TableId);
+            // Only the join that follows an accepted invite goes on to the stored invitation's
+            // table; any other room join is left alone.
+            if (isInviteReceived)
+            {
+                isInviteReceived = false;
+                Singleton<WSAPI>.Instance.JoinTable(tableInvitation.Sender.GameState.TableId);
+            }
         }
         void JoinedTable(Notification notification)
         {
