@@ -124,6 +124,9 @@ public class GameStartingPanel : MonoBehaviour {
 		{
 			this.delegateClose ();
 		}	
+		// A second tap, or the countdown's end, during the slide-out calls nothing again.
+		StopAllCoroutines ();
+		this.delegateActionContinue = this.delegateActionLeaveTable = this.delegateClose = null;
 
 		CanvasGroup cg = gameObject.GetComponent<CanvasGroup>();
 		LeanTween.alphaCanvas (cg, 0f, 0.3f);

@@ -164,7 +164,10 @@ public class RoomSceneController : EvleTra.SceneController
 	void SocketDisconnected(Notification n)
 	{
 		isSocketDisconnected = true;
-		StopCoroutine ("GetLobby");
+		// The poll runs from an enumerator, which only StopAllCoroutines stops; the flag is cleared
+		// so the lobby reply after the reconnect starts it again.
+		StopAllCoroutines ();
+		isLobbyGetterCoroutineExecuting = false;
 	}
 
 	void RoomTableGameEnded(Notification n)

@@ -20,7 +20,7 @@ public class TableChatCell : TableViewCell  {
 		// regardless of the template's state.
 		GameObject newMsg = Instantiate(msgCell, Vector2.zero, Quaternion.identity) as GameObject;
         newMsg.transform.SetParent(transform, false);
-        newMsg.transform.localScale = Vector2.one;
+        newMsg.transform.localScale = Vector3.one;
         newMsg.SetActive(true);
 
 		UIChatMessageItem item = newMsg.GetComponent<UIChatMessageItem> ();
