@@ -52,10 +52,9 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
     {
         AudioManager.Instance.PlaySound(OKConstants.AudioType.ScreenFadeIn);
         
-        sceneId = SceneManager.Instance.AddToOnScreenList();
-        
         // Only one leaderboard may exist at a time. A second instance destroys itself before
-        // base.Start and before subscribing, so it never receives notifications.
+        // joining the on-screen list, base.Start and subscribing, so it never receives
+        // notifications.
         if (instance == null)
             instance = gameObject;
         else
@@ -63,6 +62,8 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
             Destroy(gameObject);
             return;
         }
+
+        sceneId = SceneManager.Instance.AddToOnScreenList();
 
         base.Start();
 
@@ -348,8 +349,9 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
     /// </summary>
     void Update()
     {
-        // KeyCode 27 is Escape, which is also the Android back button.
-        if (Input.GetKeyDown((KeyCode)27))
+        // KeyCode 27 is Escape, which is also the Android back button. Once GoBack has cleared
+        // instance, a further press during the slide-out is ignored.
+        if (Input.GetKeyDown((KeyCode)27) && instance == gameObject)
             GoBack();
 
         // Seconds remaining = EndsAt minus the current Unix seconds computed from local

@@ -26,6 +26,12 @@ public class SocialTests
         return shown;
     }
 
+    /// <summary>How many screens the scene manager counts on screen (what AmIOnTop compares).</summary>
+    static int Depth()
+    {
+        return Enumerable.Range(-10, 30).First(i => SceneManager.Instance.AmIOnTop(i));
+    }
+
     static string[] Names(string screen, string label)
     {
         return screen.Split('\n').Where(l => l.TrimStart().StartsWith(label + " \"") && !l.EndsWith("\"\"")).Select(l => l.Trim().Substring(label.Length + 2).TrimEnd('"')).ToArray();
@@ -56,6 +62,13 @@ public class SocialTests
             player.Execute("call LeaderBoardTabPanel.SelectTab 2");
             Assert.True(player.RunFrames(() => board.GetNumberOfRowsForTableView(board.TableView) == all, Play.Timeout));
             Assert.Equal("EN İYİLER ARASINDA YERİNİ AL!", board.HeaderText.text);
+
+            // A second Escape while the board slides out does not leave the scene count a second time.
+            int depth = Depth();
+            player.Execute("key Escape");
+            player.Execute("key Escape");
+            Assert.True(player.RunFrames(() => board == null, Play.Timeout));
+            Assert.Equal(depth - 1, Depth());
         }
     }
 
