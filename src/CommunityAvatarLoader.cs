@@ -86,9 +86,19 @@ public class CommunityAvatarLoader : TELSAREXBaseMonoBehaviour
 
         this.profile = profile;
 
-        // ClearUI deactivates the object; only SetSprite with a matching id reactivates it.
-        ClearUI();
-        LoadImg();
+        // Only the avatar is hidden (an earlier fade-in stopped) until SetSprite fades it in; the
+        // object stays active so its child indicator shows during the load. An object not active
+        // in the scene is set active and loads through OnEnable once it is.
+        LeanTween.cancel(playerAvatar.gameObject);
+        playerAvatarCanvasGroup.alpha = 0;
+        if (gameObject.activeInHierarchy)
+        {
+            LoadImg();
+        }
+        else
+        {
+            gameObject.SetActive(true);
+        }
     }
 
     private void LoadImg()

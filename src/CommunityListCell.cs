@@ -37,11 +37,10 @@ public class CommunityListCell : TableViewCell
         CommunityProfiles = data;
         Row = row;
 
-        // Only as many slots as the array holds are filled, so a short last row leaves the
-        // remaining slots with whatever they showed before.
-        for (int i = 0; i < CommunityProfiles.Length; i++)
+        // All four slots are set; those past the end of a short row get null, which hides them.
+        for (int i = 0; i < 4; i++)
         {
-            Profile item = CommunityProfiles[i];
+            Profile item = i < CommunityProfiles.Length ? CommunityProfiles[i] : null;
             switch (i)
             {
                 case 0:

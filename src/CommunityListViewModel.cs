@@ -66,9 +66,9 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
 
             if(CommunityList != null)
             {
-                // With one footer entry appended after each full page, 48 profiles plus the footer
-                // gives (49-1) % 48 == 0.
-                hasMorePages = (((CommunityList.Count)-1)% PageCount) == 0;
+                // The footer entry is appended only after a full page, so a list that ends with it
+                // has more pages.
+                hasMorePages = CommunityList.LastOrDefault() is FooterCellData;
                 ViewModelUpdated();
             }
             else
@@ -169,8 +169,15 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
         }
         else if (dataArray != null && dataArray.Count == 0)
         {
-            // An empty first page or an empty later page both clear the list.
-            CommunityList.Clear();
+            // An empty first page clears the list; an empty later page only drops the footer entry.
+            if (currentCriteria.PageIndex > 0)
+            {
+                CommunityList.Remove(Singleton<FooterCellData>.Instance);
+            }
+            else
+            {
+                CommunityList.Clear();
+            }
         }
 
         // A full page adds the footer entry again, so the list ends with it whenever more may
@@ -218,7 +225,14 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
         }
         else if (dataArray != null && dataArray.Count == 0)
         {
-            SearchList.Clear();
+            if (searchPageIndex > 0)
+            {
+                SearchList.Remove(Singleton<FooterCellData>.Instance);
+            }
+            else
+            {
+                SearchList.Clear();
+            }
         }
 
         hasMorePages = (dataArray.Count == PageCount);

@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>
 /// The leaderboard, the friends center and the community, through the player's boot against the
 /// server stand-in: the league and top 100, the friends ranking of a guest and of a Facebook
-/// player, the league reward, a friend request accepted, a community search and its filters.
+/// player, the league reward, a friend request accepted, a community search and its filters, and
+/// an empty page after a full one.
 /// </summary>
 public class SocialTests
 {
@@ -211,6 +212,63 @@ public class SocialTests
             player.Execute("type SearchField");
             player.Execute("call CommunityList.DidTapToSearch");
             Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").Length == 8, Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void AnEmptyPageAfterAFullOneKeepsThePlayersShown()
+    {
+        using (ServerHandle server = Start())
+        {
+            Runner player = Play.BootToMain(server, "Yusuf", out User user);
+            server.Do(s =>
+            {
+                while (s.Users.Count < 48)
+                {
+                    s.NewUser("Oyuncu");
+                }
+                foreach (User x in s.Users.Values)
+                {
+                    x.VipEndsAt = x.Id == "1007" ? ServerState.Now() + 86400 : 0;
+                }
+            });
+            player.Execute("call MainSceneController.ShowCommunity");
+            CommunityList list = Shown<CommunityList>(player);
+            // Twelve rows of four and the footer row, 120 high, at the bottom of the list.
+            Assert.True(player.RunFrames(() => list.GetNumberOfRowsForTableView(list.TVMain) == 13, Play.Timeout));
+            player.Execute("call TVMain/TableView.set_scrollY " + (12 * 595 + 120 - Screen.height));
+            Assert.True(player.RunFrames(() => list.GetNumberOfRowsForTableView(list.TVMain) == 12, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Equal(12, list.GetNumberOfRowsForTableView(list.TVMain));
+            Assert.NotEmpty(Names(player.Execute("screen"), "playerName"));
+
+            // One VIP player, a search with no match, then an empty search: the player again, no footer.
+            player.Execute("call CommunityList.ShowFilter");
+            player.Execute("type VIPSlider 0");
+            player.Execute("call CommunityFilter.SearchCommunity");
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").SequenceEqual(new[] { "EMRE" }), Play.Timeout));
+            player.Execute("type SearchField zzz");
+            player.Execute("call CommunityList.DidTapToSearch");
+            Assert.True(player.RunFrames(() => Names(player.Execute("screen"), "playerName").Length == 0, Play.Timeout));
+            player.Execute("type SearchField");
+            player.Execute("call CommunityList.DidTapToSearch");
+            Assert.Equal(new[] { "EMRE" }, Names(player.Execute("screen"), "playerName"));
+
+            // A search that fills exactly one page keeps its results when the next page is empty.
+            server.Do(s =>
+            {
+                for (int i = 0; i < 48; i++)
+                {
+                    s.NewUser("Kaan" + i);
+                }
+            });
+            player.Execute("type SearchField kaan");
+            player.Execute("call CommunityList.DidTapToSearch");
+            Assert.True(player.RunFrames(() => list.GetNumberOfRowsForTableView(list.TVMain) == 13, Play.Timeout));
+            player.Execute("call TVMain/TableView.set_scrollY " + (12 * 595 + 120 - Screen.height));
+            Assert.True(player.RunFrames(() => list.GetNumberOfRowsForTableView(list.TVMain) == 12, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Equal(12, list.GetNumberOfRowsForTableView(list.TVMain));
         }
     }
 
