@@ -73,7 +73,8 @@ public class FriendsCenter : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
     }
 
 	void Update(){
-		if (Input.GetKeyDown (KeyCode.Escape)) {
+		// Once closing has cleared instance, a further Escape during the slide-out is ignored.
+		if (Input.GetKeyDown (KeyCode.Escape) && instance == gameObject) {
 			CloseFriendsCenter ();
 		}
 	}

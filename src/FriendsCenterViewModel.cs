@@ -170,6 +170,13 @@ public class FriendsCenterViewModel : TELSAREXBaseScriptableObject {
 
     private void handleFriendRequests(Notification notification)
     {
+        // A batch another caller asked for can arrive before this model's friends data; the
+        // request setFriendsData makes brings the batch again.
+        if (this.FriendsList == null)
+        {
+            return;
+        }
+
         this.RequestsList   = (FriendRequests) notification.Data;
         List<Profile> temp  = new List<Profile>(this.RequestsList.Data);
         // Requests are placed ahead of existing friends; the sort then keeps them first anyway.
@@ -279,6 +286,12 @@ public class FriendsCenterViewModel : TELSAREXBaseScriptableObject {
 
     public void SearchForFriend(string friendName)
     {
+        // Typed before the friends and their requests have arrived: there is nothing to search yet.
+        if (!this.isLoaded)
+        {
+            return;
+        }
+
         // An empty name ends search mode, yet the filter below still runs; every name contains the
         // empty string, so FilteredFriendList becomes the whole list.
         if (friendName == string.Empty || friendName == null)

@@ -111,8 +111,8 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
     // Update is called once per frame
     void Update () 
     {
-        // check whether escape key was pressed
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // check whether escape key was pressed, unless the popup is already closing
+        if (Input.GetKeyDown(KeyCode.Escape) && instance == gameObject)
         {
            CloseFriendsInvite();
         }
@@ -120,7 +120,11 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 
     void OnDestroy()
     {
-        friendsInviteViewModel.OnDestroy();
+        // A duplicate destroyed in Awake never reached Start, so it has no view model.
+        if (friendsInviteViewModel != null)
+        {
+            friendsInviteViewModel.OnDestroy();
+        }
         Destroy(TVMain.gameObject);
 
         base.OnDestroy();

@@ -94,7 +94,7 @@ public class FriendsInviteViewModel : TELSAREXBaseScriptableObject
             }, 
             (string err) =>
             {
-
+                ViewModelDataError(err);
             }
         );
     }
@@ -174,7 +174,8 @@ public class FriendsInviteViewModel : TELSAREXBaseScriptableObject
 
         if (isSelectAll)
         {
-            // Select-all is capped at 50 friends, starting from the lowest unselected indexes.
+            // Select-all is capped at 50 friends, starting from the lowest unselected indexes of the
+            // full list, whatever a search presents.
             var selectCount = FbInvitableList.data.Count() >= 50 ? 50 : FbInvitableList.data.Count();
 
             var i = 0;
@@ -182,11 +183,14 @@ public class FriendsInviteViewModel : TELSAREXBaseScriptableObject
             {
                 if (!selectedIndexes.Contains(i))
                 {
-                    SelectFriendAtIndex(true, i);
+                    FbInvitableList.data[i].isSelected = true;
+                    selectedIndexes.Add(i);
                 }
 
                 i++;
             }
+
+            SelectedIndexesCountChanged(selectedIndexes.Count, FbInvitableList.data.Count());
         }
         else
         {

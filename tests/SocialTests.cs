@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using EvleTra;
 using Facebook.Unity;
 using GameServer;
@@ -10,8 +12,9 @@ using Xunit;
 /// <summary>
 /// The leaderboard, the friends center and the community, through the player's boot against the
 /// server stand-in: the league and top 100, the friends ranking of a guest and of a Facebook
-/// player, the league reward, a friend request accepted, a community search and its filters, and
-/// an empty page after a full one.
+/// player, the league reward, a friend request accepted (also without a Facebook session), one
+/// invite popup for a double tap, a community search and its filters, and an empty page after a
+/// full one.
 /// </summary>
 public class SocialTests
 {
@@ -167,8 +170,29 @@ public class SocialTests
             server.Do(s => s.SendFriendRequest(s.FindUser("1007"), user));
             Assert.True(player.RunFrames(() => GameObject.Find("FriendCenterNotification") != null, Play.Timeout));
 
-            player.Execute("call MainSceneController.ShowFriends");
-            Assert.Null(GameObject.Find("FriendCenterNotification"));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            int depth = Depth();
+            int errors = Engine.Exceptions.Count;
+            // The server holds its answers while the panel opens and a search is typed, before its
+            // friends have arrived.
+            var held = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            Task holding = Task.Run(() => server.Do(s => { held.Set(); release.Wait(); }));
+            held.Wait();
+            try
+            {
+                player.Execute("call MainSceneController.ShowFriends");
+                Assert.Null(GameObject.Find("FriendCenterNotification"));
+                player.RunFrames(() => true, Play.Timeout);
+                player.Execute("type searchField em");
+                player.Execute("call FriendsCenter.DidValueChanged");
+            }
+            finally
+            {
+                release.Set();
+                holding.Wait();
+            }
+            Assert.Equal(errors, Engine.Exceptions.Count);
             const string row = "TVMain/content/friendsCenterCellPrefab(Clone)";
             Assert.True(player.RunFrames(() => GameObject.Find(row + "/ActionButtonPanel") != null, Play.Timeout));
             Assert.Equal(new[] { "EMRE" }, Names(player.Execute("screen"), "nameText"));
@@ -177,6 +201,71 @@ public class SocialTests
             Assert.True(player.RunFrames(() => GameObject.Find(row + "/ActionButtonPanel") == null, Play.Timeout));
             server.Do(s => Assert.Contains("1007", user.Friends));
             Assert.NotNull(GameObject.Find(row));
+
+            // A second Escape while the panel slides out closes it only once.
+            int closed = 0;
+            var listener = new GameObject("listener");
+            NotificationCenter.Instance.AddObserver(listener, OKConstants.NotificationType.FriendCenterClosed, n => closed++);
+            player.Execute("key Escape");
+            player.Execute("key Escape");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<FriendsCenter>() == null, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Equal(1, closed);
+            Assert.Equal(depth, Depth());
+            Assert.Equal(errors, Engine.Exceptions.Count);
+        }
+    }
+
+    [Fact]
+    public void AFacebookPlayerWithoutAFacebookSessionStillHearsOfAFriendRequest()
+    {
+        using (ServerHandle server = Start())
+        {
+            Play.FreshWorld();
+            FB.LogOut();
+            User user = null;
+            server.Do(s => (user = s.NewUser("Yerel")).FbId = LocalFacebookUser.Id);
+            UserManager.Instance.Credentials = new Credentials { LoginType = OKConstants.LoginType.Facebook, Credential1 = LocalFacebookUser.Id, Credential2 = "belirteç" };
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+
+            int errors = Engine.Exceptions.Count;
+            server.Do(s => s.SendFriendRequest(s.FindUser("1007"), user));
+            Assert.True(player.RunFrames(() => GameObject.Find("FriendCenterNotification") != null, Play.Timeout));
+            Assert.Equal(errors, Engine.Exceptions.Count);
+        }
+    }
+
+    [Fact]
+    public void ASecondTapOnInviteOpensOneInvitePopup()
+    {
+        using (ServerHandle server = Start())
+        {
+            Play.FreshWorld();
+            try
+            {
+                var player = new Runner();
+                player.Boot();
+                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+                player.Execute("call RegisterSceneController.RegisterWithFacebook");
+                Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+                player.Execute("call MainSceneController.ShowFriends");
+                Shown<FriendsCenter>(player);
+
+                int errors = Engine.Exceptions.Count;
+                player.Execute("call FriendsCenter.InviteFacebookFriends");
+                player.Execute("wait 0.1");
+                player.Execute("call FriendsCenter.InviteFacebookFriends");
+                player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<FriendsInvite>());
+                Assert.DoesNotContain(Engine.Exceptions.Skip(errors), e => e.StackTrace.Contains("FriendsInvite.OnDestroy"));
+            }
+            finally
+            {
+                FB.LogOut();
+            }
         }
     }
 

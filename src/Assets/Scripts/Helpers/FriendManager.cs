@@ -13,7 +13,7 @@ namespace Assets.Scripts.Helpers{
     /// alike. FriendsNeedAttention is raised when a request or an online friend appears.
     /// </summary>
     public class FriendManager : Singleton<FriendManager> {
-        public List<Profile> Friends;
+        public List<Profile> Friends = new List<Profile>();
 
         public FriendManager()
         {
@@ -59,7 +59,7 @@ namespace Assets.Scripts.Helpers{
 		{
 			FriendRequest friendRequest = (FriendRequest)obj.Data;
 
-			if(friendRequest.Status == "already_friend" || friendRequest.Status == "added_friend"){
+			if((friendRequest.Status == "already_friend" || friendRequest.Status == "added_friend") && !IsFriend(friendRequest.Friend.Id)){
 				Friends.Add(friendRequest.Friend);
 			}
 		}
