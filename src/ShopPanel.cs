@@ -241,12 +241,12 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
                         coinText.gameObject.transform.localScale += new Vector3(animationCap, animationCap, 0);
                 }
 
-                // A falling counter can step below zero. When that happens both the shown value
-                // and the profile's Coin are forced to 0, so the next frame sees no difference and
-                // the animation stops.
+                // A falling counter can step below zero. The shown value is then held at 0 and
+                // the completion check below snaps it to the real balance; the profile is left
+                // alone.
                 if (previousCoin < 0)
                 {
-                    previousCoin = ProfileViewModel.Instance.MyProfile.Coin = 0;
+                    previousCoin = 0;
                 }
 
                 bool completedAmountChange = false;
@@ -323,11 +323,11 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
                         gemText.gameObject.transform.localScale += new Vector3(animationCap, animationCap, 0);
                 }
 
-                // A negative gem count is forced to 0 in both the shown value and the profile,
-                // which ends the animation.
+                // A negative shown gem count is held at 0, as for coins; the profile is left
+                // alone.
                 if (previousGem < 0)
                 {
-                    previousGem = ProfileViewModel.Instance.MyProfile.Gem = 0;
+                    previousGem = 0;
                 }
 
                 bool completedAmountChange = false;

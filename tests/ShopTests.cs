@@ -101,6 +101,41 @@ public class ShopTests
     }
 
     [Fact]
+    public void ABalanceFallingToAFewCoinsAndGemsKeepsThemOnEveryCounter()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Ece");
+            server.Do(s =>
+            {
+                user.Coin = 10050;
+                user.Gem = 1050;
+            });
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            ShopPanel shop = OpenShop(player);
+            Assert.Equal("10.050", shop.coinText.text);
+
+            // Spent elsewhere: back from the background, the profile brings 30 coins and 3 gems, and
+            // each counter's last step down passes below zero.
+            server.Do(s =>
+            {
+                user.Coin = 30;
+                user.Gem = 3;
+            });
+            Engine.Pause(true);
+            player.Frame();
+            Engine.Pause(false);
+            OKGemPanel gems = UnityEngine.Object.FindObjectOfType<OKGemPanel>();
+            OKGoldPanel gold = UnityEngine.Object.FindObjectOfType<OKGoldPanel>();
+            Assert.True(player.RunFrames(() => shop.coinText.text == "30" && shop.gemText.text == "3" && gems.GemText.text == "3" && gold.GoldText.text == "30", Play.Timeout));
+            Assert.Equal(30, ProfileViewModel.Instance.MyProfile.Coin);
+            Assert.Equal(3, ProfileViewModel.Instance.MyProfile.Gem);
+        }
+    }
+
+    [Fact]
     public void APaidSpecialOfferReachesTheServerWithTheNextProfileAndIsRemoved()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))

@@ -86,8 +86,8 @@ namespace EvleTra
 
                 if (previousGem < 0)
                 {
-                    // Stepping below zero also writes zero back into the profile gem value.
-                    previousGem = ProfileViewModel.Instance.MyProfile.Gem = 0;
+                    // Held at zero; the finished check below snaps to the profile gem value.
+                    previousGem = 0;
                 }
 
                 bool finished = false;

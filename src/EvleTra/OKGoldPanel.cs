@@ -84,8 +84,8 @@ namespace EvleTra
 
                 if (previousGold < 0)
                 {
-                    // Stepping below zero also writes zero back into the profile coin value.
-                    previousGold = ProfileViewModel.Instance.MyProfile.Coin = 0;
+                    // Held at zero; the finished check below snaps to the profile coin value.
+                    previousGold = 0;
                 }
 
                 bool finished = false;
