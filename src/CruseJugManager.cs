@@ -62,7 +62,11 @@ public class CruseJugManager : Singleton<CruseJugManager> {
 	public void RoomChanged(EvleTra.Notification notification)
 	{
 	   var room = (Room)notification.Data;
-       // This writes into the existing CruseJugData and throws if no data has been received yet.
+       // Before the first data arrives there is nothing to update; that data brings the jug.
+       if (this.CruseJugData == null)
+       {
+           return;
+       }
        this.CruseJugData.Jug  = room.Jug;
        this.CruseJugData.LastJug  = room.LastJug;
 
@@ -73,8 +77,12 @@ public class CruseJugManager : Singleton<CruseJugManager> {
 	public void CruseBroken(Notification notification)
 	{
 		var room = (CruseData)notification.Data;
-        this.CruseJugData.Cruse  = room;
-		Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
+		// Before the first data arrives only the message below is shown; that data brings the cruse.
+		if (this.CruseJugData != null)
+		{
+			this.CruseJugData.Cruse  = room;
+			Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
+		}
 		if (Assets.Scripts.BaseObjects.Singleton<SceneManager>.Instance.currentScene == "GameScene")
 		{
 			// The Turkish text reads "<name> broke the cruse". It is shown only in the game scene,
@@ -87,8 +95,11 @@ public class CruseJugManager : Singleton<CruseJugManager> {
 	public void JugBroken(Notification notification)
 	{
 		var room = (Jug)notification.Data;
-		this.CruseJugData.Jug  = room;
-		Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
+		if (this.CruseJugData != null)
+		{
+			this.CruseJugData.Jug  = room;
+			Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
+		}
 		if (Assets.Scripts.BaseObjects.Singleton<SceneManager>.Instance.currentScene == "GameScene")
 		{
 			var message = room.Profile.Name + " çömleği kırdı.";

@@ -188,6 +188,25 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void ACruiseBrokenBeforeTheJackpotDataArrivesIsAnnouncedWithTheData()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Tarık");
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            Assert.Null(CruseJugManager.Instance.GetData());
+            int errors = Engine.Exceptions.Count;
+
+            server.Do(s => s.BreakCruise(s.FindUser(ServerState.BotNames[0])));
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<PotJugPanel>()?.PlayerNameText.text.Length > 0
+                && UnityEngine.Object.FindObjectOfType<OkCrusePanel>()?.CruseText.text == "250.000", Play.Timeout));
+            Assert.Equal(errors, Engine.Exceptions.Count);
+        }
+    }
+
+    [Fact]
     public void TheHeaderCruiseDetailsButtonOpensTheCruiseDetails()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
