@@ -111,12 +111,13 @@ public class SevenDayPupop : TELSAREXBaseMonoBehaviour
 
 
 
-        // The first press sends the claim and relabels the button, and a later press hides the
-        // popup; the server reply also sets the received flag.
+        // The first press sends the claim, relabels the button and sets the received flag, so a
+        // later press hides the popup even before the server replies.
         if (!_resultRecieved)
         {
             Singleton<WSAPI>.Instance.Claim7DayBonus();
             ButtonText.text = "KAPAT";
+            _resultRecieved = true;
         }
         else
         {

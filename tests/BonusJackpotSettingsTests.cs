@@ -109,6 +109,27 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void ASecondPressOnTheSevenDayButtonClosesThePopupWithoutAnotherClaim()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Defne");
+            Runner player = Boot(server, user);
+            SevenDayPupop popup = Main.SDayPopup;
+            Assert.True(player.RunFrames(() => popup.gameObject.activeInHierarchy && popup.ButtonText.text == "ÖDÜLÜ AL", Play.Timeout));
+            long coins = ProfileViewModel.Instance.MyProfile.Coin;
+
+            player.Execute("call SevenDayPupop.ClaimClicked");
+            player.Execute("call SevenDayPupop.ClaimClicked");
+            Assert.True(player.RunFrames(() => !popup.gameObject.activeInHierarchy, Play.Timeout));
+            Assert.True(player.RunFrames(() => ProfileViewModel.Instance.MyProfile.Coin == coins + 500, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.DoesNotContain("ÖDÜL ALINAMADI", player.Execute("screen"));
+            server.Do(s => Assert.Equal(1, user.DlbState));
+        }
+    }
+
+    [Fact]
     public void AWatchedVideoIsRewardedAndTheButtonWaitsOutTheCooldown()
     {
         using (ServerHandle server = Server.Start(new ServerSettings { BannerReward = 500, BannerTimeout = 1800 }))
