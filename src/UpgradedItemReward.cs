@@ -58,6 +58,7 @@ public class UpgradedItemReward : TELSAREXBaseMonoBehaviour {
 
 	public void SetData(int cueId, int cardId, string title) {
 		itemType = OKConstants.ItemCategory.Set;
+		RewardHeader.text = title.ToUpperTR();
 		Show (cueId, cardId);
 	}
 

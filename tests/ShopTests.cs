@@ -101,6 +101,30 @@ public class ShopTests
     }
 
     [Fact]
+    public void ABoughtSetIsShownUnderItsTitle()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Emel");
+            server.Do(s =>
+            {
+                user.Coin = 25000;
+                user.Xp = User.LevelStart(3);
+            });
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            OpenShop(player);
+
+            Shown<ShopItemsItem>(i => i.localizedTitle, "Usta Seti").BuyItem();
+            player.Execute("click yesButton");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<UpgradedItemReward>().Any(r => r.SetCueImage.gameObject.activeInHierarchy), Play.Timeout));
+            UpgradedItemReward reward = UnityEngine.Object.FindObjectsOfType<UpgradedItemReward>().Single(r => r.SetCueImage.gameObject.activeInHierarchy);
+            Assert.Equal("USTA SETİ", reward.RewardHeader.text);
+        }
+    }
+
+    [Fact]
     public void ABalanceFallingToAFewCoinsAndGemsKeepsThemOnEveryCounter()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
