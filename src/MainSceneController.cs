@@ -326,9 +326,9 @@ public class MainSceneController : SceneController
 					DiscountText.text = "%" + Campaign.Discount;
 				}
 
-				// Whole seconds left until Campaign.EndsAt, a Unix timestamp in seconds, measured
-				// against the device clock.
-				double diff = Campaign.EndsAt - Math.Floor ((DateTime.Now - EPOCH_DATE).TotalSeconds);
+				// Whole seconds left until Campaign.EndsAt, a Unix timestamp in seconds, moved to the
+				// device clock by timestampDelta.
+				double diff = Campaign.EndsAt + SettingsManager.Instance.timestampDelta - Math.Floor ((DateTime.Now - EPOCH_DATE).TotalSeconds);
 				if (diff > 0) {
 
 					// Shows whole days, then whole hours, then mm:ss. Example: 90061 s gives "1

@@ -80,9 +80,9 @@ public class SpecialOfferPanel : TELSAREXBaseMonoBehaviour
         base.Update();
         if (Campaign != null)
         {
-            // EndsAt is in Unix seconds, but DateTime.Now is local time, so the countdown shifts
-            // by the device's UTC offset.
-            double endDate = Campaign.EndsAt - Math.Floor((DateTime.Now - EPOCH_DATE).TotalSeconds);
+            // EndsAt is in Unix seconds on the server clock; timestampDelta moves it to the local
+            // clock that DateTime.Now counts.
+            double endDate = Campaign.EndsAt + SettingsManager.Instance.timestampDelta - Math.Floor((DateTime.Now - EPOCH_DATE).TotalSeconds);
             if (endDate > 0)
             {
                 string result = string.Empty;

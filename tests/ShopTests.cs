@@ -199,6 +199,37 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheSpecialOfferCountsDownToItsEndInAnotherTimeZone()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using (ServerHandle server = Server.Start(new ServerSettings()))
+            {
+                Runner player = Play.BootToMain(server, "Filiz", out User user);
+                MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
+                Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+                player.Execute("call MainSceneController.ShowSpecialOffer");
+                player.Frame();
+                player.Frame();
+
+                long left = ShopManager.Instance.GetCampaign().EndsAt - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                var parts = System.Text.RegularExpressions.Regex.Matches(UnityEngine.Object.FindObjectOfType<SpecialOfferPanel>().RemainingText.text, @"(\d+) (gün|saat|dakika|saniye)");
+                long shown = parts.Sum(m => long.Parse(m.Groups[1].Value) * (m.Groups[2].Value == "gün" ? 86400 : m.Groups[2].Value == "saat" ? 3600 : m.Groups[2].Value == "dakika" ? 60 : 1));
+                Assert.InRange(shown, left - 5, left + 5);
+                Assert.Equal(left >= 86400 ? left / 86400 + " GÜN" : left / 3600 + " SAAT", main.RemainingText.text);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
     public void TheShopRefusesLowLevelVipOnlyAndUnaffordableProductsWithoutAskingTheServer()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
