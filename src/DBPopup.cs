@@ -98,7 +98,8 @@ public class DBPopup : TELSAREXBaseMonoBehaviour
             States[i].SetData(dbd.States[i]);
         }
 
-        // Index of the last claimed day; ShowReward marks days starting one past it.
+        // Index of the first day not yet claimed (DailyBonusData marks the days before it as
+        // claimed); the first reward marks it and each later one the day after.
         currentStateIndex = dailyBonusData.ClaimedUntil - 1;
 
         // ClaimedUntil beyond CurrentState means today is already claimed, so the button only

@@ -154,8 +154,8 @@ public class OKDBPanel : TELSAREXBaseMonoBehaviour {
 			return;
 		}
 
-		// endsAt is in whole seconds since 1970; DateTime.Now is local time, so the result shifts
-		// by the device's UTC offset.
+		// endsAt is in seconds since 1970 on the local clock (DailyBonusManager adds the time left
+		// to DateTime.Now), so both sides count the same clock whatever the time zone.
 		double remaining = endsAt - Math.Floor ((DateTime.Now - EPOCH_DATE).TotalSeconds);
 
 		if (remaining > 0) 
