@@ -28,9 +28,11 @@ public class AdPanel : TELSAREXBaseMonoBehaviour
     private void Start()
     {
         // Test group "A" never sets a deadline or subscribes, so the panel stays inert for that
-        // group.
+        // group: its button is disabled and Update, which would enable it, does not run.
         if (SettingsManager.Instance.TestGroup == "A")
         {
+            StateButton.interactable = false;
+            enabled = false;
             return;
         }
         // Deadline in Unix seconds; timestampDelta shifts it by the stored client/server offset so
@@ -54,10 +56,11 @@ public class AdPanel : TELSAREXBaseMonoBehaviour
 
     private void ProfileChanged(Notification not)
     {
-        // A profile change after a watched video triggers the claim; otherwise it may carry a new
-        // LastBannerSeenAt, so the deadline is recomputed.
+        // A profile change after a watched video triggers the claim, once; otherwise it may carry
+        // a new LastBannerSeenAt, so the deadline is recomputed.
         if (isWatched)
         {
+            isWatched = false;
             WSAPI.Instance.ClaimBannerReward();
         }
         else
@@ -94,7 +97,7 @@ public class AdPanel : TELSAREXBaseMonoBehaviour
 
     private void Claimed(Notification not)
     {
-        // Cleared first so the next profile change does not claim a second time.
+        // Already cleared when the claim was sent, so no profile change claims a second time.
         isWatched = false;
         BannerClaimData mdata = (BannerClaimData)not.Data;
 
@@ -168,6 +171,7 @@ public class AdPanel : TELSAREXBaseMonoBehaviour
         {
             if (isWatched)
             {
+                isWatched = false;
                 WSAPI.Instance.ClaimBannerReward();
             }
         }

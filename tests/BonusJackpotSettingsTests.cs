@@ -149,6 +149,21 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void TestGroupAHasNoVideoToWatch()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Eda");
+            SettingsManager.Instance.TestGroup = "A";
+            Runner player = Boot(server, user);
+            AdPanel ad = Main.AdPanel;
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.False(ad.StateButton.interactable);
+            Assert.NotEqual("VİDEO İZLE", ad.StateLabel.text);
+        }
+    }
+
+    [Fact]
     public void AContactMessageTypedInTheFormOpensTheMail()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
