@@ -69,6 +69,11 @@ public class GiftList : EvleTra.TELSAREXBaseMonoBehaviour
         },
         obj =>
         {
+            if(this == null || gameObject == null)
+                return;
+
+            Indicator.SetActive(false);
+            Singleton<InfoMessageManager>.Instance.DisplayNegativeMessage("Hediyeler yüklenemedi.", InfoMessageType.ConnectionError);
         });
     }
 

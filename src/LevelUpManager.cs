@@ -49,8 +49,16 @@ public class LevelUpManager : Singleton<LevelUpManager>
             {
                 LevelUpPanel panel = Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), canvas.transform, false);
             }else{
-                // With an unlock image, the panel is built once the image loads.
-                Singleton<Assets.Scripts.APIs.HTTPAPI>.Instance.LoadImage(Singleton<ShopManager>.Instance.GetUnlockedItemImageURL(), SetSprite, (string s) => { });
+                // With an unlock image, the panel is built once the image loads; if it fails, the
+                // panel is built without it.
+                Singleton<Assets.Scripts.APIs.HTTPAPI>.Instance.LoadImage(Singleton<ShopManager>.Instance.GetUnlockedItemImageURL(), SetSprite, (string s) =>
+                {
+                    Canvas current = FindObjectOfType(typeof(Canvas)) as Canvas;
+                    if (this != null && this.gameObject != null && current != null)
+                    {
+                        Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), current.transform, false);
+                    }
+                });
             }
         }   
     }

@@ -55,10 +55,12 @@ public class PotOpenPanel : TELSAREXBaseMonoBehaviour
 
     public void OnOpenClick()
     {
-        // data is never assigned in this class, so every click plays the sound for the pot level
-        // and sends BreakPot. The panel then waits for a BreakPotData notification.
+        // data is never assigned in this class, so a click plays the sound for the pot level,
+        // disables the button and sends BreakPot. The panel then waits for a BreakPotData
+        // notification.
         if(this.data == null)
         {
+            OpenBtn.enabled = false;
 
             // kira kirma sesi
             if (this.type == PotType.L1)

@@ -101,15 +101,16 @@ public class ShopItem : TELSAREXBaseMonoBehaviour
 
         }
         
-        // The image URL is built from the product id; load errors are ignored, so the activity
-        // indicator stays visible.
+        // The image URL is built from the product id; on a load error the activity indicator is
+        // hidden and no image is shown.
         HTTPAPI.Instance.LoadImage(GenerateURL(), (sprite) =>
         {
             SetSprite(sprite);
         },
         (error) => 
         {
-
+            if (this != null && activityIndicator != null)
+                activityIndicator.SetActive(false);
         });
 
 

@@ -57,9 +57,11 @@ public class ShopItemsItem : TELSAREXBaseMonoBehaviour
         costImage.sprite = Resources.Load<Sprite>("gem_icon");
         costImage.gameObject.SetActive(true);
 
-        // Load failures are ignored, leaving the activity indicator showing.
+        // A load failure hides the activity indicator and shows no image.
         HTTPAPI.Instance.LoadImage(GenerateURL(), SetSprite, s =>
         {
+            if (this != null && activityIndicator != null)
+                activityIndicator.SetActive(false);
         });
 
         if (product.Currency == Currency.Gem)

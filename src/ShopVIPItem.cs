@@ -88,9 +88,13 @@ public class ShopVIPItem : TELSAREXBaseMonoBehaviour
             costImage.gameObject.SetActive(true);
         }
 
-        // The image loads asynchronously, and load errors are ignored, so the activity indicator
-        // stays visible.
-        Singleton<HTTPAPI>.Instance.LoadImage(GenerateURL(), SetSprite, (string s) => { });
+        // The image loads asynchronously; on a load error the activity indicator is hidden and
+        // no image is shown.
+        Singleton<HTTPAPI>.Instance.LoadImage(GenerateURL(), SetSprite, (string s) =>
+        {
+            if (this != null && activityIndicator != null)
+                activityIndicator.SetActive(false);
+        });
     }
 
     private void SetSprite(Sprite sprite)

@@ -76,9 +76,9 @@ namespace EvleTra
 
 		private void UpdateXP(int xp, int targetXP)
 		{
-			// The bar is skipped when XP has not changed, even if the target did. A targetXP of 0
+			// The bar is skipped only when neither XP nor the target has changed. A targetXP of 0
 			// would give an infinite or NaN ratio.
-			if (xp == this.xp) return;
+			if (xp == this.xp && targetXP == this.targetXP) return;
 
 			this.xp = xp;
 			this.targetXP = targetXP;
