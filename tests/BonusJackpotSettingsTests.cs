@@ -109,6 +109,27 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void ASecondPressOnTheSevenDayButtonClosesThePopupWithoutAnotherClaim()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Defne");
+            Runner player = Boot(server, user);
+            SevenDayPupop popup = Main.SDayPopup;
+            Assert.True(player.RunFrames(() => popup.gameObject.activeInHierarchy && popup.ButtonText.text == "ÖDÜLÜ AL", Play.Timeout));
+            long coins = ProfileViewModel.Instance.MyProfile.Coin;
+
+            player.Execute("call SevenDayPupop.ClaimClicked");
+            player.Execute("call SevenDayPupop.ClaimClicked");
+            Assert.True(player.RunFrames(() => !popup.gameObject.activeInHierarchy, Play.Timeout));
+            Assert.True(player.RunFrames(() => ProfileViewModel.Instance.MyProfile.Coin == coins + 500, Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.DoesNotContain("ÖDÜL ALINAMADI", player.Execute("screen"));
+            server.Do(s => Assert.Equal(1, user.DlbState));
+        }
+    }
+
+    [Fact]
     public void AWatchedVideoIsRewardedAndTheButtonWaitsOutTheCooldown()
     {
         using (ServerHandle server = Server.Start(new ServerSettings { BannerReward = 500, BannerTimeout = 1800 }))
@@ -124,6 +145,21 @@ public class BonusJackpotSettingsTests
             Assert.Equal(coins + 500, ProfileViewModel.Instance.MyProfile.Coin);
             Assert.Matches("^(30:00|29:5[0-9])$", ad.StateLabel.text);
             Assert.False(ad.StateButton.interactable);
+        }
+    }
+
+    [Fact]
+    public void TestGroupAHasNoVideoToWatch()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Eda");
+            SettingsManager.Instance.TestGroup = "A";
+            Runner player = Boot(server, user);
+            AdPanel ad = Main.AdPanel;
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.False(ad.StateButton.interactable);
+            Assert.NotEqual("VİDEO İZLE", ad.StateLabel.text);
         }
     }
 
@@ -184,6 +220,25 @@ public class BonusJackpotSettingsTests
             Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<PotJugPanel>()?.PlayerNameText.text.Length > 0, Play.Timeout));
             Assert.Equal("SON KÜP KIRAN", UnityEngine.Object.FindObjectOfType<PotJugPanel>().HeaderText.text);
             Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<JugCruseInfoPanel>().Single().AmountText.text == "250.000", Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void ACruiseBrokenBeforeTheJackpotDataArrivesIsAnnouncedWithTheData()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Tarık");
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            Assert.Null(CruseJugManager.Instance.GetData());
+            int errors = Engine.Exceptions.Count;
+
+            server.Do(s => s.BreakCruise(s.FindUser(ServerState.BotNames[0])));
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<PotJugPanel>()?.PlayerNameText.text.Length > 0
+                && UnityEngine.Object.FindObjectOfType<OkCrusePanel>()?.CruseText.text == "250.000", Play.Timeout));
+            Assert.Equal(errors, Engine.Exceptions.Count);
         }
     }
 

@@ -101,6 +101,65 @@ public class ShopTests
     }
 
     [Fact]
+    public void ABoughtSetIsShownUnderItsTitle()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Emel");
+            server.Do(s =>
+            {
+                user.Coin = 25000;
+                user.Xp = User.LevelStart(3);
+            });
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            OpenShop(player);
+
+            Shown<ShopItemsItem>(i => i.localizedTitle, "Usta Seti").BuyItem();
+            player.Execute("click yesButton");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<UpgradedItemReward>().Any(r => r.SetCueImage.gameObject.activeInHierarchy), Play.Timeout));
+            UpgradedItemReward reward = UnityEngine.Object.FindObjectsOfType<UpgradedItemReward>().Single(r => r.SetCueImage.gameObject.activeInHierarchy);
+            Assert.Equal("USTA SETİ", reward.RewardHeader.text);
+        }
+    }
+
+    [Fact]
+    public void ABalanceFallingToAFewCoinsAndGemsKeepsThemOnEveryCounter()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            User user = Play.StoreGuest(server, "Ece");
+            server.Do(s =>
+            {
+                user.Coin = 10050;
+                user.Gem = 1050;
+            });
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+            ShopPanel shop = OpenShop(player);
+            Assert.Equal("10.050", shop.coinText.text);
+
+            // Spent elsewhere: back from the background, the profile brings 30 coins and 3 gems, and
+            // each counter's last step down passes below zero.
+            server.Do(s =>
+            {
+                user.Coin = 30;
+                user.Gem = 3;
+            });
+            Engine.Pause(true);
+            player.Frame();
+            Engine.Pause(false);
+            OKGemPanel gems = UnityEngine.Object.FindObjectOfType<OKGemPanel>();
+            OKGoldPanel gold = UnityEngine.Object.FindObjectOfType<OKGoldPanel>();
+            Assert.True(player.RunFrames(() => shop.coinText.text == "30" && shop.gemText.text == "3" && gems.GemText.text == "3" && gold.GoldText.text == "30", Play.Timeout));
+            Assert.Equal(30, ProfileViewModel.Instance.MyProfile.Coin);
+            Assert.Equal(3, ProfileViewModel.Instance.MyProfile.Gem);
+        }
+    }
+
+    [Fact]
     public void APaidSpecialOfferReachesTheServerWithTheNextProfileAndIsRemoved()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
@@ -136,6 +195,37 @@ public class ShopTests
                 Assert.True(user.CampaignBought);
                 Assert.Single(s.Purchases);
             });
+        }
+    }
+
+    [Fact]
+    public void TheSpecialOfferCountsDownToItsEndInAnotherTimeZone()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using (ServerHandle server = Server.Start(new ServerSettings()))
+            {
+                Runner player = Play.BootToMain(server, "Filiz", out User user);
+                MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
+                Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+                player.Execute("call MainSceneController.ShowSpecialOffer");
+                player.Frame();
+                player.Frame();
+
+                long left = ShopManager.Instance.GetCampaign().EndsAt - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                var parts = System.Text.RegularExpressions.Regex.Matches(UnityEngine.Object.FindObjectOfType<SpecialOfferPanel>().RemainingText.text, @"(\d+) (gün|saat|dakika|saniye)");
+                long shown = parts.Sum(m => long.Parse(m.Groups[1].Value) * (m.Groups[2].Value == "gün" ? 86400 : m.Groups[2].Value == "saat" ? 3600 : m.Groups[2].Value == "dakika" ? 60 : 1));
+                Assert.InRange(shown, left - 5, left + 5);
+                Assert.Equal(left >= 86400 ? left / 86400 + " GÜN" : left / 3600 + " SAAT", main.RemainingText.text);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
         }
     }
 
