@@ -316,9 +316,13 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Escape closes the panel only while it is the topmost screen: not under another screen, nor
+    /// again during its own slide-out, when closeProfile has already taken it off the list.
+    /// </summary>
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && AmIOnTop())
         {
             closeProfile();
             return;
@@ -892,7 +896,9 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
             // must match the switch in InventoryUpdated.
             giftHeaderText.text = categories[GiftsDropdown.SelectedIndex].Title;
             selectedDropDownIndex = GiftsDropdown.SelectedIndex;
-            InventoryUpdated(profile);
+            // Before the profile has loaded, the list is built with this category when it comes.
+            if (profile != null)
+                InventoryUpdated(profile);
         }
     }
     public void changeDropDownSelected(int selected)

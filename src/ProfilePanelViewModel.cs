@@ -40,17 +40,25 @@ public class ProfilePanelViewModel : TELSAREXBaseScriptableObject {
         subscribeToNotificationWithSelector (OKConstants.NotificationType.StorePurchase, StorePurchase);
     }
 
+    /// <summary>
+    /// A pot the player buys joins their own panel: one more of a pot they hold, or a new entry
+    /// for a pot they hold none of.
+    /// </summary>
     private void StorePurchase (Notification notification) {
         PurchaseData data = (PurchaseData)notification.Data;
-        if (data.Type == OKConstants.SectionType.Pot)
+        if (isMe && data.Type == OKConstants.SectionType.Pot)
         {
             var potId = GetPotIdForType(data.PotType);
             Item pot = FindItem(potId);
             if (pot != null)
             {
                 pot.ItemCount += 1;
-                ReOrderInventory();
             }
+            else if (potId != 0)
+            {
+                profile.Inventory.Add(new Item { Id = potId, Category = OKConstants.ItemCategory.Pot, ItemCount = 1, IsNew = true });
+            }
+            ReOrderInventory();
         }
     }
 
@@ -165,7 +173,8 @@ public class ProfilePanelViewModel : TELSAREXBaseScriptableObject {
     }
 
     /// <summary>
-    /// A failed send returns the item to the sender, so its count goes up again.
+    /// A gift sent joins the receiver's shown inventory. Gifts are sent from the receiver's panel,
+    /// the one on top.
     /// </summary>
     private void SendGiftResult(Notification notification) {
         if (AmIOnTop()) {

@@ -324,11 +324,11 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             indicator.SetActive(false);
         string s = string.Empty;
         s += "id : " + id;
-        s += "profile.Id : " + profile.Id;
+        s += "profile.Id : " + profile?.Id;
 
-        // Ignores a response for a profile other than the current one. A reused cell can receive a
-        // late reply for its previous player.
-        if (this.playerAvatar != null && !playerAvatar.IsDestroyed() && id == profile.Id)
+        // Ignores a response for a profile other than the current one (or for a cleared avatar). A
+        // reused cell can receive a late reply for its previous player.
+        if (this.playerAvatar != null && !playerAvatar.IsDestroyed() && id == profile?.Id)
         {
             playerAvatarCanvasGroup.alpha = 0;
             playerAvatar.sprite = sprite;
@@ -378,8 +378,8 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
         if (profile == null)
             return;
 
-        // Blocks repeated requests until the first full-size load answers. If the load fails, this
-        // flag stays set.
+        // Blocks repeated requests until the full-size load answers; a failed load clears the flag
+        // and hides the spinner, so a later tap tries again.
         if (didClickToShowFullImage == true)
             return;
 
@@ -389,6 +389,9 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
         // A fixed 1000x1000 request for the full-size view.
         HTTPAPI.Instance.LoadAvatar(profile.Id, profile.AvatarURL, 1000, 1000, SetFullImage, (error) =>
         {
+            didClickToShowFullImage = false;
+            if (indicator != null)
+                indicator.SetActive(false);
         });
 
     }

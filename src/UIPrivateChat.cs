@@ -297,9 +297,10 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
 
     /// <summary>
     /// Turns off typing and the emoji panel, then shows a message for each known reason. Some
-    /// reasons still load the history so the conversation stays readable. The level and VIP limits
-    /// add a link that opens the VIP shop. not_vip turns text input back on, so only emoji sending
-    /// stays off. Unknown reasons leave the input turned off and show no message.
+    /// reasons still load the history, when none is shown yet, so the conversation stays readable;
+    /// a shown one is kept as it is. The level and VIP limits add a link that opens the VIP shop.
+    /// not_vip turns text input back on, so only emoji sending stays off. Unknown reasons leave
+    /// the input turned off and show no message.
     /// </summary>
     private void HandleChatError(string error)
     {
@@ -318,7 +319,10 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
             case "waiting_opponent_response":
             {
                 Singleton<InfoMessageManager>.Instance.DisplayInfoMessage("Kullanıcı sohbet isteğini kabul etmeden yeni mesaj gönderemezsin.", OKConstants.InfoMessageType.PrivateChatError);
-                LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                if (lastSessionMessages == null)
+                {
+                    LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                }
                 break;
             }
             case "insufficient_xp":
@@ -329,7 +333,10 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
             case "same_table":
             {
                 Singleton<InfoMessageManager>.Instance.DisplayNegativeMessage("Aynı masada olduğun oyuncular ile özel sohbette konuşamazsın.", OKConstants.InfoMessageType.PrivateChatError);
-                LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                if (lastSessionMessages == null)
+                {
+                    LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                }
                 break;
             }
             case "daily_active_session_limit_reached":
@@ -341,7 +348,10 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
             case "blocked":
             {
                 Singleton<InfoMessageManager>.Instance.DisplayNegativeMessage("Bu kullanıcı tarafından bloklandığın için mesaj atamazsın.", OKConstants.InfoMessageType.PrivateChatError);
-                LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                if (lastSessionMessages == null)
+                {
+                    LoadChatSessionMessages(lastSelectedSession.Participant.Id);
+                }
                 break;
             }
             case "not_vip":
@@ -355,12 +365,13 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
 
     /// <summary>
     /// Only messages from the open participant are added to the list. Messages from other users do
-    /// not change this view.
+    /// not change this view. Before the first page has come (the panel hidden, or the history not
+    /// loaded) a message is left for the page that loads the history.
     /// </summary>
     private void ChatMessageReceived(Notification not)
     {
         var msg = (ChatMsg)not.Data;
-        if (lastSelectedSession == null)
+        if (lastSelectedSession == null || lastSessionMessages == null)
         {
             return;
         }
@@ -373,11 +384,12 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
 
     /// <summary>
     /// The sent message comes back through this notification. SendMessage does not add its own
-    /// local copy to the list.
+    /// local copy to the list. Before the first page has come it is left for that page, as in
+    /// ChatMessageReceived.
     /// </summary>
     private void ChatMessageSent(Notification not)
     {
-        if (lastSelectedSession == null)
+        if (lastSelectedSession == null || lastSessionMessages == null)
         {
             return;
         }
@@ -799,10 +811,11 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
 
         // Showing the topmost row is what requests the next older page, keyed by the oldest loaded
         // message id. HasPaging and isReloading keep this from firing when there is no more
-        // history or while the table is rebuilding.
+        // history or while the table is rebuilding; HasPaging is off until that page answers, so
+        // a rebuilt top row does not ask for the same page again.
         if (row == 0 && HasPaging && !isReloading)
         {
-
+            HasPaging = false;
             LoadChatSessionMessages(lastSelectedSession.Participant.Id,lastSessionMessages.Messages[0].Id);
         }
 

@@ -159,6 +159,50 @@ public class ChatTests
             Assert.True(player.RunFrames(() => sent(4) && Shows(player, "_labelMessage \"Yine ben\""), Play.Timeout));
             Assert.Equal("Yine ben", (string)messages[2]["body"]);
             Assert.Equal("emoji", (string)messages[3]["type"]);
+
+            // Ayşe writes while the panel is hidden: the message comes once, with the history, when it reopens.
+            player.Execute("click nameText");
+            Assert.True(player.RunFrames(() => !chat.gameObject.activeInHierarchy, Play.Timeout));
+            int errors = Engine.Exceptions.Count;
+            server.Do(s => s.AddChatMessage(s.Users.Values.Single(u => u.Name == "Ayşe"), me, "text", "Neredesin?", -1));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Equal(errors, Engine.Exceptions.Count);
+            player.Execute("call PrivateChatButtonScript.ShowChatPanel");
+            Assert.True(player.RunFrames(() => Shows(player, "_labelMessage \"Neredesin?\""), Play.Timeout));
+            Assert.Single(player.Execute("screen").Split('\n').Where(l => l.Contains("_labelMessage \"Neredesin?\"")));
+        }
+    }
+
+    [Fact]
+    public void ASecondMessageBeforeTheRequestIsAcceptedIsRefusedAndTheFirstStaysOnce()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Deniz", out User me);
+            server.Do(s => s.NewUser("Burcu"));
+            player.Execute("call MainSceneController.ShowCommunity");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<CommunityList>() != null, Play.Timeout));
+            player.Execute("type SearchField Burcu");
+            player.Execute("call CommunityList.DidTapToSearch");
+            Assert.True(player.RunFrames(() => Shows(player, "playerName \"BURCU\""), Play.Timeout));
+            player.Execute("call CommunityList.DidTapProfile 0");
+            Assert.True(player.RunFrames(() => Shows(player, "nameText \"BURCU\""), Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            player.Execute("call PrivateChatButtonScript.ShowChatPanel");
+            Assert.True(player.RunFrames(() => Shows(player, "MessageHeader \"BURCU\""), Play.Timeout));
+            // The panel slides in and asks for the conversation, still empty.
+            player.RunFrames(() => false, TimeSpan.FromSeconds(1));
+            player.Execute("type InputField Selam Burcu");
+            player.Execute("call UIPrivateChat.OnClickSendMessageButton");
+            Assert.True(player.RunFrames(() => Shows(player, "_labelMessage \"Selam Burcu\""), Play.Timeout));
+
+            player.Execute("type InputField Orada mısın");
+            player.Execute("call UIPrivateChat.OnClickSendMessageButton");
+
+            Assert.True(player.RunFrames(() => Shows(player, "MessageText \"KULLANICI SOHBET İSTEĞİNİ KABUL ETMEDEN YENİ MESAJ GÖNDEREMEZSİN.\""), InfoTimeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Single(player.Execute("screen").Split('\n').Where(l => l.Contains("_labelMessage \"Selam Burcu\"")));
+            server.Do(s => Assert.Single(s.Chats.Values.Single(c => c.Starter == me.Id).Messages));
         }
     }
 
@@ -200,7 +244,21 @@ public class ChatTests
             Assert.True(player.RunFrames(() => Shows(player, "_labelMessage \"Mesaj 30\""), Play.Timeout));
             Assert.False(Shows(player, "_labelMessage \"Merhaba\""));
 
-            Assert.True(player.RunFrames(() => ScrolledUp(player, UnityEngine.Object.FindObjectOfType<UIPrivateChat>().MessageList, "Merhaba"), Play.Timeout));
+            // The top row shows, goes and shows again while the server is slow to answer: the
+            // older page is asked for and added once.
+            UIPrivateChat chat = UnityEngine.Object.FindObjectOfType<UIPrivateChat>();
+            server.Do(s =>
+            {
+                chat.MessageList.scrollY = 0;
+                player.Frame();
+                chat.MessageList.GetComponent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition = 0;
+                player.Frame();
+                chat.MessageList.scrollY = 0;
+                player.Frame();
+            });
+            Assert.True(player.RunFrames(() => ScrolledUp(player, chat.MessageList, "Merhaba"), Play.Timeout));
+            player.RunFrames(() => false, TimeSpan.FromSeconds(0.5));
+            Assert.Equal(31, chat.GetNumberOfRowsForTableView(chat.MessageList));
         }
     }
 
@@ -213,11 +271,11 @@ public class ChatTests
         using (ServerHandle server = Server.Start(new ServerSettings { BotDelayMs = 300, MinLevelForPrivateChat = cause == "insufficient_xp" ? 3 : 1 }))
         {
             Runner player = AtTable(server, "Deniz", out User me);
-            OpenRequest(server, player, me, (s, kaan) =>
+            User kaan = OpenRequest(server, player, me, (s, k) =>
             {
                 if (cause == "blocked")
                 {
-                    kaan.Blocked.Add(me.Id);
+                    k.Blocked.Add(me.Id);
                 }
             });
             if (cause == "not_vip")
@@ -230,6 +288,13 @@ public class ChatTests
             Assert.True(player.RunFrames(() => Shows(player, "MessageText \"" + message + "\""), InfoTimeout));
             Assert.Equal(canType, player.Execute("type InputField Selam") == "");
             Assert.Equal(showsConversation, Shows(player, "_labelMessage \"Merhaba\""));
+
+            // A message from Kaan joins a shown conversation; one whose history is not loaded
+            // leaves it for that history.
+            int errors = Engine.Exceptions.Count;
+            server.Do(s => s.AddChatMessage(kaan, me, "text", "Orada mısın?", -1));
+            Assert.Equal(showsConversation, player.RunFrames(() => Shows(player, "_labelMessage \"Orada mısın?\""), TimeSpan.FromSeconds(2)));
+            Assert.Equal(errors, Engine.Exceptions.Count);
         }
     }
 }

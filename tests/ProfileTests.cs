@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>
 /// Profiles, gifts, inventory and pots, through the player's boot against the server stand-in:
 /// a profile opened from the community list is liked, a gift is sent from it, a pot is opened from
-/// the own inventory; the VIP gift refusal, the upgrade's balance check and the nickname period.
+/// the own inventory; the VIP gift refusal, the upgrade's balance check and the nickname period;
+/// Escape over and during the panel's slide-out, a full-size avatar that fails to load.
 /// </summary>
 public class ProfileTests
 {
@@ -94,6 +95,50 @@ public class ProfileTests
             player.Execute("call ProfilPanel.SendFriendRequest");
             Assert.True(player.RunFrames(() => profile.friendText.text == "0", Play.Timeout));
             server.Do(s => Assert.DoesNotContain(other.Id, me.Friends));
+        }
+    }
+
+    [Fact]
+    public void EscapeClosesOnlyTheTopScreenAndTheProfileOnceDuringItsSlideOut()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Kerem", out User me);
+            ProfilPanel profile = OpenProfile(player, "Kerem");
+            player.Execute("call ProfilPanel.SendFriendRequest");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<FriendsCenter>() != null, Play.Timeout));
+            Settle(player);
+
+            player.Execute("key Escape");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<FriendsCenter>() == null, Play.Timeout));
+            Assert.True(profile != null && profile.isActiveAndEnabled);
+
+            player.Execute("key Escape");
+            player.Execute("key Escape");
+            Assert.True(player.RunFrames(() => profile == null, Play.Timeout));
+            // The community list, the first screen opened over the main scene, is on top again.
+            Assert.True(EvleTra.SceneManager.Instance.AmIOnTop(1));
+        }
+    }
+
+    [Fact]
+    public void AFullSizeAvatarThatFailsToLoadHidesItsSpinnerAndCanBeTappedAgain()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Kerem", out User me);
+            server.Do(s => s.NewUser("Burcu").AvatarUrl = "https://cdn.example/ok/uploads/missing.jpg");
+            TELSAREXAvatarLoader avatar = OpenProfile(player, "Burcu").AvatarLoader;
+            Func<GameObject> spinner = () => avatar.transform.Find("ActivityIndicator").gameObject;
+
+            avatar.ShowFullImage();
+            Assert.True(spinner().activeInHierarchy);
+            Assert.True(player.RunFrames(() => !spinner().activeInHierarchy, TimeSpan.FromSeconds(3)));
+
+            avatar.ShowFullImage();
+            Assert.True(spinner().activeInHierarchy);
+            Assert.True(player.RunFrames(() => !spinner().activeInHierarchy, TimeSpan.FromSeconds(3)));
+            Assert.False(avatar.FullImagePanel.activeInHierarchy);
         }
     }
 

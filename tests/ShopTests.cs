@@ -10,9 +10,10 @@ using UnityPlayer;
 using Xunit;
 
 /// <summary>
-/// The shop, opened from the main scene against the server stand-in: a pot bought with gems, a
-/// real-money purchase the billing stand-in leaves unpaid, the special offer paid for by a test,
-/// and the refusals ShopPanel gives before anything is sent.
+/// The shop, opened from the main scene against the server stand-in: a pot bought with gems (and
+/// with the own profile open, where it joins the inventory), a real-money purchase the billing
+/// stand-in leaves unpaid, the special offer paid for by a test, and the refusals ShopPanel gives
+/// before anything is sent.
 /// </summary>
 public class ShopTests
 {
@@ -62,6 +63,28 @@ public class ShopTests
                 Assert.Equal(10, user.Gem);
                 Assert.Equal(1, user.Inventory[5]);
             });
+        }
+    }
+
+    [Fact]
+    public void APotBoughtWithTheOwnProfileOpenJoinsItsInventory()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Ayse", out User user);
+            player.Execute("wait 0.3");
+            player.Execute("push type=profile");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<InventoryItem>().Any(i => i.CountText.text == "1x"), Play.Timeout));
+            Func<InventoryItem> pot = () => UnityEngine.Object.FindObjectsOfType<InventoryItem>().FirstOrDefault(i => i.ItemImage.sprite != null && i.ItemImage.sprite.name == "item_5");
+            Assert.Null(pot());
+
+            player.Execute("push type=shop");
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectsOfType<ShopItem>().Length > 0, Play.Timeout));
+            Shown<ShopItem>(i => i.localizedTitle, "KÜÇÜK ÇANAK").BuyItem();
+            UnityEngine.Object.FindObjectOfType<PotDetail>().BuyItem();
+
+            Assert.True(player.RunFrames(() => pot() != null, Play.Timeout));
+            Assert.Equal("1x", pot().CountText.text);
         }
     }
 

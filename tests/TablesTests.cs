@@ -81,6 +81,17 @@ public class TablesTests
             Assert.True(player.RunFrames(() => Table(101).NorthSitButton.IsActive(), Play.Timeout));
             Assert.False(Shows(player, name));
 
+            // One who sits and leaves at once: the avatar asked for comes to an emptied seat.
+            int errors = Engine.Exceptions.Count;
+            server.Do(s =>
+            {
+                User passer = s.FindUser("1002");
+                s.InviteToTable(passer, s.FindUser("1001"));
+                s.LeaveTable(passer);
+            });
+            player.RunFrames(() => false, TimeSpan.FromSeconds(1));
+            Assert.Equal(errors, Engine.Exceptions.Count);
+
             Table(101).NorthSitButton.onClick.Invoke();
 
             Assert.True(player.RunFrames(() => Engine.ActiveScene == "GameScene" && Game.Me.GetPlayer() != null, Play.Timeout));

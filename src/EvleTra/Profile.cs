@@ -288,9 +288,9 @@ namespace EvleTra
 
         public bool Equals(Profile other)
         {
-            // Throws when other is null. Only Id is compared, and GetHashCode is not overridden
+            // A null profile is never equal. Only Id is compared, and GetHashCode is not overridden
             // here.
-            return other.Id == Id;
+            return other != null && other.Id == Id;
         }
     }
 }
