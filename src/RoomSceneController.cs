@@ -164,7 +164,7 @@ public class RoomSceneController : EvleTra.SceneController
 	void SocketDisconnected(Notification n)
 	{
 		isSocketDisconnected = true;
-		// The poll runs from an enumerator, which only StopAllCoroutines stops; the flag is cleared
+		// The poll was started from an enumerator, so stopping it by name does nothing; the flag is cleared
 		// so the lobby reply after the reconnect starts it again.
 		StopAllCoroutines ();
 		isLobbyGetterCoroutineExecuting = false;
