@@ -121,12 +121,13 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 		{
 			IsConnected = true;			
 			IsMultipleConnections = false;
+			isDisconnectManual = false;
 			NotificationCenter.Instance.PostNotification(this, OKConstants.NotificationType.SocketConnected);
 		};
 
 		// The payload is decoded as UTF-8 before parsing. Any exception thrown while parsing or
-		// inside a notification handler is caught here and the message is dropped, so the socket
-		// keeps receiving.
+		// inside a notification handler is caught and logged here and the message is dropped, so
+		// the socket keeps receiving.
 		ws.OnMessage += (sender, e) =>
 		{
 			try
@@ -135,8 +136,9 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
                 string message = Encoding.UTF8.GetString(data);
                 ParseMessage(message);
             }
-            catch (Exception)
+            catch (Exception ex)
 			{
+				Debug.LogWarning(ex);
 			}
 		};
 
@@ -148,13 +150,14 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 
 		// Closes that arrive before OnOpen ever fired are ignored, so failed attempts are retried
 		// only by the Connect loop. Closes not started by a manual disconnect post
-		// SocketDisconnected, which Reconnect handles. IsConnected is cleared only after that
-		// notification is posted.
+		// SocketDisconnected, which Reconnect handles. IsConnected is cleared before that
+		// notification is posted, so Reconnect's Connect loop does not take the link for open.
 		ws.OnClose += (sender, e) =>
 		{
 			if (!IsConnected)
 				return;
 			
+			IsConnected = false;
 			if (!isDisconnectManual)
             {
                 ws.Close();
@@ -162,8 +165,6 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
                 // server-forced session takeover from a dropped link.
                 NotificationCenter.Instance.PostNotification(this, OKConstants.NotificationType.SocketDisconnected, IsMultipleConnections);
 			}
-			
-			IsConnected = false;
 		};
 
 		StartCoroutine(Connect());

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -157,12 +159,75 @@ public class LaunchLoginTests
             player.Boot();
             Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
 
+            // A tap on a notification, then a logout and a new sign-in: that login still reaches the main scene.
+            player.Execute("wait 0.3");
+            UTNotifications.Manager.Instance.Click(new UTNotifications.ReceivedNotification("", "", 0, new Dictionary<string, string> { ["type"] = "shop" }, "", 0));
             player.Execute("call MainSceneController.ShowSettings");
             Assert.NotNull(GameObject.Find("LogoutButton"));
             player.Execute("call SettingsPanel.OnFBLogoutClick");
 
             Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
             Assert.False(UserManager.Instance.IsRegistered());
+            player.Execute("wait 0.3");
+            player.Execute("call RegisterSceneController.RegisterWithFacebook");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene", Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void AFailedVersionCheckIsSentAgainUntilItAnswers()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { Unavailable = { "/version" } }))
+        {
+            Play.FreshWorld();
+            var player = new Runner();
+            player.Boot();
+            Assert.True(player.RunFrames(() => LaunchManager.Instance.isBundleLoaded, Play.Timeout));
+            player.Execute("wait 1");
+            Assert.Equal("LaunchScene", Engine.ActiveScene);
+
+            server.Do(s => s.Settings.Unavailable.Clear());
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void BackFromABriefPauseWhosePortRequestFailedTheSocketLogsInAgain()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Sevgi", out User user);
+            player.Execute("pause");
+            server.Do(s => s.Settings.Unavailable.Add("/port"));
+            player.Execute("resume");
+            player.Execute("wait 1");
+            Assert.False(WSAPI.Instance.IsConnected);
+
+            server.Do(s => s.Settings.Unavailable.Clear());
+            Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Play.Timeout));
+        }
+    }
+
+    [Fact]
+    public void AfterTheSwitchToAFacebookAccountADroppedSocketIsConnectedAgain()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            server.Do(s => s.NewUser("Yerel").FbId = Facebook.Unity.LocalFacebookUser.Id);
+            Facebook.Unity.FB.LogOut();
+            Runner player = Play.BootToMain(server, "Sevgi", out User user);
+            player.Execute("call MainSceneController.ShowSettings");
+            player.Execute("wait 0.5");
+            player.Execute("call SettingsPanel.OnFBConnectClick");
+            Assert.True(player.RunFrames(() => Shows(player, "Facebook İle Bağlan"), Play.Timeout));
+            player.Execute("click yesButton");
+            Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn && ProfileViewModel.Instance.MyProfile.Name == "Yerel", Play.Timeout));
+
+            // Past the connect loop's 3 s retry, the server drops the link.
+            player.Execute("wait 4");
+            server.Do(s => s.Sessions.ToList().ForEach(session => session.Close()));
+            Assert.True(player.RunFrames(() => !WSAPI.Instance.IsConnected, Play.Timeout));
+            Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Play.Timeout));
         }
     }
 

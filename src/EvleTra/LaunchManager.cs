@@ -97,7 +97,9 @@ namespace EvleTra
                                 userId = Singleton<UserManager>.Instance.Credentials.UserId;
                             }
                             // Resets the server fields so the URL getters use the defaults until
-                            // the new port reply arrives.
+                            // the new port reply arrives. A failed request runs this resume again,
+                            // since ReachabilityChanged, which PortReceivedError posts to, is no
+                            // longer subscribed after login.
                             SSLEnabled = true;
                             Host = string.Empty;
                             Port = string.Empty;
@@ -120,7 +122,7 @@ namespace EvleTra
                                     ShowCount = data.Value<bool>("show_count");
                                     Singleton<WSAPI>.Instance.ConnectToSocket();
                                 }
-                            }, PortReceivedError);
+                            }, error => OnApplicationPause(false));
                         }
                     }else{
                         Singleton<SceneManager>.Instance.GotoLaunchScene();
@@ -202,6 +204,9 @@ namespace EvleTra
             else if(clickedNotificationData != null)
             {
                 Debug.Log("NOTIFICATION EXISTS!");
+                // Used once: the player goes on to the main scene, and later logins route as usual.
+                clickedNotificationData = null;
+                Singleton<SceneManager>.Instance.GotoMainScene();
             }
             else
             {
@@ -355,6 +360,8 @@ namespace EvleTra
                 }
             }, (string str) =>
             {
+                // A failed check is sent again, as the port and config errors are.
+                BeginLoginProcess();
             });
         }
 

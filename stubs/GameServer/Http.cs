@@ -23,6 +23,20 @@ namespace GameServer
 
         public static void Map(WebApplication app, ServerState state)
         {
+            app.Use(async (ctx, next) =>
+            {
+                bool unavailable;
+                lock (state)
+                {
+                    unavailable = state.Settings.Unavailable.Contains(ctx.Request.Path.Value);
+                }
+                if (unavailable)
+                {
+                    await Write(ctx, Error(503, "unavailable"));
+                    return;
+                }
+                await next();
+            });
             Get(app, state, "/port", (q, u) => new JsonObject
             {
                 ["maintenance"] = state.Settings.Maintenance, ["ssl_enabled"] = true, ["host"] = "game-api.example", ["port"] = state.Settings.ApiPort,

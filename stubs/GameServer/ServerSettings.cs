@@ -32,6 +32,8 @@ namespace GameServer
         /// <summary>Banned accounts, by user id or username.</summary>
         public List<string> Banned { get; set; } = new List<string>();
         public int BanDays { get; set; } = 7;
+        /// <summary>HTTP paths (e.g. /version) that answer 503, as a server failing them would.</summary>
+        public List<string> Unavailable { get; set; } = new List<string>();
         /// <summary>get_leaderboard answers an error while the league is being rebuilt.</summary>
         public bool LeagueRebuilding { get; set; }
         /// <summary>When the league ends (e.g. 2026-12-14T09:30:00Z): the top three of each league get their reward, and the next league ends a week later. Default: the end of the coming Monday (UTC).</summary>
