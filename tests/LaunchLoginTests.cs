@@ -205,6 +205,12 @@ public class LaunchLoginTests
 
             server.Do(s => s.Settings.Unavailable.Clear());
             Assert.True(player.RunFrames(() => RegisterLoginManager.Instance.isLoggedIn, Play.Timeout));
+
+            // Back again while the servers are in maintenance: the launch scene shows its alert.
+            player.Execute("pause");
+            server.Do(s => s.Settings.Maintenance = true);
+            player.Execute("resume");
+            Assert.True(player.RunFrames(() => Engine.ActiveScene == "LaunchScene" && Shows(player, "BAKIM UYARISI"), Play.Timeout));
         }
     }
 

@@ -109,7 +109,8 @@ namespace EvleTra
                                 if (isMaintenance)
                                 {
                                     Singleton<SceneManager>.Instance.GotoLaunchScene();
-                                    ShowMaintenanceAlert();
+                                    // Shown once the launch scene is in; this scene's window goes with it.
+                                    UnityThreadHelper.Dispatcher.Dispatch(ShowMaintenanceAlert);
                                 }
                                 else
                                 {
