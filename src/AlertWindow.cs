@@ -53,8 +53,8 @@ public class AlertWindow : MonoBehaviour
         return alertWindow;
     }
 
-    // Use this for initialization
-    void Start () 
+    // Hidden as soon as it is made, so a Show in the same frame keeps it open.
+    void Awake () 
     {
         gameObject.SetActive(false);
     }
@@ -84,23 +84,23 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         // The same buttons are reused, so old runtime listeners are cleared first; without this,
-        // actions from earlier alerts would stack up and run again. The caller's action is added
-        // before ClosePanel, so it runs first.
+        // actions from earlier alerts would stack up and run again. ClosePanel is added before the
+        // caller's action, so an alert that the action opens on this shared window stays open.
         GemConvertYes.onClick.RemoveAllListeners();
+        GemConvertYes.onClick.AddListener(ClosePanel);
         if (yesAction != null)
         {
             GemConvertYes.onClick.AddListener(yesAction);
         }
-        GemConvertYes.onClick.AddListener(ClosePanel);
         // The "" + makes the result a string for the label.
         GemConvertYesText.text = "" + requiredGem.FormatTR();
 
         GemConvertCancel.onClick.RemoveAllListeners();
+        GemConvertCancel.onClick.AddListener(ClosePanel);
         if (noAction != null)
         {
             GemConvertCancel.onClick.AddListener(noAction);
         }
-        GemConvertCancel.onClick.AddListener(ClosePanel);
 
         yesButton.gameObject.SetActive(false);
         noButton.gameObject.SetActive(false);
@@ -125,21 +125,21 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (yesAction != null)
         {
             yesButton.onClick.AddListener(yesAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         // Fixed labels, unlike ShowCustomAlertWithTwoButton, which takes them from the caller.
         yesButtonText.text = "EVET";
         noButtonText.text = "HAYIR";
 
         noButton.onClick.RemoveAllListeners();
+        noButton.onClick.AddListener(ClosePanel);
         if (noAction != null)
         {
             noButton.onClick.AddListener(noAction);
         }
-        noButton.onClick.AddListener(ClosePanel);
 
         yesButton.gameObject.SetActive(true);
         noButton.gameObject.SetActive(true);
@@ -163,11 +163,11 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (okAction != null)
         {
             yesButton.onClick.AddListener(okAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         yesButtonText.text = "TAMAM";
 
         yesButton.gameObject.SetActive(true);
@@ -192,19 +192,19 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (okAction != null)
         {
             yesButton.onClick.AddListener(okAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         yesButtonText.text = "TAMAM";
 
         cancelButton.onClick.RemoveAllListeners();
+        cancelButton.onClick.AddListener(ClosePanel);
         if (cancelAction != null)
         {
             cancelButton.onClick.AddListener(cancelAction);
         }
-        cancelButton.onClick.AddListener(ClosePanel);
 
         yesButton.gameObject.SetActive(true);
         noButton.gameObject.SetActive(false);
@@ -229,19 +229,19 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (yesAction != null)
         {
             yesButton.onClick.AddListener(yesAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         yesButtonText.text = button1Text;
 
         noButton.onClick.RemoveAllListeners();
+        noButton.onClick.AddListener(ClosePanel);
         if (noAction != null)
         {
             noButton.onClick.AddListener(noAction);
         }
-        noButton.onClick.AddListener(ClosePanel);
         noButtonText.text = button2Text;
 
         yesButton.gameObject.SetActive(true);
@@ -266,11 +266,11 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (okAction != null)
         {
             yesButton.onClick.AddListener(okAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         yesButtonText.text = button1Text;
 
         yesButton.gameObject.SetActive(true);
@@ -295,19 +295,19 @@ public class AlertWindow : MonoBehaviour
         description.text = descriptionStr;
 
         yesButton.onClick.RemoveAllListeners();
+        yesButton.onClick.AddListener(ClosePanel);
         if (okAction != null)
         {
             yesButton.onClick.AddListener(okAction);
         }
-        yesButton.onClick.AddListener(ClosePanel);
         yesButtonText.text = button1Text;
 
         cancelButton.onClick.RemoveAllListeners();
+        cancelButton.onClick.AddListener(ClosePanel);
         if (cancelAction != null)
         {
             cancelButton.onClick.AddListener(cancelAction);
         }
-        cancelButton.onClick.AddListener(ClosePanel);
 
         yesButton.gameObject.SetActive(true);
         noButton.gameObject.SetActive(false);
@@ -336,20 +336,20 @@ public class AlertWindow : MonoBehaviour
 
 
         fbButton.onClick.RemoveAllListeners();
+        fbButton.onClick.AddListener(ClosePanel);
         if (fbAction != null)
         {
             fbButton.onClick.AddListener(fbAction);
         }
-        fbButton.onClick.AddListener(ClosePanel);
 
         fbButtonText.text = button1Text;
 
         cancelButton.onClick.RemoveAllListeners();
+        cancelButton.onClick.AddListener(ClosePanel);
         if (cancelAction != null)
         {
             cancelButton.onClick.AddListener(cancelAction);
         }
-        cancelButton.onClick.AddListener(ClosePanel);
 
         yesButton.gameObject.SetActive(false);
         noButton.gameObject.SetActive(false);
@@ -381,6 +381,8 @@ public class AlertWindow : MonoBehaviour
         gameObject.GetComponent<Image>().CrossFadeAlpha(0.0f, 0.0f, false);
         gameObject.GetComponent<Image>().CrossFadeAlpha(0.15f, 0.2f, false);
         Container.transform.position = new Vector2(Screen.width / 2, Screen.height * 1.5f);
+        // An exit tween still running is cancelled, so its clean-up does not hide this alert.
+        LeanTween.cancel(tweenId);
         // The id is kept so ExitAnimation can cancel this tween before starting its own.
         tweenId = LeanTween.moveY(Container.gameObject, Screen.height / 2, 0.5f)
             .setEase(LeanTweenType.easeOutBack).id;

@@ -24,8 +24,7 @@ public class RegisterSceneController : EvleTra.SceneController
 		base.Start();
 
 		GameAnalyticsManager.Instance.TrackDesignEvent ("Funnel:FirstSession:RegisterScene");
-		// Made here as in the other scenes, so that its Start, which hides it, runs before the
-		// first alert of this scene.
+		// Made here as in the other scenes.
 		AlertWindow.Instance ();
 		Girl.sprite = AssetBundleManager.Instance.GetSprite("okey_girl");
 		Girl.gameObject.SetActive (true);
@@ -52,8 +51,8 @@ public class RegisterSceneController : EvleTra.SceneController
 
 		GameAnalyticsManager.Instance.TrackDesignEvent ("Funnel:FBRegister:Start");
 		showOverlay();
-		// Only the error callback hides the overlay. A successful registration keeps it visible
-		// until login moves the player on.
+		// A successful registration keeps the overlay visible until login moves the player on; a
+		// false result or the error callback hides it, so the player can tap again.
 		RegisterLoginManager.Instance.RegisterAsFacebook(delegate(bool result)
 			{
 				if (result)
@@ -63,6 +62,7 @@ public class RegisterSceneController : EvleTra.SceneController
 					RegisterLoginManager.Instance.StartLoginProcess();
 
 				} else {
+					hideOverylay();
 					return;
 				}
 			},

@@ -230,6 +230,25 @@ public class TablesTests
     }
 
     [Fact]
+    public void AnInvitationToATableThePlayerCannotAffordOffersTheShopAndTheOfferStays()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings { BotDelayMs = 300, TableBots = 0 }))
+        {
+            Runner player = Boot(server, "Ece", out User user, u => { u.Coin = 0; u.Gem = 0; });
+            server.Do(s => s.InviteToTable(s.FindUser("1002"), user));
+            Assert.True(player.RunFrames(() => Shows(player, "DAVET"), Play.Timeout));
+            player.Execute("click yesButton");
+
+            // The answer comes while the invitation's window is still sliding out.
+            Assert.True(player.RunFrames(() => Shows(player, "YETERSİZ ALTIN"), Play.Timeout));
+            player.Execute("wait 0.6");
+            Assert.True(Shows(player, "YETERSİZ ALTIN"));
+            player.Execute("click yesButton");
+            Assert.True(player.RunFrames(() => GameObject.Find("ShopPanel(Clone)") != null, Play.Timeout));
+        }
+    }
+
+    [Fact]
     public void AfterADroppedConnectionThePlayerIsBackAtTheSameSeat()
     {
         using (ServerHandle server = Server.Start(new ServerSettings { BotDelayMs = 300, TableBots = 1 }))
