@@ -75,7 +75,9 @@ public class ContactPanel : MonoBehaviour
         body += "\n___________________________________\n";
         body = body.Trim().EscapeURL();
         Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
-        // Send destroys the panel directly, leaving instance and IsSceneActive as they are.
+        // Send destroys the panel directly; the scene underneath is marked active again as Close
+        // does.
+        SceneManager.Instance.IsSceneActive = true;
         Destroy(gameObject);
     }
 

@@ -327,8 +327,8 @@ public class MainSceneController : SceneController
 				}
 
 				// Whole seconds left until Campaign.EndsAt, a Unix timestamp in seconds, measured
-				// against the device clock.
-				double diff = Campaign.EndsAt - Math.Floor ((DateTime.Now - EPOCH_DATE).TotalSeconds);
+				// against the device clock in UTC.
+				double diff = Campaign.EndsAt - Math.Floor ((DateTime.UtcNow - EPOCH_DATE).TotalSeconds);
 				if (diff > 0) {
 
 					// Shows whole days, then whole hours, then mm:ss. Example: 90061 s gives "1

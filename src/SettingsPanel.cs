@@ -45,8 +45,8 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
         }
 
         base.Start();
-        // The scene is marked inactive while the popup is open and set active again in
-        // cleanUpAfterExitAnim.
+        // The scene is marked inactive while the popup is open (Show marks it again on a reopen)
+        // and set active again in cleanUpAfterExitAnim.
         SceneManager.Instance.IsSceneActive = false;
         GameAnalyticsManager.Instance.TrackDesignEvent("PageView:" + this.GetType().Name);
 
@@ -142,6 +142,7 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
         if (isActiveAndEnabled == false)
         {
             gameObject.SetActive(true);
+            SceneManager.Instance.IsSceneActive = false;
             StartAnimation();
         }
 
@@ -169,10 +170,9 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
             {
                 if(divider.name == "rowDivider")
                 {
-                    // Switching back to normal resets the sprite but not the 0.35 alpha set for
-                    // VIP.
+                    // Switching back to normal resets the sprite and the 0.35 alpha set for VIP.
                     divider.GetComponent<Image>().sprite = NormalDivider;
-                   
+                    divider.GetComponent<Image>().color = Color.white;
                 }
             }
 

@@ -80,9 +80,8 @@ public class SpecialOfferPanel : TELSAREXBaseMonoBehaviour
         base.Update();
         if (Campaign != null)
         {
-            // EndsAt is in Unix seconds, but DateTime.Now is local time, so the countdown shifts
-            // by the device's UTC offset.
-            double endDate = Campaign.EndsAt - Math.Floor((DateTime.Now - EPOCH_DATE).TotalSeconds);
+            // EndsAt is in Unix seconds, so it is measured against the device clock in UTC.
+            double endDate = Campaign.EndsAt - Math.Floor((DateTime.UtcNow - EPOCH_DATE).TotalSeconds);
             if (endDate > 0)
             {
                 string result = string.Empty;

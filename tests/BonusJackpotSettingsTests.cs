@@ -170,6 +170,26 @@ public class BonusJackpotSettingsTests
     }
 
     [Fact]
+    public void TheSettingsOpenedASecondTimeStillKeepTheBackKeyToThemselves()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Boot(server, Play.StoreGuest(server, "Ayla"));
+            player.Execute("call MainSceneController.ShowSettings");
+            player.Execute("wait 0.6");
+            player.Execute("call SettingsPanel.OnCloseClick");
+            Assert.True(player.RunFrames(() => !Main.SettingsPopup.gameObject.activeInHierarchy, Play.Timeout));
+            Assert.True(SceneManager.Instance.IsSceneActive);
+
+            player.Execute("call MainSceneController.ShowSettings");
+            player.Execute("wait 0.6");
+            Assert.False(SceneManager.Instance.IsSceneActive);
+            player.Execute("key Escape");
+            Assert.DoesNotContain("OYUNU KAPAT", player.Execute("screen"));
+        }
+    }
+
+    [Fact]
     public void TheJackpotValuesReachTheMainSceneAndACruiseWinnerIsAnnounced()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))

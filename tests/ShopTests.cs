@@ -140,6 +140,36 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheSpecialOfferCountsDownToItsEndOnADeviceOutsideUtc()
+    {
+        using (ServerHandle server = Server.Start(new ServerSettings()))
+        {
+            Runner player = Play.BootToMain(server, "Cem", out User user);
+            MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
+            Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+            double left = ShopManager.Instance.GetCampaign().EndsAt - Math.Floor((DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                // The offer ends 24 to 48 hours from now; the zone is one where a clock read as UTC
+                // would show another day or hour count.
+                Environment.SetEnvironmentVariable("TZ", left >= 36 * 3600 ? "Etc/GMT+12" : "Etc/GMT-14");
+                TimeZoneInfo.ClearCachedData();
+                player.Execute("call MainSceneController.ShowSpecialOffer");
+                player.Frame();
+                int days = (int)(left / 86400), hours = (int)(left % 86400 / 3600);
+                Assert.Equal(days + " GÜN", main.RemainingText.text);
+                Assert.StartsWith(days + " gün " + (hours > 0 ? hours + " saat " : ""), UnityEngine.Object.FindObjectOfType<SpecialOfferPanel>().RemainingText.text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+    }
+
+    [Fact]
     public void TheShopRefusesLowLevelVipOnlyAndUnaffordableProductsWithoutAskingTheServer()
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
