@@ -145,6 +145,35 @@ public class SocialTests
     }
 
     [Fact]
+    public void ARewardShareWhoseImageUploadFailsTakesItsSpinnerAway()
+    {
+        using (ServerHandle server = Start())
+        {
+            Play.FreshWorld();
+            User user = null;
+            server.Do(s =>
+            {
+                user = s.NewUser("Yerel");
+                user.FbId = LocalFacebookUser.Id;
+                s.Users.Values.First(x => x.IsBot).Xp = 1000000;
+                user.Xp = 999999;
+                s.Settings.LeagueEndsAt = DateTime.UtcNow;
+                s.Settings.Unavailable.Add("/upload_image");
+            });
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { bool ended = false; server.Do(s => ended = user.LeaderboardReward != null); return ended; }, Play.Timeout));
+            UserManager.Instance.Credentials = new Credentials { LoginType = OKConstants.LoginType.Facebook, Credential1 = LocalFacebookUser.Id, Credential2 = "belirteç" };
+            var player = new Runner();
+            player.Boot();
+            LeaderboardRewardPrefab reward = Shown<LeaderboardRewardPrefab>(player);
+            Assert.True(player.RunFrames(() => reward.RankText.text == "2.", Play.Timeout));
+
+            player.Execute("call LeaderboardRewardPrefab.Share");
+            Assert.NotNull(Shown<SceneActivityIndicator>(player));
+            Assert.True(player.RunFrames(() => UnityEngine.Object.FindObjectOfType<SceneActivityIndicator>() == null, Play.Timeout));
+        }
+    }
+
+    [Fact]
     public void AFriendRequestLightsTheBadgeAndIsAcceptedInTheFriendsCenter()
     {
         using (ServerHandle server = Start())

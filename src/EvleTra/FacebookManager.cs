@@ -142,6 +142,7 @@ namespace EvleTra{
 					Debug.LogWarning("https://images.example/tmpimg/"+fileName+".jpg");
 				}
 			},delegate(string str) {
+				hideOverylay();
 				Debug.Log(str);
 			});
 		}
@@ -197,6 +198,7 @@ namespace EvleTra{
 					return;
 				overlay.gameObject.SetActive(false);
 				overlay.gameObject.transform.SetParent(null);
+				Destroy(overlay.gameObject);
 				overlay = null;
 		}
     }
