@@ -66,6 +66,13 @@ namespace EvleTra
 		platformSuffix = "_ios";
 #endif
 
+            // A bundle already loaded (an older version) is unloaded first: a bundle with the same
+            // files cannot load beside it. Sprites already taken from it stay.
+            if (bundle != null)
+            {
+                bundle.Unload(false);
+            }
+
             // Start the download
             download = UnityWebRequest.GetAssetBundle(string.Format("https://cdn.example/ok/giftsassetbundle{0}.bundle?v={1}",
                                                             platformSuffix, ConfigManager.Instance.AssetBundleVersion),
@@ -86,10 +93,14 @@ namespace EvleTra
                                                       }
                                                       );
             
+                download.Dispose();
+                download = null;
                 yield break;
             }
 
             bundle = ((DownloadHandlerAssetBundle)download.downloadHandler).assetBundle;
+            download.Dispose();
+            download = null;
             version = ConfigManager.Instance.AssetBundleVersion;
             UnityThreadHelper.Dispatcher.Dispatch(() =>
                                                   {

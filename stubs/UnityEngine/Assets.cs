@@ -164,5 +164,8 @@ namespace UnityEngine
         public bool Contains(string name) => names.Contains(name);
 
         public T LoadAsset<T>(string name) where T : Object => Contains(name) ? (T)Resources.Blank(typeof(T), name) : null;
+
+        /// <summary>The bundle is gone (equals null); assets already loaded stay.</summary>
+        public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
     }
 }

@@ -139,6 +139,11 @@ namespace UnityEngine.Networking
             downloadHandler.exchange = exchange;
             return new AsyncOperation { done = () => exchange.done };
         }
+
+        /// <summary>Releases the request; nothing native is held here.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>What a request does with the bytes it receives.</summary>
