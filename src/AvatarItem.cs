@@ -45,9 +45,7 @@ public class AvatarItem : TELSAREXBaseMonoBehaviour {
 	}
 
 	public void ResetRotateObj() {
-		// Clears x, y and z but keeps the old w, so the result is not unit length unless w was
-		// already ±1.
-		gameObject.transform.rotation = new Quaternion (0, 0, 0, gameObject.transform.rotation.w);
+		gameObject.transform.rotation = Quaternion.identity;
 	}
 
 

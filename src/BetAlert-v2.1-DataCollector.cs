@@ -108,6 +108,8 @@ public class OKHTTPAPI : MonoBehaviour
 		    request.successCallBack(www.text);
 	    else
 		    request.failureCallBack(www.text);
+	    // The per-request object has done its work.
+	    Destroy(request.gameObject);
     }
 
 	public static void PostHTTPRequest(string url, WWWForm form, Action<object> success, Action<object> failure)
@@ -136,5 +138,6 @@ public class OKHTTPAPI : MonoBehaviour
 			request.successCallBack(www.text);
 		else
 			request.failureCallBack(www.text);
+		Destroy(request.gameObject);
 	}
 }

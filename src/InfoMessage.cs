@@ -30,7 +30,8 @@ public class InfoMessage : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-	    // Any left click inside the notice's rect runs ClickAction first and then closes it.
+	    // Any left click inside the notice's rect runs ClickAction first and then closes it;
+	    // Close clears ClickAction, so it runs once.
 	    if (Input.GetMouseButtonDown(0) && RectTransformUtility.RectangleContainsScreenPoint(gameObject.GetComponent<RectTransform>(), Input.mousePosition))
 	    {
 	        if (ClickAction != null)
@@ -81,6 +82,8 @@ public class InfoMessage : MonoBehaviour
 
 	public void Close()
 	{
+	    // A notice on its way out no longer runs its action when tapped again.
+	    ClickAction = null;
         LeanTween.moveX(gameObject, -width, 0.4f).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
 	    {
 	        if(this == null || gameObject == null) 

@@ -106,6 +106,8 @@ public class NickInputPanel : MonoBehaviour
 
         RectTransform rtrans = Container.GetComponent<RectTransform>();
         rtrans.anchoredPosition = new Vector2(rtrans.anchoredPosition.x, this.CanChange ? -20 : -370);
+        // The backdrop faded out by ExitAnimation is shown again on every reopen.
+        gameObject.GetComponent<Image>().CrossFadeAlpha(1f, 0f, false);
         gameObject.SetActive(true);
     }
 
@@ -118,11 +120,11 @@ public class NickInputPanel : MonoBehaviour
         AudioManager.Instance.PlaySound(OKConstants.AudioType.UIButton);
         string s = inputField.text;
         s = s.Trim();
-        // Whitespace-only input is rejected, but the untrimmed text is what gets passed on.
+        // Whitespace-only input is rejected, and the trimmed text is what gets passed on.
         // delegateAction must already be set before this runs.
         if (!String.IsNullOrEmpty(s))
         {
-            delegateAction(inputField.text);
+            delegateAction(s);
         }
     }
 
