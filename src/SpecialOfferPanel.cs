@@ -80,9 +80,8 @@ public class SpecialOfferPanel : TELSAREXBaseMonoBehaviour
         base.Update();
         if (Campaign != null)
         {
-            // EndsAt is in Unix seconds on the server clock; timestampDelta moves it to the local
-            // clock that DateTime.Now counts.
-            double endDate = Campaign.EndsAt + SettingsManager.Instance.timestampDelta - Math.Floor((DateTime.Now - EPOCH_DATE).TotalSeconds);
+            // EndsAt is in Unix seconds, so it is measured against the device clock in UTC.
+            double endDate = Campaign.EndsAt - Math.Floor((DateTime.UtcNow - EPOCH_DATE).TotalSeconds);
             if (endDate > 0)
             {
                 string result = string.Empty;

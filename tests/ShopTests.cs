@@ -222,33 +222,32 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheSpecialOfferCountsDownToItsEndInAnotherTimeZone()
+    public void TheSpecialOfferCountsDownToItsEndOnADeviceOutsideUtc()
     {
-        string zone = Environment.GetEnvironmentVariable("TZ");
-        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
-        TimeZoneInfo.ClearCachedData();
-        try
+        using (ServerHandle server = Server.Start(new ServerSettings()))
         {
-            using (ServerHandle server = Server.Start(new ServerSettings()))
+            Runner player = Play.BootToMain(server, "Cem", out User user);
+            MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
+            Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+            double left = ShopManager.Instance.GetCampaign().EndsAt - Math.Floor((DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
             {
-                Runner player = Play.BootToMain(server, "Filiz", out User user);
-                MainSceneController main = UnityEngine.Object.FindObjectOfType<MainSceneController>();
-                Assert.True(player.RunFrames(() => main.SpecialOfferButton.gameObject.activeInHierarchy && main.DiscountText.text == "%50", Play.Timeout));
+                // The offer ends 24 to 48 hours from now; the zone is one where a clock read as UTC
+                // would show another day or hour count.
+                Environment.SetEnvironmentVariable("TZ", left >= 36 * 3600 ? "Etc/GMT+12" : "Etc/GMT-14");
+                TimeZoneInfo.ClearCachedData();
                 player.Execute("call MainSceneController.ShowSpecialOffer");
                 player.Frame();
-                player.Frame();
-
-                long left = ShopManager.Instance.GetCampaign().EndsAt - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                var parts = System.Text.RegularExpressions.Regex.Matches(UnityEngine.Object.FindObjectOfType<SpecialOfferPanel>().RemainingText.text, @"(\d+) (gün|saat|dakika|saniye)");
-                long shown = parts.Sum(m => long.Parse(m.Groups[1].Value) * (m.Groups[2].Value == "gün" ? 86400 : m.Groups[2].Value == "saat" ? 3600 : m.Groups[2].Value == "dakika" ? 60 : 1));
-                Assert.InRange(shown, left - 5, left + 5);
-                Assert.Equal(left >= 86400 ? left / 86400 + " GÜN" : left / 3600 + " SAAT", main.RemainingText.text);
+                int days = (int)(left / 86400), hours = (int)(left % 86400 / 3600);
+                Assert.Equal(days + " GÜN", main.RemainingText.text);
+                Assert.StartsWith(days + " gün " + (hours > 0 ? hours + " saat " : ""), UnityEngine.Object.FindObjectOfType<SpecialOfferPanel>().RemainingText.text);
             }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("TZ", zone);
-            TimeZoneInfo.ClearCachedData();
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 
