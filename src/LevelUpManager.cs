@@ -51,14 +51,7 @@ public class LevelUpManager : Singleton<LevelUpManager>
             }else{
                 // With an unlock image, the panel is built once the image loads; if it fails, the
                 // panel is built without it.
-                Singleton<Assets.Scripts.APIs.HTTPAPI>.Instance.LoadImage(Singleton<ShopManager>.Instance.GetUnlockedItemImageURL(), SetSprite, (string s) =>
-                {
-                    Canvas current = FindObjectOfType(typeof(Canvas)) as Canvas;
-                    if (this != null && this.gameObject != null && current != null)
-                    {
-                        Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), current.transform, false);
-                    }
-                });
+                Singleton<Assets.Scripts.APIs.HTTPAPI>.Instance.LoadImage(Singleton<ShopManager>.Instance.GetUnlockedItemImageURL(), SetSprite, (string s) => SetSprite(null));
             }
         }   
     }
@@ -71,8 +64,12 @@ public class LevelUpManager : Singleton<LevelUpManager>
         if (canvas != null)
         {
             LevelUpPanel panel = Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), canvas.transform, false);
-            panel.SetImage(sprite);
-            panel.SetUnlockText("YENİ SET AÇILDI!");
+            // With no image (its load failed) the panel shows no unlocked set.
+            if (sprite != null)
+            {
+                panel.SetImage(sprite);
+                panel.SetUnlockText("YENİ SET AÇILDI!");
+            }
         }    
     }
 
