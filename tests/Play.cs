@@ -52,10 +52,14 @@ static class Play
         return printed.ToString();
     }
 
-    /// <summary>Boots the player with a stored guest and runs it until the main scene has the profile.</summary>
-    public static Runner BootToMain(ServerHandle server, string name, out User user)
+    /// <summary>
+    /// Boots the player with a stored guest (arranged on the server first, if asked) and runs it
+    /// until the main scene has the profile.
+    /// </summary>
+    public static Runner BootToMain(ServerHandle server, string name, out User user, Action<User> arrange = null)
     {
-        user = StoreGuest(server, name);
+        User stored = user = StoreGuest(server, name);
+        server.Do(s => arrange?.Invoke(stored));
         var player = new Runner();
         player.Boot();
         if (!player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Timeout))

@@ -128,15 +128,11 @@ public class ShopTests
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
         {
-            User user = Play.StoreGuest(server, "Emel");
-            server.Do(s =>
+            Runner player = Play.BootToMain(server, "Emel", out User user, u =>
             {
-                user.Coin = 25000;
-                user.Xp = User.LevelStart(3);
+                u.Coin = 25000;
+                u.Xp = User.LevelStart(3);
             });
-            var player = new Runner();
-            player.Boot();
-            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
             OpenShop(player);
 
             Shown<ShopItemsItem>(i => i.localizedTitle, "Usta Seti").BuyItem();
@@ -152,15 +148,11 @@ public class ShopTests
     {
         using (ServerHandle server = Server.Start(new ServerSettings()))
         {
-            User user = Play.StoreGuest(server, "Ece");
-            server.Do(s =>
+            Runner player = Play.BootToMain(server, "Ece", out User user, u =>
             {
-                user.Coin = 10050;
-                user.Gem = 1050;
+                u.Coin = 10050;
+                u.Gem = 1050;
             });
-            var player = new Runner();
-            player.Boot();
-            Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
             ShopPanel shop = OpenShop(player);
             Assert.Equal("10.050", shop.coinText.text);
 

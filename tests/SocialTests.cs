@@ -36,6 +36,17 @@ public class SocialTests
         return Enumerable.Range(-10, 30).First(i => SceneManager.Instance.AmIOnTop(i));
     }
 
+    /// <summary>A new player registers with Facebook and reaches the main scene with the profile.</summary>
+    static Runner RegisterWithFacebook()
+    {
+        var player = new Runner();
+        player.Boot();
+        Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
+        player.Execute("call RegisterSceneController.RegisterWithFacebook");
+        Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+        return player;
+    }
+
     static string[] Names(string screen, string label)
     {
         return screen.Split('\n').Where(l => l.TrimStart().StartsWith(label + " \"") && !l.EndsWith("\"\"")).Select(l => l.Trim().Substring(label.Length + 2).TrimEnd('"')).ToArray();
@@ -115,11 +126,7 @@ public class SocialTests
             LocalFacebookUser.Friends.Add(new System.Collections.Generic.KeyValuePair<string, string>("200000000000002", "Deniz Ak"));
             try
             {
-                var player = new Runner();
-                player.Boot();
-                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
-                player.Execute("call RegisterSceneController.RegisterWithFacebook");
-                Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+                Runner player = RegisterWithFacebook();
 
                 player.Execute("call MainSceneController.GotoLeaderboard");
                 LeaderBoard board = Shown<LeaderBoard>(player);
@@ -275,11 +282,7 @@ public class SocialTests
             Play.FreshWorld();
             try
             {
-                var player = new Runner();
-                player.Boot();
-                Assert.True(player.RunFrames(() => Engine.ActiveScene == "RegisterLoginScene", Play.Timeout));
-                player.Execute("call RegisterSceneController.RegisterWithFacebook");
-                Assert.True(player.RunFrames(() => Engine.ActiveScene == "MainScene" && ProfileViewModel.Instance.MyProfile != null, Play.Timeout));
+                Runner player = RegisterWithFacebook();
                 player.Execute("call MainSceneController.ShowFriends");
                 Shown<FriendsCenter>(player);
 
