@@ -310,7 +310,7 @@ public class GameEndPanel : MonoBehaviour
 
         CleanupBeforeSS();
         StartCoroutine(FacebookManager.Instance.ShareScreen(type,
-                 new System.Collections.Generic.Dictionary<string, string>() { {"gold", gold.ToString() } }));
+                 new System.Collections.Generic.Dictionary<string, string>() { {"gold", gold.ToString() }, {"pot", gameOverData.PotTaken ? gameOverData.Pot.Value.ToString() : "0" } }));
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ namespace EvleTra{
 		/// <summary>
 		/// The feed post links the uploaded image by fileName, so sharing starts only inside the
 		/// upload callback. Nothing is posted if the session has ended by then. extraData must hold
-		/// the keys each post type reads (gold; rank and gem; or level), or the dictionary lookup
+		/// the keys each post type reads (gold; gold and pot; rank and gem; or level), or the dictionary lookup
 		/// throws.
 		/// </summary>
 		public void PostToWall(string fileName,byte[] fileBytes,OKConstants.FBWallPostType postType,Dictionary<string,string> extraData){
@@ -125,7 +125,7 @@ namespace EvleTra{
 						break;
 					case OKConstants.FBWallPostType.PotWon:
 						title = string.Format ("{0} Okey Atarak Bitti", ProfileViewModel.Instance.MyProfile.Name);
-						message = string.Format (gameWonTemplate, ProfileViewModel.Instance.MyProfile.Name, extraData ["gold"]);
+						message = string.Format (potWonTemplate, ProfileViewModel.Instance.MyProfile.Name, extraData ["gold"], extraData ["pot"]);
 						break;
 					case OKConstants.FBWallPostType.LeaderboardReward:
 						title = string.Format ("{0} İlk 3'e Girdi", ProfileViewModel.Instance.MyProfile.Name);
