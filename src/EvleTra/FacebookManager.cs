@@ -167,9 +167,8 @@ namespace EvleTra{
 			Texture2D screenTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
 			screenTexture.ReadPixels(new Rect (0, 0, Screen.width, Screen.height), 0, 0);
 			screenTexture.Apply();
-			double divVal = System.Convert.ToDouble(2048) / System.Convert.ToDouble(1536);
+			double divVal = 2048.0 / 1536.0;
 			float width = 960;
-			var height = width / divVal;
 			// Fits the capture inside 960x540 and keeps the aspect ratio. 1920x1080 gives both
 			// scales 0.5, so 960x540. 2048x1536 gives min(0.3516, 0.4688), so 720x540.
 			float scaleHeight = 540f / Screen.height;
@@ -187,7 +186,7 @@ namespace EvleTra{
 			// its SceneActivityIndicator component.
 			GameObject overlay = Instantiate(Resources.Load("SceneActivityIndicator")) as GameObject;
 
-				Canvas canvas = (Canvas) GameObject.FindObjectOfType (typeof(Canvas)) as Canvas;
+				Canvas canvas = GameObject.FindObjectOfType (typeof(Canvas)) as Canvas;
 
 					overlay.gameObject.transform.SetParent (canvas.transform, false);
 		}
