@@ -147,8 +147,7 @@ namespace EvleTra
             }
 			string _port = Port == string.Empty ? "9999" : Port;
             string ssl = SSLEnabled ? "s" : string.Empty;
-            string url = "http" + ssl + "://" + _host + ":" + _port + "/";
-            return url;
+            return "http" + ssl + "://" + _host + ":" + _port + "/";
         }
 
         /// <summary>
@@ -168,8 +167,7 @@ namespace EvleTra
 			}
 			string _port = Port == string.Empty ? "9999" : Port;
             string ssl = SSLEnabled ? "s" : string.Empty;
-			string url = "ws" + ssl + "://" + _host + ":" + _port + "/endpoint";
-            return url;
+			return "ws" + ssl + "://" + _host + ":" + _port + "/endpoint";
         }
 
         /// <summary>

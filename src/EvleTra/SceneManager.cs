@@ -60,7 +60,7 @@ namespace EvleTra
 
             sceneHistory.Add(sceneName);
             // History grows by one entry per load and is never trimmed.
-            currentScene = string.Empty + sceneName;
+            currentScene = sceneName;
             UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
         }
 
@@ -194,9 +194,7 @@ namespace EvleTra
                 return null;
             }
 
-            Dictionary<string, object> dic = sceneParameters[controller.GetType()];
-
-            return dic;
+            return sceneParameters[controller.GetType()];
         }
 
         /// <summary>
