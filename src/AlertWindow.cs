@@ -92,8 +92,7 @@ public class AlertWindow : MonoBehaviour
         {
             GemConvertYes.onClick.AddListener(yesAction);
         }
-        // The "" + makes the result a string for the label.
-        GemConvertYesText.text = "" + requiredGem.FormatTR();
+        GemConvertYesText.text = requiredGem.FormatTR();
 
         GemConvertCancel.onClick.RemoveAllListeners();
         GemConvertCancel.onClick.AddListener(ClosePanel);

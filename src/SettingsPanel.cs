@@ -182,11 +182,11 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
             Body.color = Color.black;
             VipHeaderDivider.SetActive(true);
 
-            var InvStr = new StringBuilder();
+            var dividerNames = new StringBuilder();
             var rowDividers = GameObject.FindGameObjectsWithTag("Divider");
             foreach (var divider in rowDividers)
             {
-                InvStr.Append(divider.name + Environment.NewLine);
+                dividerNames.Append(divider.name + Environment.NewLine);
 
                 if (divider.name == "rowDivider")
                 {   
@@ -196,7 +196,7 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
                 }
             }
 
-            Debug.LogWarning(InvStr.ToString());
+            Debug.LogWarning(dividerNames.ToString());
         }
     }
 
@@ -223,13 +223,13 @@ public class SettingsPanel : TELSAREXBaseMonoBehaviour
     public void ShowContactPanel()
     {
         this.Hide();
-        var obj = Instantiate<ContactPanel>(ContactPanelInstance, GameObject.Find("Canvas").transform, false);
+        Instantiate<ContactPanel>(ContactPanelInstance, GameObject.Find("Canvas").transform, false);
     }
 
     public void ShowAvatarPanel()
     {
         var prefab = Resources.Load<AvatarPanel>("AvatarPanel");
-        var obj = Instantiate<AvatarPanel>(prefab, GameObject.Find("Canvas").transform, false);
+        Instantiate<AvatarPanel>(prefab, GameObject.Find("Canvas").transform, false);
     }
 
     private void StartAnimation()

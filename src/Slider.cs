@@ -241,7 +241,6 @@ public class Slider : MonoBehaviour {
 		// After re-laying the panels, the view jumps back to the middle so the next swipe can go
 		// either way.
 		scrollRect.horizontalNormalizedPosition = horizontalNormalizePosition;
-		var v = scrollRect.horizontalNormalizedPosition;
 		sliderPosition.transform.position = new Vector3 (horizontalNormalizePosition, 0, 0);
 	}
 

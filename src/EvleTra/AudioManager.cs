@@ -82,7 +82,7 @@ namespace EvleTra
                 {
                     // Instantiate returns a copy of the prefab, so the asset itself is never made
                     // persistent or changed.
-                    AudioManager proto = (AudioManager)Instantiate(Resources.Load<AudioManager>("AudioManager"));
+                    AudioManager proto = Instantiate(Resources.Load<AudioManager>("AudioManager"));
                     instance = proto.GetComponent<AudioManager>();
                     // Without DontDestroyOnLoad the instance would be destroyed on scene change,
                     // and the next access would create another one.
@@ -129,9 +129,7 @@ namespace EvleTra
                 // selects the slide clips.
                 case OKConstants.AudioType.AudioCardToDeck:
                 {
-                    
-                    int sound = data;
-                    if (sound == 0)
+                    if (data == 0)
                         audios = PutToDeckSounds;
                     else
                         audios = SlideCardSounds;
