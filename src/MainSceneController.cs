@@ -27,7 +27,7 @@ public class MainSceneController : SceneController
 	public HintsPanel PotPanelHint;
 	public HintsPanel CommunityHint;	
 
-	private FriendsCenter fbf;
+	private FriendsCenter friendsCenter;
 	private AlertWindow alertWindow;
 	private Campaign Campaign;
 	/// <summary>
@@ -278,8 +278,8 @@ public class MainSceneController : SceneController
 	}
 
     void CheckFBRedirect(Notification n) {
-        bool b = (bool)n.Data;
-        if(b) {
+        bool isRedirectToFB = (bool)n.Data;
+        if(isRedirectToFB) {
             GuestRegisterWithFacebook();
         }
     }
@@ -463,7 +463,7 @@ public class MainSceneController : SceneController
 		// overwrites it.
 		tableInvitation = (TableInvitation)notification.Data;
 
-		alertWindow.ShowAlertYesNo ("DAVET", ((string)tableInvitation.Sender.Name).ToUpperTR() + " seni " + ((long)tableInvitation.Bet).FormatTR() + " altın girişli bir oyuna davet ediyor. \n Oynamak ister misin?", delegate {
+		alertWindow.ShowAlertYesNo ("DAVET", tableInvitation.Sender.Name.ToUpperTR() + " seni " + tableInvitation.Bet.FormatTR() + " altın girişli bir oyuna davet ediyor. \n Oynamak ister misin?", delegate {
 			WSAPI.Instance.JoinRoom(tableInvitation.Sender.GameState.RoomId);
 		}, null);
 	}
@@ -526,8 +526,8 @@ public class MainSceneController : SceneController
     public void ShowFriends() {
         FriendCenterNotification.gameObject.SetActive(false);
 
-        fbf = GameObject.Instantiate<FriendsCenter>(Resources.Load<FriendsCenter>("FriendsCenter"));
-        fbf.transform.SetParent(canvas.transform, false);
+        friendsCenter = GameObject.Instantiate<FriendsCenter>(Resources.Load<FriendsCenter>("FriendsCenter"));
+        friendsCenter.transform.SetParent(canvas.transform, false);
 	}
 
 	public void ShowCommunity() {

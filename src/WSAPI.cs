@@ -132,8 +132,7 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 		{
 			try
 			{
-                byte[] data = e.RawData;
-                string message = Encoding.UTF8.GetString(data);
+                string message = Encoding.UTF8.GetString(e.RawData);
                 ParseMessage(message);
             }
             catch (Exception ex)
@@ -1485,7 +1484,6 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
 	/// </summary>
 	public void ClaimBannerReward()
 	{
-        JObject data = new JObject();
         WSCommand cmd = new WSCommand("claim_banner_reward");
 		Send(cmd);
 	}
@@ -1573,7 +1571,7 @@ public class WSAPI : Assets.Scripts.BaseObjects.Singleton<WSAPI>
         data.Add("access_token", accessToken);
         // The profile is sent as parsed JSON rather than a string. Malformed text throws here
         // before anything is sent.
-        data.Add("profile", JObject.Parse(profileJson.ToString()));
+        data.Add("profile", JObject.Parse(profileJson));
 
         WSCommand cmd = new WSCommand("transform_guest_fb", data);
 		Send(cmd);
