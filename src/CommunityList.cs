@@ -90,9 +90,9 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
         this.CommunityListViewModel = ScriptableObject.CreateInstance<CommunityListViewModel>();
 		LoadingIndicator.SetActive (true);
         this.CommunityListViewModel.GetCommunity(Criteria);
-        this.CommunityListViewModel.ViewModelUpdated = new UnityAction(this.ViewModelUpdated);
-        this.CommunityListViewModel.ViewModelDataError = new UnityAction(this.ViewModelDataError);
-        FilterPanel.FilteredSearch = new UnityAction<CommunityListCriteria>(this.FilteredSearch);
+        this.CommunityListViewModel.ViewModelUpdated = this.ViewModelUpdated;
+        this.CommunityListViewModel.ViewModelDataError = this.ViewModelDataError;
+        FilterPanel.FilteredSearch = this.FilteredSearch;
     }
 
 	public void HideLoadingIndicator () {
@@ -180,7 +180,7 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 		// The completion callback checks for a destroyed object because the screen may already be
 		// gone when the tween ends.
 		instance = null;
-		LeanTween.moveX(this.gameObject, (float)Screen.width, 0.3f).setEase(LeanTweenType.easeInBack).setOnComplete(() => {
+		LeanTween.moveX(this.gameObject, Screen.width, 0.3f).setEase(LeanTweenType.easeInBack).setOnComplete(() => {
 			if(this == null || this.gameObject == null) {
 				return;
 			}
@@ -205,7 +205,7 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
         filterBGCanvasGroup.gameObject.SetActive(true);
         filterBGCanvasGroup.alpha = 0;
 		LeanTween.alphaCanvas(this.filterBGCanvasGroup, 1, 0.3f);
-        LeanTween.moveX(FilterPanel.gameObject, (float)Screen.width, 0.3f).setEase(LeanTweenType.easeOutQuad);
+        LeanTween.moveX(FilterPanel.gameObject, Screen.width, 0.3f).setEase(LeanTweenType.easeOutQuad);
 	}
 
 	public void HideFilter () {
@@ -294,14 +294,13 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 					cell = Instantiate (CommunityListCellPrefab);
 					// The tap handler is attached only to new cells. Reused cells keep the one
 					// they already have.
-					cell.DidTapProfile = new UnityAction<int> (DidTapProfile);
+					cell.DidTapProfile = DidTapProfile;
 				}
 				// On a partial last row, the unfilled slots stay null when passed to SetData.
-				Profile[]profiles = new Profile[4] as Profile[];
+				Profile[]profiles = new Profile[4];
 				for (int i = 0; i < 4; i++) {
 					int index = row * 4 + i;
 					if (index <= this.CommunityListViewModel.CommunityList.Count - 1) {
-						Profile profile = (Profile)this.CommunityListViewModel.CommunityList [index];
 						profiles [i] = (Profile)this.CommunityListViewModel.CommunityList [index];
 					} else {
 						break;
@@ -323,13 +322,12 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 				CommunityListCell cell = TVMain.GetReusableCell(CommunityListCellPrefab.reuseIdentifier) as CommunityListCell;
 				if (cell == null) {
 					cell = Instantiate (CommunityListCellPrefab);
-					cell.DidTapProfile = new UnityAction<int> (DidTapProfile);
+					cell.DidTapProfile = DidTapProfile;
 				}
-				Profile[]profiles = new Profile[4] as Profile[];
+				Profile[]profiles = new Profile[4];
 				for (int i = 0; i < 4; i++) {
 					int index = row * 4 + i;
 					if (index <= this.CommunityListViewModel.SearchList.Count - 1) {
-						Profile profile = (Profile)this.CommunityListViewModel.SearchList [index];
 						profiles [i] = (Profile)this.CommunityListViewModel.SearchList [index];
 					} else {
 						break;
@@ -355,7 +353,7 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 		if(profile.isVip) {
 			prefab = "ProfilPanelVip";
 		}
-		this.profilePanel = Instantiate (Resources.Load<ProfilPanel> (prefab)) as ProfilPanel;
+		this.profilePanel = Instantiate (Resources.Load<ProfilPanel> (prefab));
 		this.profilePanel.SetData (friendId);
 		// The panel goes under the first Canvas found. Passing false keeps the prefab's own
 		// layout.
