@@ -344,7 +344,7 @@ public class CommunityList : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
 		string friendId = this.CommunityListViewModel.GetFriendIdAtIndex(index);
 		// profile is used only after the null check on friendId. Its isVip value picks the panel
 		// prefab.
-		Profile profile = this.CommunityListViewModel.GetFriendProfileIdAtIndex(index);
+		Profile profile = this.CommunityListViewModel.GetFriendProfileAtIndex(index);
 		if (friendId == null) {
 			return;
 		}

@@ -25,7 +25,7 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
     /// <summary>
     /// Page size the server returns; a full page of 48 is taken to mean more pages exist.
     /// </summary>
-    const int PageCount = 48;
+    const int PageSize = 48;
     int searchPageIndex;
 
     private void Awake()
@@ -98,20 +98,20 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
     /// </summary>
     public string GetFriendIdAtIndex(int index)
     {
-        Profile community = null;
+        Profile profile = null;
 
         if(isSearchModeOn)
         {
-            community = (Profile)SearchList[index];
+            profile = (Profile)SearchList[index];
         }
         else
         {
-            community = (Profile)CommunityList[index];
+            profile = (Profile)CommunityList[index];
         }
 
-        if (community != null)
+        if (profile != null)
         {
-            return community.Id;
+            return profile.Id;
         }
         else
         {
@@ -119,22 +119,22 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
         }
     }
 
-    public Profile GetFriendProfileIdAtIndex(int index)
+    public Profile GetFriendProfileAtIndex(int index)
     {
-        Profile community = null;
+        Profile profile = null;
 
         if (isSearchModeOn)
         {
-            community = (Profile)SearchList[index];
+            profile = (Profile)SearchList[index];
         }
         else
         {
-            community = (Profile)CommunityList[index];
+            profile = (Profile)CommunityList[index];
         }
 
-        if (community != null)
+        if (profile != null)
         {
-            return community as EvleTra.Profile;
+            return profile;
            
         }
         else
@@ -150,8 +150,8 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
             List<object> newList = new List<object>();
             foreach (JObject json  in dataArray)
             {
-                Profile community = new Profile(json);
-                newList.Add(community);
+                Profile profile = new Profile(json);
+                newList.Add(profile);
             }
 
             // Later pages drop the footer entry added after the previous full page before
@@ -182,7 +182,7 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
 
         // A full page adds the footer entry again, so the list ends with it whenever more may
         // load.
-        hasMorePages = (dataArray.Count == PageCount);
+        hasMorePages = (dataArray.Count == PageSize);
 
         if (hasMorePages)
         {
@@ -206,8 +206,8 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
             List<object> searchlist = new List<object>();
             foreach (JObject json in dataArray)
             {
-                Profile community = new Profile(json);
-                searchlist.Add(community);
+                Profile profile = new Profile(json);
+                searchlist.Add(profile);
                 
             }
 
@@ -235,7 +235,7 @@ public class CommunityListViewModel : TELSAREXBaseScriptableObject
             }
         }
 
-        hasMorePages = (dataArray.Count == PageCount);
+        hasMorePages = (dataArray.Count == PageSize);
 
         if (hasMorePages)
         {
