@@ -214,9 +214,9 @@ public class FriendsCenter : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
             searchIcon.gameObject.SetActive(true);
         }
         
-        string email = searchField.text;
+        string searchText = searchField.text;
 		// Every edit starts a new search; results come back through ViewModelSearchDidComplete.
-		friendsCenterViewModel.SearchForFriend (email);
+		friendsCenterViewModel.SearchForFriend (searchText);
 	}
 
 	public void DidEndEditing ()
@@ -235,7 +235,7 @@ public class FriendsCenter : TELSAREXBaseMonoBehaviour, ITableViewDataSource {
         }
         else
         {
-            Canvas canvas = (Canvas)GameObject.FindObjectOfType(typeof(Canvas)) as Canvas;
+            Canvas canvas = GameObject.FindObjectOfType(typeof(Canvas)) as Canvas;
             friendsInvite = Instantiate<FriendsInvite>(Resources.Load<FriendsInvite>("FriendsInvite"));
             friendsInvite.transform.SetParent(canvas.transform, false);
         }

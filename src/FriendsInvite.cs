@@ -146,7 +146,7 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
         List<string> selectedItems = friendsInviteViewModel.GetSelectedFriendsAsList();
 
         FB.AppRequest("OkeyKolik'e dördüncü lazım. Sen de oynasana!",
-            selectedItems.Cast<string>().ToList(), null, null, null, "DATA", "OYUN DAVETİ", this.InviteFacebookResponse);
+            selectedItems, null, null, null, "DATA", "OYUN DAVETİ", this.InviteFacebookResponse);
     }
 
     public void InviteFacebookResponse (IResult result) 
@@ -217,11 +217,11 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 
         if (isAllFriendsSelected)
         {
-            selectAllButtonIcon.sprite = Resources.Load("new_checked", typeof(Sprite)) as Sprite;;
+            selectAllButtonIcon.sprite = Resources.Load("new_checked", typeof(Sprite)) as Sprite;
         }
         else
         {
-            selectAllButtonIcon.sprite = Resources.Load("unchecked", typeof(Sprite)) as Sprite;;
+            selectAllButtonIcon.sprite = Resources.Load("unchecked", typeof(Sprite)) as Sprite;
         }
 
         friendsInviteViewModel.SelectAll(isAllFriendsSelected);
@@ -314,7 +314,7 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 
         if (cell == null)
         {
-            cell = Instantiate(friendsInviteCellPrefab) as FriendsInviteCell;
+            cell = Instantiate(friendsInviteCellPrefab);
             cell.DidSelectFriend = DidSelectFriend;
         }
 
@@ -325,7 +325,6 @@ public class FriendsInvite : TELSAREXBaseMonoBehaviour, ITableViewDataSource
         {
             if (row * 3 + i < friendsInviteViewModel.PresentedData.Length)
             {
-                var invFriend = friendsInviteViewModel.PresentedData[row * 3 + i];
                 tempData[i] = friendsInviteViewModel.PresentedData[row * 3 + i];
             }
             else

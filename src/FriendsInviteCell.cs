@@ -74,7 +74,7 @@ public class FriendsInviteCell : TableViewCell
     public void DidTapCell (bool isSelected, int column)
     {
         var index = (Row * 3) + column;
-        DidSelectFriend (isSelected, (int)index);
+        DidSelectFriend (isSelected, index);
     }
     #endregion
 }

@@ -46,7 +46,7 @@ public class InvitableFriendCell : TELSAREXBaseMonoBehaviour
         // A throwaway Profile only carries the avatar URL into the avatar loader.
         var profile = new Profile();
         profile.AvatarURL = friendData.AvatarURL;
-        friendName.text = friendData.Name.ToUpperTR(); ;
+        friendName.text = friendData.Name.ToUpperTR();
         avatarLoader.SetAvatar(profile, preset: true);
 
         SetVisual();
