@@ -40,6 +40,8 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
 
     #region Unity methods
 
+    public UnityEngine.UI.Image EndGirl , FriendsGirl , Top10Girl;
+
     /// <summary>
     /// [Summury]
     /// Start method of monobehaviour, it will subscribe to notifications. First it will give the ease in effect to game object. It also sets the girl sprites of the panels.
@@ -47,7 +49,6 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
     /// [Summury]
     /// </summary>   
     /// 
-    public UnityEngine.UI.Image EndGirl , FriendsGirl , Top10Girl;
     void Start()
     {
         AudioManager.Instance.PlaySound(OKConstants.AudioType.ScreenFadeIn);
@@ -79,9 +80,9 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
         subscribeToNotificationWithSelector(OKConstants.NotificationType.FriendsLeaderboardReceived, OnFriendsLeaderboardReceived);
         
 
-        EndGirl.sprite = Assets.Scripts.BaseObjects.Singleton<AssetBundleManager>.Instance.GetSprite("leaderboard_girl");
-        FriendsGirl.sprite = Assets.Scripts.BaseObjects.Singleton<AssetBundleManager>.Instance.GetSprite("friends_girl");
-        Top10Girl.sprite = Assets.Scripts.BaseObjects.Singleton<AssetBundleManager>.Instance.GetSprite("top10_girl");
+        EndGirl.sprite = AssetBundleManager.Instance.GetSprite("leaderboard_girl");
+        FriendsGirl.sprite = AssetBundleManager.Instance.GetSprite("friends_girl");
+        Top10Girl.sprite = AssetBundleManager.Instance.GetSprite("top10_girl");
         
         EndGirl.gameObject.SetActive(true);
         FriendsGirl.gameObject.SetActive(true);
@@ -188,7 +189,7 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
             }
             else
             {
-                Assets.Scripts.BaseObjects.Singleton<WSAPI>.Instance.GetTop100();
+                WSAPI.Instance.GetTop100();
                 Indicator.SetActive(true);
             }
         }
@@ -217,7 +218,7 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
                         FB.Init(HandleFBInit);
                 }
                 else
-                    Assets.Scripts.BaseObjects.Singleton<WSAPI>.Instance.GetFriendsLeaderboard(new JArray());
+                    WSAPI.Instance.GetFriendsLeaderboard(new JArray());
             }
         }
     }
@@ -252,7 +253,7 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
                 list.Add(item["id"]);
             }
 
-            Assets.Scripts.BaseObjects.Singleton<WSAPI>.Instance.GetFriendsLeaderboard(list);
+            WSAPI.Instance.GetFriendsLeaderboard(list);
         }
         else
         {
@@ -349,9 +350,9 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
     /// </summary>
     void Update()
     {
-        // KeyCode 27 is Escape, which is also the Android back button. Once GoBack has cleared
+        // Escape is also the Android back button. Once GoBack has cleared
         // instance, a further press during the slide-out is ignored.
-        if (Input.GetKeyDown((KeyCode)27) && instance == gameObject)
+        if (Input.GetKeyDown(KeyCode.Escape) && instance == gameObject)
             GoBack();
 
         // Seconds remaining = EndsAt minus the current Unix seconds computed from local
@@ -378,8 +379,8 @@ public class LeaderBoard : EvleTra.TELSAREXBaseMonoBehaviour, ITableViewDataSour
     {
         AudioManager.Instance.PlaySound(OKConstants.AudioType.ScreenFadeOut);
         
-        Singleton<SceneManager>.Instance.RemoveFromSceneList();
-        Singleton<SceneManager>.Instance.IsSceneActive = true;
+        SceneManager.Instance.RemoveFromSceneList();
+        SceneManager.Instance.IsSceneActive = true;
         // Clearing the static instance lets a new leaderboard open while this one is still sliding
         // out.
         instance = null;

@@ -115,7 +115,7 @@ public class LeaderboardRewardPrefab : EvleTra.TELSAREXBaseMonoBehaviour
 
     void DisplayShareScreen()
     {
-        FacebookManager fbmanager = Singleton<FacebookManager>.Instance;
+        FacebookManager fbmanager = FacebookManager.Instance;
         OKConstants.FBWallPostType type = OKConstants.FBWallPostType.LeadearboardReward;
 
 		Dictionary<string, string> replaceData = new Dictionary<string, string>();

@@ -44,7 +44,7 @@ public class LikeList : TELSAREXBaseMonoBehaviour , ITableViewDataSource
         subscribeToNotificationWithSelector(OKConstants.NotificationType.LikeListReceived, HandleList);
 
         // Page 0 is requested. Each LikeListReceived notification replaces Data entirely.
-        Assets.Scripts.BaseObjects.Singleton<WSAPI>.Instance.GetLikeList(0);
+        WSAPI.Instance.GetLikeList(0);
     }
 
     void HandleList(Notification n)
@@ -107,7 +107,7 @@ public class LikeList : TELSAREXBaseMonoBehaviour , ITableViewDataSource
             cell.AddFriendDelegate = AddFriend;
             cell.SetData(Data[row]);
             
-            return cell as TableViewCell;
+            return cell;
         }
         else
         {
@@ -119,7 +119,7 @@ public class LikeList : TELSAREXBaseMonoBehaviour , ITableViewDataSource
             cell.AddFriendDelegate = AddFriend;
             cell.SetData(Data[row]);
             
-            return cell as TableViewCell;
+            return cell;
 
         }
     }
@@ -127,7 +127,7 @@ public class LikeList : TELSAREXBaseMonoBehaviour , ITableViewDataSource
     void AddFriend(string friendId)
     {
         AudioManager.Instance.PlaySound(OKConstants.AudioType.UIButton);
-        Assets.Scripts.BaseObjects.Singleton<WSAPI>.Instance.AddFriend(friendId, true);
+        WSAPI.Instance.AddFriend(friendId, true);
         
         // Only the first profile with a matching id is marked. The reload then redraws its cell in
         // the request-sent state.
