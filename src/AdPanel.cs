@@ -137,11 +137,11 @@ public class AdPanel : TELSAREXBaseMonoBehaviour
                 isVideoCalled = true;
             }
 
-            // h is whole minutes and m is seconds within the hour, e.g. r = 125 shows "02:05";
-            // hours are dropped.
-            var h = Math.Floor(r % 3600 / 60);
-            var m = Math.Floor(r % 3600 % 60);
-            StateLabel.text = h.ToString("00") + ":" + m.ToString("00");
+            // Whole minutes and the seconds within the hour, e.g. r = 125 shows "02:05"; hours
+            // are dropped.
+            var minutes = Math.Floor(r % 3600 / 60);
+            var seconds = Math.Floor(r % 3600 % 60);
+            StateLabel.text = minutes.ToString("00") + ":" + seconds.ToString("00");
             StateButton.interactable = false;
         }
         else

@@ -76,33 +76,33 @@ public class CruseJugManager : Singleton<CruseJugManager> {
 
 	public void CruseBroken(Notification notification)
 	{
-		var room = (CruseData)notification.Data;
+		var cruse = (CruseData)notification.Data;
 		// Before the first data arrives only the message below is shown; that data brings the cruse.
 		if (this.CruseJugData != null)
 		{
-			this.CruseJugData.Cruse  = room;
+			this.CruseJugData.Cruse  = cruse;
 			Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
 		}
 		if (Assets.Scripts.BaseObjects.Singleton<SceneManager>.Instance.currentScene == "GameScene")
 		{
 			// The Turkish text reads "<name> broke the cruse". It is shown only in the game scene,
 			// while the data update is posted in every scene.
-			var message = room.Profile.Name + " küpü kırdı.";
+			var message = cruse.Profile.Name + " küpü kırdı.";
 			Assets.Scripts.BaseObjects.Singleton<InfoMessageManager>.Instance.DisplayInfoMessage(message, OKConstants.InfoMessageType.JugCruseBroken, null);
 		}
 	}
 
 	public void JugBroken(Notification notification)
 	{
-		var room = (Jug)notification.Data;
+		var jug = (Jug)notification.Data;
 		if (this.CruseJugData != null)
 		{
-			this.CruseJugData.Jug  = room;
+			this.CruseJugData.Jug  = jug;
 			Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, OKConstants.NotificationType.CruseJugDataReady, this.CruseJugData);
 		}
 		if (Assets.Scripts.BaseObjects.Singleton<SceneManager>.Instance.currentScene == "GameScene")
 		{
-			var message = room.Profile.Name + " çömleği kırdı.";
+			var message = jug.Profile.Name + " çömleği kırdı.";
 			Assets.Scripts.BaseObjects.Singleton<InfoMessageManager>.Instance.DisplayInfoMessage(message, OKConstants.InfoMessageType.JugCruseBroken, null);
 		}
 	}

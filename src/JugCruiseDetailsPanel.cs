@@ -144,15 +144,15 @@ public class JugCruiseDetailsPanel : MonoBehaviour
 
         if (Type == JackPotType.JUG) 
         {
-            VIPFeaturesAlert vip = Instantiate(Resources.Load<VIPFeaturesAlert>("JugFeaturesAlert"));
-            vip.transform.SetParent(canvas.transform, false);
+            VIPFeaturesAlert alert = Instantiate(Resources.Load<VIPFeaturesAlert>("JugFeaturesAlert"));
+            alert.transform.SetParent(canvas.transform, false);
 
             Singleton<GameAnalyticsManager>.Instance.TrackDesignEvent("JugInfoOpened");
         }
         else if (Type == JackPotType.CRUSE)
         {
-            VIPFeaturesAlert vip = Instantiate(Resources.Load<VIPFeaturesAlert>("CruseFeaturesAlert"));
-            vip.transform.SetParent(canvas.transform, false);
+            VIPFeaturesAlert alert = Instantiate(Resources.Load<VIPFeaturesAlert>("CruseFeaturesAlert"));
+            alert.transform.SetParent(canvas.transform, false);
 
             Singleton<GameAnalyticsManager>.Instance.TrackDesignEvent("CruseInfoOpened");
         }

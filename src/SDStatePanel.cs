@@ -19,7 +19,7 @@ public class SDStatePanel : MonoBehaviour
     public Sprite PastDaysImage;
     public Sprite TodayImage;
     public Sprite FutureDayImage;
-    private SevenDayReward sevenDayData;
+    private SevenDayReward sevenDayReward;
     public SevenDayPupop popup;
     public Sprite BonusSprite;
     public PotSlotPanel Slot;
@@ -34,23 +34,23 @@ public class SDStatePanel : MonoBehaviour
 
     public void SetData(SevenDayReward sdd)
     {
-        sevenDayData = sdd;
+        sevenDayReward = sdd;
         // Only "coin", "gem" and "item" types set the image and amount; any other type leaves them
         // as they were.
-        if(sevenDayData.type == "coin")
+        if(sevenDayReward.type == "coin")
         {
             DBImage.sprite = CoinSprite;
             AmountText.text = sdd.amount.ToString() + " ALTIN";
-        }else if(sevenDayData.type == "gem")
+        }else if(sevenDayReward.type == "gem")
         {
             DBImage.sprite = GemSprite;
             AmountText.text = sdd.amount.ToString() + " ELMAS";
             DBImage.GetComponent<RectTransform>().anchoredPosition = new Vector2(DBImage.GetComponent<RectTransform>().anchoredPosition.x, -102f);
-        }else if(sevenDayData.type == "item")
+        }else if(sevenDayReward.type == "item")
         {
             // Item rewards load the sprite named "item_" plus the item Id and show the count
             // followed by the upper-cased title.
-            Item item = sevenDayData.item as Item;
+            Item item = sevenDayReward.item as Item;
             DBImage.sprite = AssetBundleManager.Instance.GetSprite("item_" + item.Id);
             DBImage.GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
             DBImage.GetComponent<RectTransform>().anchoredPosition = new Vector2(DBImage.GetComponent<RectTransform>().anchoredPosition.x, -80f);
@@ -59,7 +59,7 @@ public class SDStatePanel : MonoBehaviour
 
         // Days before dlb_state are past and shown dimmed with the claimed overlay, the day equal
         // to dlb_state is today, and later days are future.
-        if (sevenDayData.IndexNo < ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
+        if (sevenDayReward.IndexNo < ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
         {
             TitleImage.sprite = PastDaysImage;
             TitleText.color = new Color(1, 1, 1, 0.5f);
@@ -67,12 +67,12 @@ public class SDStatePanel : MonoBehaviour
             // inactive.
             ClaimedOverlay.gameObject.SetActive(true);
         }
-        else if (sevenDayData.IndexNo == ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
+        else if (sevenDayReward.IndexNo == ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
         {
             TitleImage.sprite = TodayImage;
             TitleText.color = new Color(1, 1, 1, 1);
         }
-        else if (sevenDayData.IndexNo > ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
+        else if (sevenDayReward.IndexNo > ProfileViewModel.Instance.MyProfile.SevenDayData.dlb_state)
         {
             TitleImage.sprite = FutureDayImage;
             TitleText.color = new Color(1, 1, 1, 1f);

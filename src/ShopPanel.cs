@@ -56,7 +56,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
     AlertWindow alertWindow;
     PotDetail potDetail;
     int sceneId = -1;
-    int id = -1;
+    int setupTweenId = -1;
 
     private bool IsDestroyed = false;
 
@@ -178,7 +178,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
         {
             // Only the latest delayed call is stored. Each call replaces the id, so one cancel in
             // closeShop stops the chain.
-            id = LeanTween.delayedCall(1f, TrySetupLayout).id;
+            setupTweenId = LeanTween.delayedCall(1f, TrySetupLayout).id;
         }
     }
 
@@ -382,7 +382,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
             closeFunc();
         }
 
-        LeanTween.cancel(id);
+        LeanTween.cancel(setupTweenId);
 
         SceneManager.Instance.IsSceneActive = true;
 
@@ -473,16 +473,16 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
 
     public void DidTapToBuyItemWithId(string productId, bool hasEnoughMoney)
     {
-        var type = ShopManager.Instance.findProductWithId(productId);
+        var product = ShopManager.Instance.findProductWithId(productId);
 
         // Pot products open a detail panel instead of a confirmation. IAP products skip the
         // confirmation and go straight to the store purchase with the spinner shown.
-        if (type is Product)
+        if (product is Product)
         {
-            if (((Product)type).SectionType == OKConstants.SectionType.Pot)
+            if (((Product)product).SectionType == OKConstants.SectionType.Pot)
             {
                 potDetail = Instantiate(potDetailInstance, this.gameObject.transform);
-                potDetail.SetData((Product)type, DidTapToBuyPot);
+                potDetail.SetData((Product)product, DidTapToBuyPot);
             }
             else
             {
@@ -511,7 +511,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
                 }
             }
         }
-        else if(type is VIPProduct)
+        else if(product is VIPProduct)
         {
             if (hasEnoughMoney)
             {
@@ -535,7 +535,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
             {
                 string moneyType = "ELMAS";
                 string readableType = "elmasın";
-                if (((VIPProduct)type).Currency == OKConstants.Currency.Coin)
+                if (((VIPProduct)product).Currency == OKConstants.Currency.Coin)
                 {
                     moneyType = "ALTIN";
                     readableType = "altının";
@@ -543,9 +543,9 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
                 alertWindow.ShowAlertYesNo("YETERSİZ " + moneyType, "Yeteri kadar " + readableType + " yok, almak ister misin?", MoveToTopAfterChangeTab, CancelMoveToTop);
             }
         }
-        else if (type is ItemProduct)
+        else if (product is ItemProduct)
         {
-            ItemProduct prod = (ItemProduct)type;
+            ItemProduct prod = (ItemProduct)product;
 
             // The level check comes before the VIP check, so a low-level non-VIP player sees only
             // the level alert.
@@ -576,7 +576,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
             }
          
         }
-        else if(type is Campaign)
+        else if(product is Campaign)
         {
 
         }

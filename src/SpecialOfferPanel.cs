@@ -81,29 +81,29 @@ public class SpecialOfferPanel : TELSAREXBaseMonoBehaviour
         if (Campaign != null)
         {
             // EndsAt is in Unix seconds, so it is measured against the device clock in UTC.
-            double endDate = Campaign.EndsAt - Math.Floor((DateTime.UtcNow - EPOCH_DATE).TotalSeconds);
-            if (endDate > 0)
+            double remaining = Campaign.EndsAt - Math.Floor((DateTime.UtcNow - EPOCH_DATE).TotalSeconds);
+            if (remaining > 0)
             {
                 string result = string.Empty;
                 // Example: 90061 s gives 1 day, 1 hour, 1 minute, 1 second. Zero parts are left
                 // out, and the labels are Turkish.
-                int days = (int)(endDate / 86400);
+                int days = (int)(remaining / 86400);
                 if (days > 0)
                 {
                     result += days + " gün ";
                 }
-                int hours = (int)(endDate % 86400 / 3600);
+                int hours = (int)(remaining % 86400 / 3600);
                 if (hours > 0)
                 {
                     result += hours + " saat ";
                 }
-                double minutes = Math.Floor(endDate % 3600 / 60);
+                double minutes = Math.Floor(remaining % 3600 / 60);
                 if (minutes > 0)
                 {
                     result += minutes + " dakika ";
                 }
-                // The % 3600 is redundant because seconds are just endDate % 60.
-                double seconds = Math.Floor(endDate % 3600 % 60);
+                // The % 3600 is redundant because seconds are just remaining % 60.
+                double seconds = Math.Floor(remaining % 3600 % 60);
                 if (seconds > 0)
                 {
                     result += seconds + " saniye";

@@ -112,7 +112,7 @@ namespace Assets.Scripts.Helpers
 
         }
 
-        public void didDismissRewardedVideo(string temp)
+        public void didDismissRewardedVideo(string networkName)
         {
             IsVideoLoaded = false;
             if (OnVideoDismissed != null)
