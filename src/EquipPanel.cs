@@ -41,8 +41,7 @@ public class EquipPanel : MonoBehaviour
 
         item = data;
         this.useItem = useItem;
-        string text = " sana hediye " + data.Title;
-        infoText.text = text;
+        infoText.text = " sana hediye " + data.Title;
 
         itemNameText.text = data.Title.ToUpperTR();
         itemCountText.text = data.ItemCount.ToString("N0") + " ADET";

@@ -47,7 +47,7 @@ public class LevelUpManager : Singleton<LevelUpManager>
             
             if (Singleton<ShopManager>.Instance.GetUnlockedItemImageURL() == null)
             {
-                LevelUpPanel panel = Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), canvas.transform, false);
+                Instantiate(Resources.Load<LevelUpPanel>("LevelUpPanel"), canvas.transform, false);
             }else{
                 // With an unlock image, the panel is built once the image loads; if it fails, the
                 // panel is built without it.

@@ -95,13 +95,13 @@ public class PotDetail : TELSAREXBaseMonoBehaviour
         {
             // A dark green text colour marks a price the player cannot afford; 17/255 works out to
             // about 0.067 for red.
-            PrizeText.color = new Color(((float)17 / 255), ((float)62 / 255), ((float)37 / 255));
+            PrizeText.color = new Color(17f / 255f, 62f / 255f, 37f / 255f);
             CanBuy = false;
           
         }
         else
         {
-            PrizeText.color = new Color(((float)255 / 255), ((float)255 / 255), ((float)255 / 255));
+            PrizeText.color = new Color(255f / 255f, 255f / 255f, 255f / 255f);
             CanBuy = true;
         }
         // The price is always in gems, so the gem icon is loaded and turned on each time.
@@ -176,13 +176,13 @@ public class PotDetail : TELSAREXBaseMonoBehaviour
 
         if (ProfileViewModel.Instance.MyProfile.Gem < Product.Cost)
         {
-            PrizeText.color = new Color(((float)17 / 255), ((float)62 / 255), ((float)37 / 255));
+            PrizeText.color = new Color(17f / 255f, 62f / 255f, 37f / 255f);
             CanBuy = false;
 
         }
         else
         {
-            PrizeText.color = new Color(((float)255 / 255), ((float)255 / 255), ((float)255 / 255));
+            PrizeText.color = new Color(255f / 255f, 255f / 255f, 255f / 255f);
             CanBuy = true;
         }
     }

@@ -145,7 +145,7 @@ public class PotSlotPanel : MonoBehaviour
 
             // Eases speed toward zero each frame but clamps at 200, so the reel never stops on its
             // own; only the centre check above can end the spin.
-            speed = speed = Mathf.Max(iTween.FloatUpdate(speed, 0, 0.5f), 200.0f);
+            speed = Mathf.Max(iTween.FloatUpdate(speed, 0, 0.5f), 200.0f);
         }
 
         // isDecided makes ShowReward fire only once after the reel stops.

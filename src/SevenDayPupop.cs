@@ -236,10 +236,8 @@ public class SevenDayPupop : TELSAREXBaseMonoBehaviour
 
                 RewardCoinText.text = string.Empty;
                 RewardGemText.text = string.Empty;
-                Item item = data.reward.item as Item;
-                RewardItemText.text = data.reward.count + " " + item.Title;
-                Item itemm = data.reward.item as Item;
-                RewardItemImage.sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_" + itemm.Id);
+                RewardItemText.text = data.reward.count + " " + rewardItem.Title;
+                RewardItemImage.sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_" + rewardItem.Id);
                 RewardGemPanel.SetActive(false);
                 RewardItemPanel.SetActive(true);
                 RewardCoinPanel.SetActive(false);

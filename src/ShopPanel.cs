@@ -137,7 +137,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
             // VIPEndsAt is in Unix seconds. It is shifted by timestampDelta and shown as a
             // Turkish-formatted date, for example "05 Mart 2025".
             double timestamp = ProfileViewModel.Instance.ProfileExtra.VIPEndsAt + SettingsManager.Instance.timestampDelta;
-            System.DateTime date = new System.DateTime(1970, 1, 1).AddSeconds((double)timestamp);
+            System.DateTime date = new System.DateTime(1970, 1, 1).AddSeconds(timestamp);
 
             VIPEndsAt.text = date.ToString("dd MMMM yyyy", new System.Globalization.CultureInfo("tr-TR"));
         }
@@ -664,7 +664,7 @@ public class ShopPanel : TELSAREXBaseMonoBehaviour
 
             VIPTimerPanel.gameObject.SetActive(true);
             double timestamp = ProfileViewModel.Instance.ProfileExtra.VIPEndsAt + SettingsManager.Instance.timestampDelta;
-            System.DateTime date = new System.DateTime(1970, 1, 1).AddSeconds((double)timestamp);
+            System.DateTime date = new System.DateTime(1970, 1, 1).AddSeconds(timestamp);
 
             VIPEndsAt.text = date.ToString("dd MMMM yyyy", new System.Globalization.CultureInfo("tr-TR"));
         }
