@@ -191,8 +191,6 @@ namespace EvleTra
         public ConvertGemData(JToken cData)
         {
             Gem = cData.Value<int>("gem");
-            Coin = cData.Value<int>("coin");
-            Gem = cData.Value<int>("gem");
             DeltaGem = cData.Value<int>("delta_gem");
             Coin = cData.Value<int>("coin");
             DeltaCoin = cData.Value<int>("delta_coin");
