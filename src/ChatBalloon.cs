@@ -25,7 +25,7 @@ public class ChatBalloon : MonoBehaviour
     {
         MessageText.text = message.Body;
         LeanTween
-            .moveY(gameObject, transform.position.y + (50), 0.5f)
+            .moveY(gameObject, transform.position.y + 50, 0.5f)
             .setEase(LeanTweenType.easeInBack)
             .setDelay(3);
         LeanTween

@@ -295,7 +295,7 @@ public class Deck : MonoBehaviour
                     // For example, with totalTime 30, a shifted start of 1000 and now at 1012,
                     // currentTime is 18. If more than totalTime has passed, the value is not
                     // positive and the timer stops on the next frame.
-                    currentTime = (float)totalTime - (float)(now.TotalSeconds - ((double)seconds + Singleton<SettingsManager>.Instance.timestampDelta));
+                    currentTime = totalTime - (float)(now.TotalSeconds - ((double)seconds + Singleton<SettingsManager>.Instance.timestampDelta));
                     isTimerActive = true;
                     timerPanel.SetActive(true);
                     timerImage.gameObject.SetActive(true);

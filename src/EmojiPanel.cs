@@ -38,13 +38,13 @@ public class EmojiPanel : MonoBehaviour {
 			dissapearInSeconds = time;
 		} 
 
-        EmojiImage.sprite = sprites[((int)Type)];
+        EmojiImage.sprite = sprites[(int)Type];
         EmojiImage.SetNativeSize();
 	}
 
     public void SetData(OKConstants.EmojiType type)
     {
-        EmojiImage.sprite = sprites[((int)type)];
+        EmojiImage.sprite = sprites[(int)type];
         EmojiImage.SetNativeSize();
     }
 

@@ -47,7 +47,7 @@ public class GameOverAnimationManager : TELSAREXBaseScriptableObject {
 			// The flag is cleared before the animation is created, so requests made while it plays
 			// are queued instead of overlapping.
 			SetCanNotAnimate();
-			JugBreakAnimation gameOverAnim = (JugBreakAnimation)Instantiate(Resources.Load<JugBreakAnimation>("JugBreakAnimation"), Parent, false);
+			JugBreakAnimation gameOverAnim = Instantiate(Resources.Load<JugBreakAnimation>("JugBreakAnimation"), Parent, false);
 			gameOverAnim.OnClosed = SetCanAnimate;
 			gameOverAnim.SetCoin(value);
 
@@ -69,7 +69,7 @@ public class GameOverAnimationManager : TELSAREXBaseScriptableObject {
 		if (CanPlayAnimation)
 		{
 			SetCanNotAnimate();
-			CruseBreakAnimation gameOverAnim = (CruseBreakAnimation)Instantiate(Resources.Load<CruseBreakAnimation>("CruseBreakAnimation"), Parent, false);
+			CruseBreakAnimation gameOverAnim = Instantiate(Resources.Load<CruseBreakAnimation>("CruseBreakAnimation"), Parent, false);
 
 			gameOverAnim.OnClosed = SetCanAnimate;
 			gameOverAnim.SetCoin(value);

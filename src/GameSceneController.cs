@@ -230,8 +230,8 @@ public class GameSceneController : SceneController {
 
         var par = SceneManager.Instance.GetParams(this);
 
-        var seat = par.ContainsKey("seat") ? ((int)par["seat"]) : -1;
-        var table = ((Table)par["table"]);
+        var seat = par.ContainsKey("seat") ? (int)par["seat"] : -1;
+        var table = (Table)par["table"];
 
         VIPBgTable.SetActive(table.IsVip);
         VIPTableMotifs.SetActive(table.IsVip);

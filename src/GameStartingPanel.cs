@@ -52,7 +52,7 @@ public class GameStartingPanel : MonoBehaviour {
 		LeanTween.moveY (Content.gameObject, Screen.height / 2, 0.5f).setEase (LeanTweenType.easeOutBack);
 
 		// Reparents to the first Canvas found, keeping local values.
-		Canvas canvas = FindObjectOfType (typeof(Canvas)) as Canvas;
+		Canvas canvas = FindObjectOfType<Canvas> ();
 		this.transform.SetParent(canvas.transform, false);
 
 		countDownFrom = totalTime;

@@ -50,7 +50,7 @@ public class InGameBurgerMenu : MonoBehaviour, IDropHandler
         // May run after the object or the view model is gone; Unity's null check covers destroyed
         // objects.
         if (this == null || gameObject == null || StandButton == null || StandButton.gameObject == null || gvm == null) return;
-        Text lb = StandButton.gameObject.GetComponentInChildren(typeof(Text)) as Text;
+        Text lb = StandButton.gameObject.GetComponentInChildren<Text>();
         // Standing is possible only when seated; a MySeat of -1 means the player has no seat.
         StandButton.enabled = !(gvm.MySeat == -1);
         // The label is dimmed to 30% because a disabled button does not grey it here.

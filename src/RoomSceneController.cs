@@ -371,7 +371,7 @@ public class RoomSceneController : EvleTra.SceneController
 		// The tab bar is created on the first lobby reply only. Later replies reuse it.
 		if(tabbar == null)
 		{
-			tabbar = Instantiate(TabBar, TabContainer.transform, false) as ScrollableTabBar;
+			tabbar = Instantiate(TabBar, TabContainer.transform, false);
 		}
 		tabbar.SetCurrentRoom(currentRoom);
 		tabbar.SetData(lobby.Rooms);

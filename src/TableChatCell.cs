@@ -18,7 +18,7 @@ public class TableChatCell : TableViewCell  {
 
 		// The template is cloned, then forced to unit scale and active so the clone shows
 		// regardless of the template's state.
-		GameObject newMsg = Instantiate(msgCell, Vector2.zero, Quaternion.identity) as GameObject;
+		GameObject newMsg = Instantiate(msgCell, Vector2.zero, Quaternion.identity);
         newMsg.transform.SetParent(transform, false);
         newMsg.transform.localScale = Vector3.one;
         newMsg.SetActive(true);

@@ -136,7 +136,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
     /// The drawn tile can be dragged only when it goes to the local player.
     /// </summary>
     public void GetCard(PlayerGamePanel player, Action OnAnimComplete = null) {
-        var panel = Instantiate((Resources.Load("CardPanel") as GameObject));
+        var panel = Instantiate(Resources.Load("CardPanel") as GameObject);
         var panelScript = panel.GetComponent<CardPanel>();
         var val = player.GetPlayer().IsMe();
         panelScript.Initialize(top, val, OnCardDragged, null, true);
@@ -149,7 +149,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
     /// A tile thrown to a side is never draggable.
     /// </summary>
     public void ThrowToSide(SidePanel side, Action OnAnimComplete = null) {
-        var panel = Instantiate((Resources.Load("CardPanel") as GameObject));
+        var panel = Instantiate(Resources.Load("CardPanel") as GameObject);
         var panelScript = panel.GetComponent<CardPanel>();
         panelScript.Initialize(top, false, OnCardDragged, null, false);
         panel.transform.SetParent(transform, false);
@@ -168,7 +168,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
         }
 
 		if (CanDrag) {
-			var panel = Instantiate((Resources.Load("CardPanel") as GameObject));
+			var panel = Instantiate(Resources.Load("CardPanel") as GameObject);
 			// A fresh tile is handed to the event system as the drag object, so the rest of this
 			// drag goes to that tile instead of the table.
 			eventData.pointerDrag = panel;

@@ -344,7 +344,7 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 	{
 		gameObject.transform.position = new Vector2 (Screen.width + gameObject.GetWidth (), transform.position.y);
 		gameObject.SetActive (true);
-		LeanTween.moveX (gameObject, (float)Screen.width, 0.3f).setEase (LeanTweenType.easeOutQuad).setOnComplete (() => {
+		LeanTween.moveX (gameObject, Screen.width, 0.3f).setEase (LeanTweenType.easeOutQuad).setOnComplete (() => {
 			ReloadData (0f);
 		});
 	}

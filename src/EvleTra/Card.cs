@@ -46,8 +46,7 @@ namespace EvleTra
         private void Map(JToken cardDataJT)
         {
             JObject cardObject = cardDataJT.Value<JObject>();
-            var cardType = (cardDataJT.Value<int>("type"));
-            CardType = (OKConstants.CardType)cardType;
+            CardType = (OKConstants.CardType)cardDataJT.Value<int>("type");
             CardValue = cardObject.Value<int>("value");
         }
 

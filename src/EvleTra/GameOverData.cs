@@ -59,7 +59,7 @@ namespace EvleTra
                     Card[] takenCards = new Card[cardSet.Count];
                     for (int q = 0; q < cardSet.Count; q++)
                     {
-                        takenCards[q] = new Card((JToken)cardSet[q]);
+                        takenCards[q] = new Card(cardSet[q]);
                     }
                     // Keeps the server's order of sets and of cards within each set. For [[a, b],
                     // [c]], PairedHand[1][0] is c.

@@ -230,7 +230,7 @@ namespace Assets.Scripts.Helpers
         {
             // The countdown comes in milliseconds and listeners get whole seconds, truncated; for
             // example 4500 becomes 4.
-            int sec = (int)(not.Data);
+            int sec = (int)not.Data;
             GameStarting(sec / 1000);
         }
 
