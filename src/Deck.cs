@@ -63,18 +63,16 @@ public class Deck : MonoBehaviour
         // The board sprite is picked by the profile's Cue id, so the sprite name is "item_large_"
         // followed by that id.
         BoardTheme = Singleton<ProfileViewModel>.Instance.MyProfile.Cue.Id;
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
-        DeckImage.sprite = sprite;
+        DeckImage.sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         totalTime = Singleton<ConfigManager>.Instance.turnTimeInSec;
     }
 
     public void UpdateUI()
     {
         BoardTheme = Singleton<ProfileViewModel>.Instance.MyProfile.Cue.Id;
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         // overrideSprite is set here, while Start sets sprite; Unity draws overrideSprite when it
         // is non-null, so this wins over the Start assignment.
-        DeckImage.overrideSprite = sprite;
+        DeckImage.overrideSprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         for (int i = 0; i < TopCells.Length; i++)
         {
             var cell = TopCells[i];
@@ -116,8 +114,7 @@ public class Deck : MonoBehaviour
     {
         // Runs on every enable, and in Unity that comes before Start on first activation, so
         // BoardTheme may still hold its serialized value here.
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
-        DeckImage.overrideSprite = sprite;
+        DeckImage.overrideSprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
     }
 
     // Update is called once per frame
@@ -268,7 +265,6 @@ public class Deck : MonoBehaviour
     public void UpdateTimer(GameViewModel gvm)
     {
         var status = gvm.Status;
-        var turn = gvm.Table.Turn;
         switch (status)
         {
             case OKConstants.GameStatus.NotStarted:
@@ -621,8 +617,7 @@ public class Deck : MonoBehaviour
                 var c = current;
                 // Builds the next value, with 13 followed by 1. For example, 12 leads to 13, and
                 // 13 leads to 1.
-                var sc = new Card { CardValue = current.CardValue == 13 ? 1 : current.CardValue + 1, CardType = current.CardType };
-                var next = sc;
+                var next = new Card { CardValue = current.CardValue == 13 ? 1 : current.CardValue + 1, CardType = current.CardType };
 
                 var serial = new List<Card>() {c};
 
@@ -638,8 +633,7 @@ public class Deck : MonoBehaviour
                     
 
                     c = next;
-                    sc = new Card { CardValue = c.CardValue == 13 ? 1 : c.CardValue + 1, CardType = c.CardType };
-                    next = sc;
+                    next = new Card { CardValue = c.CardValue == 13 ? 1 : c.CardValue + 1, CardType = c.CardType };
                 }
 
 
@@ -701,8 +695,7 @@ public class Deck : MonoBehaviour
                 // may be, for example, Black, Red and Yellow.
                 while (typeIndex < types.Count)
                 {
-                    var sc = new Card { CardValue = c.CardValue, CardType = types[typeIndex] };
-                    var next = sc;
+                    var next = new Card { CardValue = c.CardValue, CardType = types[typeIndex] };
 
                     if (IsCardAvailable(next, cardDict))
                     {

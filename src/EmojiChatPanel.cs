@@ -25,7 +25,6 @@ public class EmojiChatPanel : MonoBehaviour
             if (IsPrivate)
             {
                 OKConstants.PCEmojiType type = (OKConstants.PCEmojiType)i;
-                var position = EmojiBtns[i].transform.position;
                 // Capturing the loop-local type rather than i gives each button its own value.
                 EmojiBtns[i].onClick.AddListener(() =>
                 {
@@ -35,7 +34,6 @@ public class EmojiChatPanel : MonoBehaviour
             else
             {
                 OKConstants.EmojiType type = (OKConstants.EmojiType)i;
-                var position = EmojiBtns[i].transform.position;
                 EmojiBtns[i].onClick.AddListener(() =>
                 {
                     this.OnEmojiClicked(type);

@@ -48,7 +48,6 @@ public class GameEndPanel : MonoBehaviour
         {
             // Button order must match EmojiType order, since the button index is cast to the enum.
             OKConstants.EmojiType type = (OKConstants.EmojiType)i;
-            Vector3 pos = EmojiBtns[i].transform.position;
             EmojiBtns[i].onClick.AddListener(() =>
             {
                 OnEmojiClicked(type);

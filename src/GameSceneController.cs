@@ -317,7 +317,6 @@ public class GameSceneController : SceneController {
     }
 
     private void OnItemSelected(Item item) {
-        GameViewModel gvm = gm.GetViewModel();
         if (idMap.ContainsKey(ProfileViewModel.Instance.MyProfile.Id)) {
             PlayerGamePanel panel = idMap[ProfileViewModel.Instance.MyProfile.Id];
             if (item.IsPresentable) {
@@ -329,7 +328,6 @@ public class GameSceneController : SceneController {
     private void OnItemChanged(ItemChangedData itemChangedData) {
         string profileId = itemChangedData.UserId;
         Item item = itemChangedData.Item;
-        GameViewModel gvm = gm.GetViewModel();
         if (idMap.ContainsKey(profileId)) {
             PlayerGamePanel panel = idMap[profileId];
             if (item.IsPresentable) {
@@ -347,7 +345,6 @@ public class GameSceneController : SceneController {
         Profile profileFrom = giftData.Sender;
         Profile profileTo = gm.GetViewModel().GetProfileById(receiverId);
         ChatUI.CreateGiftLog(profileFrom, profileTo, item);
-        GameViewModel gvm = gm.GetViewModel();
         PlayerGamePanel receiverPanel = null;
         if (idMap.ContainsKey(receiverId)) {
             receiverPanel = idMap[receiverId];

@@ -138,8 +138,7 @@ public class TableGamePanel : MonoBehaviour, IDropRuleValidator, IDropHandler, I
     public void GetCard(PlayerGamePanel player, Action OnAnimComplete = null) {
         var panel = Instantiate(Resources.Load("CardPanel") as GameObject);
         var panelScript = panel.GetComponent<CardPanel>();
-        var val = player.GetPlayer().IsMe();
-        panelScript.Initialize(top, val, OnCardDragged, null, true);
+        panelScript.Initialize(top, player.GetPlayer().IsMe(), OnCardDragged, null, true);
         panel.transform.SetParent(transform, false);
 
         panelScript.MoveToPlayer(player, OnAnimComplete);

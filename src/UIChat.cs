@@ -319,7 +319,6 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 		if (isInitialData) {
 			ReloadData (0f);
 		} else {
-			float newH = MessageLayout.gameObject.GetHeight ();
 			ReloadData (-1, oldH);
 		}
 	}
@@ -464,8 +463,7 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 		if (count <= 1) {
 			return 120f;
 		}
-		float result = ((count - 1) * 50f) + 120f;
-		return result;
+		return ((count - 1) * 50f) + 120f;
 	}
 
 	public TableViewCell GetCellForRowInTableView (TableView tableView, int row)
@@ -514,7 +512,6 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 			float newH = MessageLayout.gameObject.GetHeight ();
 			MessageList.GetComponent<ScrollRect> ().verticalNormalizedPosition = oldHeight / newH;
 		} else {
-			float newH = MessageLayout.gameObject.GetHeight ();
 			var curScroll = MessageList.scrollY;
 			MessageList.scrollY -= 0.5f;
 			LeanTween.delayedCall (0.01f, () => {

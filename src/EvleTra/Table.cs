@@ -24,7 +24,6 @@ namespace EvleTra
             Pot = new Pot(tableData.Value<JToken>("pot"));
             LastPot = SharedTransformers.TransformUndefinedToBaseModel<Pot>(tableData.Value<JToken>("last_pot"));
             Status = SharedTransformers.TransformStatus(tableData.Value<string>("status"));
-            RoomId = tableData.Value<int>("room_id");
             Owner = SharedTransformers.TransformString(tableData.Value<string>("owner"));
             Dealer = tableData.Value<int>("dealer");
             Sign = SharedTransformers.TransformUndefinedToBaseModel<Card>(tableData.Value<JToken>("sign"));

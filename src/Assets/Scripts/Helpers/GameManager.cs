@@ -210,7 +210,6 @@ namespace Assets.Scripts.Helpers
         {
             ReceivedGiftData gift = (ReceivedGiftData)n.Data;
             gvm.SetGift(gift.Item, gift.ToId);
-            Profile Sender = gift.Sender;
             GiftReceived(gift);
         }
 
