@@ -199,11 +199,11 @@ public class CardHolderPanel : MonoBehaviour, IDropRuleValidator,IDropHandler
     /// </summary>
     private int FindEmptyHolderDistance()
     {
-        var t = IsTop ? Deck.TopCells : Deck.BottomCells;
+        var cells = IsTop ? Deck.TopCells : Deck.BottomCells;
         var result = int.MinValue;
-        for (int i = Index + 1; i < t.Length; i++)
+        for (int i = Index + 1; i < cells.Length; i++)
         {
-            if (t[i].CardPanel == null)
+            if (cells[i].CardPanel == null)
             {
                 result = i - Index;
                 break;
@@ -214,7 +214,7 @@ public class CardHolderPanel : MonoBehaviour, IDropRuleValidator,IDropHandler
         {
             for (int i = Index - 1; i >= 0; i--)
             {
-                if (t[i].CardPanel == null)
+                if (cells[i].CardPanel == null)
                 {
                     result = i - Index;
                     break;

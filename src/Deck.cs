@@ -436,10 +436,10 @@ public class Deck : MonoBehaviour
         int index = 0;
         for (int i = 0; i < TopCells.Length; i++)
         {
-            CardHolderPanel jc = TopCells[i];
-            if (jc.CardPanel != null)
+            CardHolderPanel cell = TopCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 // Index numbers the tiles in reading order, top row first.
                 c.Index = index;
                 ++index;
@@ -450,10 +450,10 @@ public class Deck : MonoBehaviour
         }
         for (int i = 0; i < BottomCells.Length; i++)
         {
-            var jc = BottomCells[i];
-            if (jc.CardPanel != null)
+            var cell = BottomCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 all.Add(c);
@@ -531,10 +531,10 @@ public class Deck : MonoBehaviour
 
         for (int i = 0; i < TopCells.Length; i++)
         {
-            var jc = TopCells[i];
-            if (jc.CardPanel != null)
+            var cell = TopCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 cardList.Add(c);
@@ -544,10 +544,10 @@ public class Deck : MonoBehaviour
 
         for (int i = 0; i < BottomCells.Length; i++)
         {
-            var jc = BottomCells[i];
-            if (jc.CardPanel != null)
+            var cell = BottomCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 cardList.Add(c);
@@ -1097,19 +1097,19 @@ public class Deck : MonoBehaviour
     public Card UseCard(Card card, Dictionary<string, List<Card>> cardDict)
     {
         var allCards = cardDict[card.Key()];
-        Card original = null;
+        Card clone = null;
         for (int i = 0; i < allCards.Count; i++)
         {
            
             var ca = allCards[i];
             if (ca.IsUsed) continue;
             allCards[i].IsUsed = true;
-            original = allCards[i].Clone();
-            original.IsUsed = false;
+            clone = allCards[i].Clone();
+            clone.IsUsed = false;
             break;
         }
 
-        return original;
+        return clone;
     }
 
     public void RemoveCard(Card card, Dictionary<string, List<Card>> cardDict)
@@ -1199,14 +1199,14 @@ public class Deck : MonoBehaviour
         {
             for (int i = 0; i < keypair.Value.Count; i++)
             {
-                var cloned = keypair.Value[i];
+                var card = keypair.Value[i];
                 if (i == 0)
                 {
-                    newDict.Add(keypair.Key, new List<Card>() {cloned.Clone()});
+                    newDict.Add(keypair.Key, new List<Card>() {card.Clone()});
                 }
                 else
                 {
-                    newDict[keypair.Key].Add(cloned.Clone());
+                    newDict[keypair.Key].Add(card.Clone());
                 }
             }
         }
@@ -1215,17 +1215,17 @@ public class Deck : MonoBehaviour
 
     public List<List<Card>> CloneIncludedPairs(List<List<Card>> pairs)
     {
-        var pl = new List<List<Card>>();
+        var clonedPairs = new List<List<Card>>();
         foreach (var pair in pairs)
         {
-            var pid = new List<Card>();
+            var clonedPair = new List<Card>();
             foreach (var c in pair)
             {
-                pid.Add(c.Clone());
+                clonedPair.Add(c.Clone());
             }
-            pl.Add(pid);
+            clonedPairs.Add(clonedPair);
         }
-        return pl;
+        return clonedPairs;
     }
 
 

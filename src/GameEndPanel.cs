@@ -149,7 +149,7 @@ public class GameEndPanel : MonoBehaviour
         }
 
         int i = 0;
-        CardHolderPanel[] cp = WinnerDeck.TopCells;
+        CardHolderPanel[] cells = WinnerDeck.TopCells;
 
         // Pairs fill the top row and move to the bottom row once a pair would reach cell 13; one
         // empty cell is left after each pair. Example: pairs of 3 and 4 take cells 0-2 and 4-7,
@@ -159,16 +159,16 @@ public class GameEndPanel : MonoBehaviour
             Card[] pair = god.PairedHand[k];
             if (i + pair.Length >= 13)
             {
-                cp = WinnerDeck.BottomCells;
+                cells = WinnerDeck.BottomCells;
                 i = 0;
             }
             for (int j = 0; j < pair.Length; j++)
             {
                 CardPanel card = Instantiate(Resources.Load<CardPanel>("CardPanel"));
                 card.Initialize(pair[j], back: god.Player.Profile.Card.Id);
-                card.transform.SetParent(cp[i].transform, false);
+                card.transform.SetParent(cells[i].transform, false);
                 card.gameObject.SetSize(80f, 110f);
-                cp[i].Initialize(card, WinnerDeck);
+                cells[i].Initialize(card, WinnerDeck);
                 i++;
             }
             i++;
