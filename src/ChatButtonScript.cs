@@ -77,9 +77,9 @@ public class ChatButtonScript : TELSAREXBaseMonoBehaviour
         NotificationIcon.gameObject.SetActive(false);
     }
 
-    public void ShowEmote(OKConstants.EmojiType emoteType, bool isGe = false)
+    public void ShowEmote(OKConstants.EmojiType emoteType, bool isGameEndShowing = false)
     {
-        if (isGe == false)
+        if (isGameEndShowing == false)
         {
             var emojiPanel = Instantiate(Resources.Load<EmojiPanel>("EmojiPanel"));
             Vector3 endPos = transform.position;
@@ -92,12 +92,12 @@ public class ChatButtonScript : TELSAREXBaseMonoBehaviour
         }
         else
         {
-            var gameEndPanel = Instantiate(Resources.Load<GameEndEmoji>("GameEndEmoji"));
+            var gameEndEmoji = Instantiate(Resources.Load<GameEndEmoji>("GameEndEmoji"));
             Vector3 endPos = transform.position;
             endPos = new Vector3(endPos.x, endPos.y - 180);
-            gameEndPanel.transform.position = transform.position;
-            gameEndPanel.Show(emoteType);
-            gameEndPanel.MoveToPosition(endPos);
+            gameEndEmoji.transform.position = transform.position;
+            gameEndEmoji.Show(emoteType);
+            gameEndEmoji.MoveToPosition(endPos);
         }
     }
 }

@@ -18,10 +18,10 @@ public class GameEndEmoji : MonoBehaviour
     /// </summary>
     public void MoveToPosition (Vector2 target)
     {
-       	GameObject GameEndPanel = GameObject.Find ("GameEndPanel");
+       	GameObject gameEndPanel = GameObject.Find ("GameEndPanel");
 
         Vector3 currentPos = this.transform.position;
-        this.transform.SetParent (GameEndPanel.transform, false);
+        this.transform.SetParent (gameEndPanel.transform, false);
         this.transform.position = currentPos;
 
         LeanTween.move (gameObject, target, 0.2f);

@@ -103,8 +103,8 @@ public class GameSceneController : SceneController {
     private void ShowChatBalloon(ChatMsg message) {
         AudioManager.Instance.PlaySound(OKConstants.AudioType.ChatMessage);
         var point = new Vector2(Screen.width - 30, Screen.height - 50);
-        bool RenderLeft = false;
-        bool RenderDown = false;
+        bool renderLeft = false;
+        bool renderDown = false;
         bool dontFindSeat = false;
         GameViewModel gvm = gm.GetViewModel();
 
@@ -113,10 +113,10 @@ public class GameSceneController : SceneController {
         if (gvm != null) {
             if (gvm.EastPlayer != null && message.Profile.Id == gvm.EastPlayer.Id) {
                 point = East.transform.position;
-                RenderLeft = true;
+                renderLeft = true;
             } else if (gvm.NorthPlayer != null && message.Profile.Id == gvm.NorthPlayer.Id) {
                 point = North.transform.position;
-                RenderDown = true;
+                renderDown = true;
             } else if (gvm.WestPlayer != null && message.Profile.Id == gvm.WestPlayer.Id) {
                 point = West.transform.position;
             } else if (gvm.SouthPlayer != null && message.Profile.Id == gvm.SouthPlayer.Id) {
@@ -136,9 +136,9 @@ public class GameSceneController : SceneController {
         balloon.transform.SetSiblingIndex(5);
 
         balloon.SetMessage(message);
-        if (RenderLeft) {
+        if (renderLeft) {
             balloon.ToLeft();
-        } else if (RenderDown) {
+        } else if (renderDown) {
             balloon.ToDown();
         } else if (dontFindSeat) {
             balloon.ToLeftAndDown();
@@ -152,8 +152,8 @@ public class GameSceneController : SceneController {
             if (ProfileViewModel.Instance.MyProfile.isVip) {
                 prefabName = "ProfilPanelVip";
             }
-            var list = Instantiate(Resources.Load<ProfilPanel>(prefabName), GameObject.Find("Canvas").transform, false);
-            list.SetData(ProfileViewModel.Instance.MyProfile.Id);
+            var profilPanel = Instantiate(Resources.Load<ProfilPanel>(prefabName), GameObject.Find("Canvas").transform, false);
+            profilPanel.SetData(ProfileViewModel.Instance.MyProfile.Id);
             return;
         }
         var giftlist = Instantiate(Resources.Load<GiftList>("GiftList"), GameObject.Find("Canvas").transform, false);
@@ -680,12 +680,12 @@ public class GameSceneController : SceneController {
         if (!isCountDownActive) {
             isCountDownActive = true;
             GameStartingPanel gs = Instantiate(GameStartingPopup);
-            gs.showPanelWithCountDownTime(totalTime, null, LeaveTable, canDisplayCountDown);
+            gs.showPanelWithCountDownTime(totalTime, null, LeaveTable, OnCountDownClosed);
         }
 
     }
 
-    private void canDisplayCountDown() {
+    private void OnCountDownClosed() {
         isCountDownActive = false;
     }
 
@@ -784,12 +784,12 @@ public class GameSceneController : SceneController {
             }
             // For any other seat, a new card showing the thrown tile is created on that player's
             // panel and animated onto their Next side.
-            PlayerGamePanel northPanel = seatMap[nt.Seat];
-            SidePanel northSide = northPanel.Next;
+            PlayerGamePanel panel = seatMap[nt.Seat];
+            SidePanel side = panel.Next;
             CardPanel newCard = Instantiate(Resources.Load<CardPanel>("CardPanel"));
             newCard.Initialize(nt.Card, false);
-            newCard.transform.SetParent(northPanel.gameObject.transform, false);
-            newCard.MoveToSide(northSide);
+            newCard.transform.SetParent(panel.gameObject.transform, false);
+            newCard.MoveToSide(side);
             ChatUI.SetViewModel(gvm);
             Menu.SetButtonsState(gvm);
         }
@@ -1257,10 +1257,10 @@ public class GameSceneController : SceneController {
                 case OKConstants.DropZone.Side:
                     LockGame();
                     droppedZone = zone;
-                    Card t = draggedCard.GetCard();
+                    Card thrownCard = draggedCard.GetCard();
                     // Will get moved according to server response for throw card.
                     draggedCard.IsDraggable = false;
-                    gm.ThrowCard(t);
+                    gm.ThrowCard(thrownCard);
                     AudioManager.Instance.PlaySound(OKConstants.AudioType.AudioCardThrown);
                     break;
 
@@ -1446,23 +1446,23 @@ public class GameSceneController : SceneController {
                 for (LinkedListNode<Player> node = gvm.FilledSeats.First; node != null;
                     node = node.Next) {
                     Player pl = node.Value;
-                    int myseat = pl.Seat;
-                    PlayerGamePanel myPanel = seatMap[myseat];
+                    int seat = pl.Seat;
+                    PlayerGamePanel panel = seatMap[seat];
                     // Seats form a ring in the order of FilledSeats, so the first player's prior
                     // seat wraps to the last entry; with seats 0, 1 and 3 filled, seat 0 takes
                     // seat 3's throw side as its Prev.
                     int priorseat = (node.Previous ?? gvm.FilledSeats.Last).Value.Seat;
-                    myPanel.Prev = seatMap[priorseat].Next;
+                    panel.Prev = seatMap[priorseat].Next;
                 }
             } else {
-                int mseat = gvm.MySeat;
+                int mySeat = gvm.MySeat;
 
                 for (LinkedListNode<Player> node = gvm.FilledSeats.First; node != null;
                     node = node.Next) {
                     Player pl = node.Value;
 
-                    int myseat = pl.Seat;
-                    PlayerGamePanel myPanel = seatMap[myseat];
+                    int seat = pl.Seat;
+                    PlayerGamePanel panel = seatMap[seat];
                     int priorseat = (node.Previous ?? gvm.FilledSeats.Last).Value.Seat;
                     // Next also wraps, so the last filled seat counts the first one as its
                     // successor.
@@ -1470,14 +1470,14 @@ public class GameSceneController : SceneController {
 
                     // My own panel keeps the sides set by ResetSides; only the other seats are
                     // rewired around me.
-                    if (myseat != mseat) {
+                    if (seat != mySeat) {
                         // The player who plays right before me throws onto my Prev side, so their
                         // Next is pointed at it instead of at the side the default layout gives
                         // them.
-                        if (nextseat == mseat) {
-                            myPanel.Next = seatMap[mseat].Prev;
+                        if (nextseat == mySeat) {
+                            panel.Next = seatMap[mySeat].Prev;
                         }
-                        myPanel.Prev = seatMap[priorseat].Next;
+                        panel.Prev = seatMap[priorseat].Next;
                     }
                 }
 

@@ -98,9 +98,9 @@ public class RoomSceneController : EvleTra.SceneController
 		if (data.Jug != null) {
 			GameObject[] jugPots = GameObject.FindGameObjectsWithTag ("PotJugCruse");
 			if (jugPots.Length > 0) {
-				var jugprefab = jugPots.First();
-				jugprefab.GetComponent<JugCruseInfoPanel> ().SetData (data.Jug, data.LastJug);
-				jugprefab.GetComponent<RectTransform>().SetSiblingIndex (TabContainer.GetComponent<RectTransform > ().GetSiblingIndex() - 1);
+				var jugPot = jugPots.First();
+				jugPot.GetComponent<JugCruseInfoPanel> ().SetData (data.Jug, data.LastJug);
+				jugPot.GetComponent<RectTransform>().SetSiblingIndex (TabContainer.GetComponent<RectTransform > ().GetSiblingIndex() - 1);
 			} else {
 				JugCruseInfoPanel go = Instantiate (Resources.Load<JugCruseInfoPanel> ("JugCruseInfoPanel"), GameObject.Find ("Canvas").transform, false);
 				go.SetData (data.Jug, data.LastJug);

@@ -233,10 +233,10 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 			Destroy (child.gameObject);
 		}
 		if (gvm != null) {
-			List<Profile> Spectators = gvm.GetSpectatorList ();
-			for (int i = 0; i < Spectators.Count; i++) {
+			List<Profile> spectators = gvm.GetSpectatorList ();
+			for (int i = 0; i < spectators.Count; i++) {
 				var obj = Instantiate (SpectatorCellInstance, SpectatorList.transform, false);
-				obj.SetData (Spectators [i]);
+				obj.SetData (spectators [i]);
 			}
 		}
 	}

@@ -229,21 +229,21 @@ namespace Assets.Scripts {
         }
 
         public int GetPlayerCount () {
-            int _playerCount = 0;
+            int playerCount = 0;
             if (Table.TableSeats.Seat0 != null) {
-                _playerCount++;
+                playerCount++;
             }
             if (Table.TableSeats.Seat1 != null) {
-                _playerCount++;
+                playerCount++;
             }
             if (Table.TableSeats.Seat2 != null) {
-                _playerCount++;
+                playerCount++;
             }
             if (Table.TableSeats.Seat3 != null) {
-                _playerCount++;
+                playerCount++;
             }
 
-            return _playerCount;
+            return playerCount;
         }
 
         /// <summary>

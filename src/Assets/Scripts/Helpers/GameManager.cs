@@ -191,11 +191,11 @@ namespace Assets.Scripts.Helpers
 
         private void PlayerLeftTable(Notification not)
         {
-            string PlayerId = not.Data.ToString();
+            string playerId = not.Data.ToString();
             // The profile has to be read before RemoveUser, because afterwards the lookup no
             // longer finds the leaving user.
-            Profile profile = gvm.GetProfileById(PlayerId);
-            gvm.Table.RemoveUser(PlayerId);
+            Profile profile = gvm.GetProfileById(playerId);
+            gvm.Table.RemoveUser(playerId);
             OnPlayerLeftTable(profile);
         }
 
@@ -229,8 +229,8 @@ namespace Assets.Scripts.Helpers
         {
             // The countdown comes in milliseconds and listeners get whole seconds, truncated; for
             // example 4500 becomes 4.
-            int sec = (int)not.Data;
-            GameStarting(sec / 1000);
+            int milliseconds = (int)not.Data;
+            GameStarting(milliseconds / 1000);
         }
 
         private void EmojiReceived(Notification not)
