@@ -44,7 +44,7 @@ public class UIChatMessageItem : MonoBehaviour
 		if (message.isLog && message.LogType == OKConstants.ChatLogType.Gift) {
 			Gift.sprite = Singleton<AssetBundleManager>.Instance.GetSprite ("item_" + message.Item.Id);
 		}
-		string name = string.Empty;
+		string chatInfo = string.Empty;
 		string elapsedTime = GetSentTime (message.CreatedAt);
 		string spectatorSuffix = string.Empty;
 		if (message.NameColor == UIChat.SPECTATOR_COLOR) {
@@ -52,15 +52,15 @@ public class UIChatMessageItem : MonoBehaviour
 		}
 		if (message.Profile != null && message.Profile.Id != Singleton<ProfileViewModel>.Instance.MyProfile.Id) {
 			if (message.LogType == OKConstants.ChatLogType.Emoji || message.LogType == OKConstants.ChatLogType.Normal) {
-				name = "<size=28><color=" + message.NameColor + ">" + message.Profile.Name.Truncate (spectatorSuffix == string.Empty ? 12 : 6) + spectatorSuffix + "</color></size> " +
+				chatInfo = "<size=28><color=" + message.NameColor + ">" + message.Profile.Name.Truncate (spectatorSuffix == string.Empty ? 12 : 6) + spectatorSuffix + "</color></size> " +
 				"<size=27><color='#ffffffff'>" + elapsedTime + "</color></size>";
 			} else {
-				name = "<size=27><color='#ffffffff'>" + elapsedTime + "</color></size>";
+				chatInfo = "<size=27><color='#ffffffff'>" + elapsedTime + "</color></size>";
 			}
 		} else {
-			name = "<size=27><color='#ffffffff'>" + elapsedTime + "</color></size>";
+			chatInfo = "<size=27><color='#ffffffff'>" + elapsedTime + "</color></size>";
 		}
-		_chatInfo.text = name;
+		_chatInfo.text = chatInfo;
 	}
 
 	public void SetPrivateMessage (ChatMsg message)
