@@ -63,18 +63,16 @@ public class Deck : MonoBehaviour
         // The board sprite is picked by the profile's Cue id, so the sprite name is "item_large_"
         // followed by that id.
         BoardTheme = Singleton<ProfileViewModel>.Instance.MyProfile.Cue.Id;
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
-        DeckImage.sprite = sprite;
+        DeckImage.sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         totalTime = Singleton<ConfigManager>.Instance.turnTimeInSec;
     }
 
     public void UpdateUI()
     {
         BoardTheme = Singleton<ProfileViewModel>.Instance.MyProfile.Cue.Id;
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         // overrideSprite is set here, while Start sets sprite; Unity draws overrideSprite when it
         // is non-null, so this wins over the Start assignment.
-        DeckImage.overrideSprite = sprite;
+        DeckImage.overrideSprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
         for (int i = 0; i < TopCells.Length; i++)
         {
             var cell = TopCells[i];
@@ -116,8 +114,7 @@ public class Deck : MonoBehaviour
     {
         // Runs on every enable, and in Unity that comes before Start on first activation, so
         // BoardTheme may still hold its serialized value here.
-        var sprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
-        DeckImage.overrideSprite = sprite;
+        DeckImage.overrideSprite = Singleton<AssetBundleManager>.Instance.GetSprite("item_large_" + BoardTheme);
     }
 
     // Update is called once per frame
@@ -268,7 +265,6 @@ public class Deck : MonoBehaviour
     public void UpdateTimer(GameViewModel gvm)
     {
         var status = gvm.Status;
-        var turn = gvm.Table.Turn;
         switch (status)
         {
             case OKConstants.GameStatus.NotStarted:
@@ -295,7 +291,7 @@ public class Deck : MonoBehaviour
                     // For example, with totalTime 30, a shifted start of 1000 and now at 1012,
                     // currentTime is 18. If more than totalTime has passed, the value is not
                     // positive and the timer stops on the next frame.
-                    currentTime = (float)totalTime - (float)(now.TotalSeconds - ((double)seconds + Singleton<SettingsManager>.Instance.timestampDelta));
+                    currentTime = totalTime - (float)(now.TotalSeconds - ((double)seconds + Singleton<SettingsManager>.Instance.timestampDelta));
                     isTimerActive = true;
                     timerPanel.SetActive(true);
                     timerImage.gameObject.SetActive(true);
@@ -440,10 +436,10 @@ public class Deck : MonoBehaviour
         int index = 0;
         for (int i = 0; i < TopCells.Length; i++)
         {
-            CardHolderPanel jc = TopCells[i];
-            if (jc.CardPanel != null)
+            CardHolderPanel cell = TopCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 // Index numbers the tiles in reading order, top row first.
                 c.Index = index;
                 ++index;
@@ -454,10 +450,10 @@ public class Deck : MonoBehaviour
         }
         for (int i = 0; i < BottomCells.Length; i++)
         {
-            var jc = BottomCells[i];
-            if (jc.CardPanel != null)
+            var cell = BottomCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 all.Add(c);
@@ -535,10 +531,10 @@ public class Deck : MonoBehaviour
 
         for (int i = 0; i < TopCells.Length; i++)
         {
-            var jc = TopCells[i];
-            if (jc.CardPanel != null)
+            var cell = TopCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 cardList.Add(c);
@@ -548,10 +544,10 @@ public class Deck : MonoBehaviour
 
         for (int i = 0; i < BottomCells.Length; i++)
         {
-            var jc = BottomCells[i];
-            if (jc.CardPanel != null)
+            var cell = BottomCells[i];
+            if (cell.CardPanel != null)
             {
-                var c = jc.CardPanel.GetCard();
+                var c = cell.CardPanel.GetCard();
                 c.Index = index;
                 ++index;
                 cardList.Add(c);
@@ -621,8 +617,7 @@ public class Deck : MonoBehaviour
                 var c = current;
                 // Builds the next value, with 13 followed by 1. For example, 12 leads to 13, and
                 // 13 leads to 1.
-                var sc = new Card { CardValue = current.CardValue == 13 ? 1 : current.CardValue + 1, CardType = current.CardType };
-                var next = sc;
+                var next = new Card { CardValue = current.CardValue == 13 ? 1 : current.CardValue + 1, CardType = current.CardType };
 
                 var serial = new List<Card>() {c};
 
@@ -638,8 +633,7 @@ public class Deck : MonoBehaviour
                     
 
                     c = next;
-                    sc = new Card { CardValue = c.CardValue == 13 ? 1 : c.CardValue + 1, CardType = c.CardType };
-                    next = sc;
+                    next = new Card { CardValue = c.CardValue == 13 ? 1 : c.CardValue + 1, CardType = c.CardType };
                 }
 
 
@@ -701,8 +695,7 @@ public class Deck : MonoBehaviour
                 // may be, for example, Black, Red and Yellow.
                 while (typeIndex < types.Count)
                 {
-                    var sc = new Card { CardValue = c.CardValue, CardType = types[typeIndex] };
-                    var next = sc;
+                    var next = new Card { CardValue = c.CardValue, CardType = types[typeIndex] };
 
                     if (IsCardAvailable(next, cardDict))
                     {
@@ -1104,19 +1097,19 @@ public class Deck : MonoBehaviour
     public Card UseCard(Card card, Dictionary<string, List<Card>> cardDict)
     {
         var allCards = cardDict[card.Key()];
-        Card original = null;
+        Card clone = null;
         for (int i = 0; i < allCards.Count; i++)
         {
            
             var ca = allCards[i];
             if (ca.IsUsed) continue;
             allCards[i].IsUsed = true;
-            original = allCards[i].Clone();
-            original.IsUsed = false;
+            clone = allCards[i].Clone();
+            clone.IsUsed = false;
             break;
         }
 
-        return original;
+        return clone;
     }
 
     public void RemoveCard(Card card, Dictionary<string, List<Card>> cardDict)
@@ -1206,14 +1199,14 @@ public class Deck : MonoBehaviour
         {
             for (int i = 0; i < keypair.Value.Count; i++)
             {
-                var cloned = keypair.Value[i];
+                var card = keypair.Value[i];
                 if (i == 0)
                 {
-                    newDict.Add(keypair.Key, new List<Card>() {cloned.Clone()});
+                    newDict.Add(keypair.Key, new List<Card>() {card.Clone()});
                 }
                 else
                 {
-                    newDict[keypair.Key].Add(cloned.Clone());
+                    newDict[keypair.Key].Add(card.Clone());
                 }
             }
         }
@@ -1222,17 +1215,17 @@ public class Deck : MonoBehaviour
 
     public List<List<Card>> CloneIncludedPairs(List<List<Card>> pairs)
     {
-        var pl = new List<List<Card>>();
+        var clonedPairs = new List<List<Card>>();
         foreach (var pair in pairs)
         {
-            var pid = new List<Card>();
+            var clonedPair = new List<Card>();
             foreach (var c in pair)
             {
-                pid.Add(c.Clone());
+                clonedPair.Add(c.Clone());
             }
-            pl.Add(pid);
+            clonedPairs.Add(clonedPair);
         }
-        return pl;
+        return clonedPairs;
     }
 
 

@@ -233,10 +233,10 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 			Destroy (child.gameObject);
 		}
 		if (gvm != null) {
-			List<Profile> Spectators = gvm.GetSpectatorList ();
-			for (int i = 0; i < Spectators.Count; i++) {
+			List<Profile> spectators = gvm.GetSpectatorList ();
+			for (int i = 0; i < spectators.Count; i++) {
 				var obj = Instantiate (SpectatorCellInstance, SpectatorList.transform, false);
-				obj.SetData (Spectators [i]);
+				obj.SetData (spectators [i]);
 			}
 		}
 	}
@@ -319,7 +319,6 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 		if (isInitialData) {
 			ReloadData (0f);
 		} else {
-			float newH = MessageLayout.gameObject.GetHeight ();
 			ReloadData (-1, oldH);
 		}
 	}
@@ -344,7 +343,7 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 	{
 		gameObject.transform.position = new Vector2 (Screen.width + gameObject.GetWidth (), transform.position.y);
 		gameObject.SetActive (true);
-		LeanTween.moveX (gameObject, (float)Screen.width, 0.3f).setEase (LeanTweenType.easeOutQuad).setOnComplete (() => {
+		LeanTween.moveX (gameObject, Screen.width, 0.3f).setEase (LeanTweenType.easeOutQuad).setOnComplete (() => {
 			ReloadData (0f);
 		});
 	}
@@ -464,8 +463,7 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 		if (count <= 1) {
 			return 120f;
 		}
-		float result = ((count - 1) * 50f) + 120f;
-		return result;
+		return ((count - 1) * 50f) + 120f;
 	}
 
 	public TableViewCell GetCellForRowInTableView (TableView tableView, int row)
@@ -514,7 +512,6 @@ public class UIChat : TELSAREXBaseMonoBehaviour, ITableViewDataSource
 			float newH = MessageLayout.gameObject.GetHeight ();
 			MessageList.GetComponent<ScrollRect> ().verticalNormalizedPosition = oldHeight / newH;
 		} else {
-			float newH = MessageLayout.gameObject.GetHeight ();
 			var curScroll = MessageList.scrollY;
 			MessageList.scrollY -= 0.5f;
 			LeanTween.delayedCall (0.01f, () => {
