@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using EvleTra;
-
 /// <summary>
 /// One chat list row. It shows either the emoji or the text of the last message, never both.
 /// </summary>

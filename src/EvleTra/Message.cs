@@ -153,11 +153,11 @@ namespace EvleTra
         {
             // The messages are reversed after loading, so the list order is the opposite of the
             // order the server sent.
-            var sessionArray = data.Value<JArray>();
+            var messageArray = data.Value<JArray>();
             this.Messages = new List<ChatMsg>();
-            for (var i = 0; i < sessionArray.Count; i++)
+            for (var i = 0; i < messageArray.Count; i++)
             {
-                this.Messages.Add(new ChatMsg(sessionArray[i]));
+                this.Messages.Add(new ChatMsg(messageArray[i]));
             }
 
             this.Messages.Reverse();

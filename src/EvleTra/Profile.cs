@@ -253,9 +253,7 @@ namespace EvleTra
             FriendCount = profileObject.Value<int>("friend_count");
             IsFriend = profileObject.Value<bool>("is_friend");
             IsLiked = profileObject.Value<bool>("is_liked");
-            isOnline = profileObject.Value<bool>("online");
             Db_Claimed_at = profileObject.Value<int>("daily_login_bonus_claimed_at");
-            isOnline = profileObject.Value<bool>("online");
             isVip = profileObject.Value<bool>("is_vip");
             // Request flags are client-side state: every Map resets them to false, discarding any
             // value set before a refresh.
