@@ -115,7 +115,7 @@ public class ProfilePanelViewModel : TELSAREXBaseScriptableObject {
 
         // Maps pot levels to item Ids 5, 6 and 7, the same mapping as GetPotIdForType. Any type
         // other than L1 or L2 is treated as 7.
-        int _potId = (int)potBreakData.PotType == (int)OKConstants.PotType.L1 ? 5 : ((int)potBreakData.PotType == (int)OKConstants.PotType.L2 ? 6 : 7);
+        int potId = potBreakData.PotType == OKConstants.PotType.L1 ? 5 : (potBreakData.PotType == OKConstants.PotType.L2 ? 6 : 7);
 
         foreach (var reward in rewards)
         {
@@ -138,7 +138,7 @@ public class ProfilePanelViewModel : TELSAREXBaseScriptableObject {
 
         // The opened pot's count is reduced only after the rewards have been merged into the
         // inventory, and the pot is removed once its count reaches zero.
-        Item openedPot = FindItem(_potId);
+        Item openedPot = FindItem(potId);
 
         if (openedPot != null)
         {
@@ -157,7 +157,6 @@ public class ProfilePanelViewModel : TELSAREXBaseScriptableObject {
         // top. This keeps other open panels from counting the same gift.
         if (isMe && AmIOnTop()) {
             ReceivedGiftData gift = (ReceivedGiftData)notification.Data;
-            Profile sender = gift.Sender;
             Item item = FindItem(gift.Item.Id);
             if (item != null) {
                 item.ItemCount += 1;

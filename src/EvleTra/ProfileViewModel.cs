@@ -90,18 +90,18 @@ namespace EvleTra{
 
 		void ItemUpgraded (Notification obj)
 		{
-			UpgradeItemData ug = (UpgradeItemData)obj.Data;
+			UpgradeItemData upgradeData = (UpgradeItemData)obj.Data;
 			// Only coin and gem costs touch the balance. Any other cost type changes nothing
 			// locally, but ProfileChanged is still posted.
-			if(ug.LowLevel.UpgradeCostType == Currency.Coin){
-				MyProfile.Coin -= ug.LowLevel.UpgradeCost;
-				Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSink(TrackResourceType.Coin ,ug.LowLevel.UpgradeCost,"upgrade"
-					,"" + ug.LowLevel.Id);
+			if(upgradeData.LowLevel.UpgradeCostType == Currency.Coin){
+				MyProfile.Coin -= upgradeData.LowLevel.UpgradeCost;
+				Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSink(TrackResourceType.Coin ,upgradeData.LowLevel.UpgradeCost,"upgrade"
+					,"" + upgradeData.LowLevel.Id);
 			}
-			if(ug.LowLevel.UpgradeCostType == Currency.Gem){
-				MyProfile.Gem -= ug.LowLevel.UpgradeCost;
-				Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSink(TrackResourceType.Gem, ug.LowLevel.UpgradeCost,"upgrade"
-					,"" + ug.LowLevel.Id);
+			if(upgradeData.LowLevel.UpgradeCostType == Currency.Gem){
+				MyProfile.Gem -= upgradeData.LowLevel.UpgradeCost;
+				Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSink(TrackResourceType.Gem, upgradeData.LowLevel.UpgradeCost,"upgrade"
+					,"" + upgradeData.LowLevel.Id);
 			}
 			Assets.Scripts.BaseObjects.Singleton<NotificationCenter>.Instance.PostNotification(this, NotificationType.ProfileChanged, MyProfile);
 		}
@@ -185,7 +185,6 @@ namespace EvleTra{
 		void ReceivedGift (Notification n)
 		{
 			var data = (ReceivedGiftData)n.Data;
-			Profile sender = data.Sender;
 			string toId = data.ToId;
 			Item item = data.Item;
 			// Only wearable gifts addressed to this player are equipped on arrival; gifts for
@@ -238,12 +237,12 @@ namespace EvleTra{
 			int total_coin = 0;
 			// Rewards of types other than coin and gem are ignored. Zero totals are not sent to
 			// analytics.
-			foreach(PotRewardData prd in potData.Rewards){
-				if(prd.Type == PotRewardType.Coin){
-					total_coin += prd.Amount;
+			foreach(PotRewardData reward in potData.Rewards){
+				if(reward.Type == PotRewardType.Coin){
+					total_coin += reward.Amount;
 				}
-				else if(prd.Type == PotRewardType.Gem){
-					total_gem += prd.Amount;
+				else if(reward.Type == PotRewardType.Gem){
+					total_gem += reward.Amount;
 				}
 			}
 			if(total_coin > 0)
@@ -278,12 +277,12 @@ namespace EvleTra{
 			// Analytics records each reward separately; the balances above come from the server
 			// totals, not from summing these.
 			for(int index  =0 ; index<claimData.Rewards.Count ; index++){
-				ClaimReward tmp = claimData.Rewards[index];
-				if(tmp.Currency == Currency.Coin){
-					Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSource(TrackResourceType.Coin ,tmp.Reward ,"daily_bonus" ,"coin");
+				ClaimReward reward = claimData.Rewards[index];
+				if(reward.Currency == Currency.Coin){
+					Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSource(TrackResourceType.Coin ,reward.Reward ,"daily_bonus" ,"coin");
 				}
-				else if(tmp.Currency == Currency.Gem){
-					Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSource(TrackResourceType.Gem ,tmp.Reward , "daily_bonus" ,"gem");
+				else if(reward.Currency == Currency.Gem){
+					Assets.Scripts.BaseObjects.Singleton<GameAnalyticsManager>.Instance.TrackResourceEventSource(TrackResourceType.Gem ,reward.Reward , "daily_bonus" ,"gem");
 				}
 			}
 
