@@ -150,7 +150,6 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             && profile.Id == ProfileViewModel.Instance.MyProfile.Id
             && this.gameObject.activeInHierarchy)
         {
-            string imageURL = PlayerPrefs.HasKey("avatar_upload_time") ? PlayerPrefs.GetInt("avatar_upload_time").ToString() : string.Empty;
             var filepath = Application.persistentDataPath + "/" + ProfileViewModel.Instance.MyProfile.Id + ".jpg";
             if (!File.Exists(filepath))
             {
@@ -163,7 +162,7 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             Sprite sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
             this.profile = profile;
-            LoadImg2(sprite);
+            LoadCachedImg(sprite);
 
         }
         else
@@ -180,22 +179,22 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
     {
         // Reuses a child named ActivityIndicator if there is one, otherwise instantiates one once
         // from Resources. The prefab must contain an AnimationImage child with an Animator.
-        Transform t = this.transform.Find("ActivityIndicator");
-        if (t == null)
+        Transform indicatorTransform = this.transform.Find("ActivityIndicator");
+        if (indicatorTransform == null)
         {
             if (indicator == null)
-                indicator = (GameObject)Instantiate(Resources.Load<GameObject>("ActivityIndicator"), this.transform, false);
+                indicator = Instantiate(Resources.Load<GameObject>("ActivityIndicator"), this.transform, false);
         }
         else
         {
-            indicator = t.gameObject;
+            indicator = indicatorTransform.gameObject;
         }
 
         RectTransform rt = indicator.GetComponent<RectTransform>();
         rt.localScale = new Vector2(.5f, .5f);
 
-        Transform t2 = indicator.transform.Find("AnimationImage");
-        Animator animator = t2.gameObject.GetComponent<Animator>();
+        Transform animationImage = indicator.transform.Find("AnimationImage");
+        Animator animator = animationImage.gameObject.GetComponent<Animator>();
         animator.enabled = true;
     }
 
@@ -245,7 +244,7 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
         }
     }
 
-    private void LoadImg2(Sprite spr)
+    private void LoadCachedImg(Sprite sprite)
     {
         // ignore last async method if not completed yet
         LeanTween.cancel(delayedCallId);
@@ -277,7 +276,7 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             HideIndicatorDelayed();
             // The cached sprite is applied at once under the player's own id, so the id check in
             // SetSprite passes.
-            SetSprite(spr, ProfileViewModel.Instance.MyProfile.Id);
+            SetSprite(sprite, ProfileViewModel.Instance.MyProfile.Id);
 
             previousURL = profile.AvatarURL;
         }else
@@ -322,9 +321,6 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
 
         if (indicator != null)
             indicator.SetActive(false);
-        string s = string.Empty;
-        s += "id : " + id;
-        s += "profile.Id : " + profile?.Id;
 
         // Ignores a response for a profile other than the current one (or for a cleared avatar). A
         // reused cell can receive a late reply for its previous player.
@@ -333,8 +329,6 @@ public class TELSAREXAvatarLoader : TELSAREXBaseMonoBehaviour
             playerAvatarCanvasGroup.alpha = 0;
             playerAvatar.sprite = sprite;
             LeanTween.alphaCanvas(playerAvatarCanvasGroup, 1f, 1f).setEase(LeanTweenType.easeOutBack);
-
-            s += "CASE WORKING";
 
         }
     }
