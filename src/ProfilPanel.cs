@@ -307,11 +307,11 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
             }
             // Scans every GameObject in the loaded scenes by name, so any object called
             // "dpdseperator", inside this panel or not, gets the VIP separator sprite.
-            var separators = GameObject.FindObjectsOfType<GameObject>();
-            foreach (var item in separators)
+            var allObjects = GameObject.FindObjectsOfType<GameObject>();
+            foreach (var sceneObject in allObjects)
             {
-                if (item.name == "dpdseperator")
-                    item.GetComponent<Image>().sprite = SeperatorVipSprite;
+                if (sceneObject.name == "dpdseperator")
+                    sceneObject.GetComponent<Image>().sprite = SeperatorVipSprite;
             }
         }
     }
@@ -396,7 +396,7 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
 
         PrivateChatPanel.SetSelectedSession(profile);
 
-        nameText.text = ExtensionMethods.ToUpperTR(profile.Name.Truncate(12));
+        nameText.text = profile.Name.Truncate(12).ToUpperTR();
         levelText.text = profile.Level.FormatTR();
 
         friendText.text = profile.FriendCount.FormatTR();
@@ -626,16 +626,16 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
                 extraItems.Add(inventoryItemObject);
             }
         }
-        GameObject temp;
+        GameObject separatorPrefab;
         if (profile.isVip)
         {
-            temp = inventorySeparatorVip;
+            separatorPrefab = inventorySeparatorVip;
         }
         else
         {
-            temp = inventorySeparator;
+            separatorPrefab = inventorySeparator;
         }
-        GameObject separatorObject = Instantiate(temp, new Vector2(0, 0), Quaternion.identity);
+        GameObject separatorObject = Instantiate(separatorPrefab, new Vector2(0, 0), Quaternion.identity);
         separatorObject.transform.SetParent(inventory, false);
 
         // The closing separator goes into the same list as the per-item ones so clearList destroys
@@ -652,7 +652,7 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
                 {
                     if (x < 4)
                     {
-                        RectTransform rt = (RectTransform)UpgradeHint.GetComponent<RectTransform>();
+                        RectTransform rt = UpgradeHint.GetComponent<RectTransform>();
                         // Hint x offset follows the slot index: slot 0 sits at 200, slot 1 at 583,
                         // slot 3 at 1349; slot 4 also uses 1349 but with the hint pointing the
                         // other way so it stays on screen.
@@ -664,7 +664,7 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
                     }
                     else if (x == 4)
                     {
-                        RectTransform rt = (RectTransform)UpgradeHint.GetComponent<RectTransform>();
+                        RectTransform rt = UpgradeHint.GetComponent<RectTransform>();
                         rt.anchoredPosition = new Vector2(1349, rt.anchoredPosition.y);
                         UpgradeHint.SetData("YÜKSELT", "Yeterli sayıda ıstaka ve taş kazandığında, seviyelerini yükseltip masadakileri şaşırtabilirsin!", HintLocation.BottomRight, () =>
                         {
@@ -680,14 +680,14 @@ public class ProfilPanel : TELSAREXBaseMonoBehaviour
             {
                 if (x < 4)
                 {
-                    RectTransform rt = (RectTransform)PotHint.GetComponent<RectTransform>();
+                    RectTransform rt = PotHint.GetComponent<RectTransform>();
                     rt.anchoredPosition = new Vector2(200 + x * 383, rt.anchoredPosition.y);
                     PotHint.SetData("ÇANAK", "Çanağında neler olduğunu merak etmiyor musun?", HintLocation.BottomLeft);
                     isHintsShown = true;
                 }
                 else if (x == 4)
                 {
-                    RectTransform rt = (RectTransform)PotHint.GetComponent<RectTransform>();
+                    RectTransform rt = PotHint.GetComponent<RectTransform>();
                     rt.anchoredPosition = new Vector2(1349, rt.anchoredPosition.y);
                     PotHint.SetData("ÇANAK", "Çanağında neler olduğunu merak etmiyor musun?", HintLocation.BottomRight);
                     isHintsShown = true;
