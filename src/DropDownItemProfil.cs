@@ -27,8 +27,8 @@ public class DropDownItemProfil : MonoBehaviour , IDropdownItem
 	public void SetData(object data)
 	{
 		// data must be an ItemCategory, or the cast throws.
-		ItemCategory tempData =(ItemCategory)data;
-		Label.text=tempData.Title.ToUpperTR();
+		ItemCategory category =(ItemCategory)data;
+		Label.text=category.Title.ToUpperTR();
 	}
 
 	public void HideSeperator()

@@ -230,7 +230,6 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
         }
         else
         {
-            float newHeight = this.MessageLayout.gameObject.GetHeight();
             ReloadData(-1, oldHeight);
         }
     }
@@ -730,8 +729,7 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
 
     /// <summary>
     /// Input that is only whitespace is not sent, but a message with content is sent untrimmed. The
-    /// ChatMsg built here is never used. The shown list only updates from the ChatMessageSent
-    /// notification.
+    /// shown list only updates from the ChatMessageSent notification.
     /// </summary>
     public void SendMessage()
     {
@@ -739,13 +737,6 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
         if (!String.IsNullOrEmpty(text.Trim()) && lastSelectedSession != null)
         {
             Singleton<WSAPI>.Instance.SendChatMessage(lastSelectedSession.Participant.Id, text, string.Empty);
-            var msg = new ChatMsg
-            {
-                FromId = ProfileViewModel.Instance.MyProfile.Id,
-                Body = text,
-                CreatedAt = (long)Math.Ceiling((DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds),
-                Profile = ProfileViewModel.Instance.MyProfile
-            };
             InputField.text = string.Empty;
         }
     }
@@ -1002,8 +993,6 @@ public partial class UIPrivateChat : EvleTra.TELSAREXBaseMonoBehaviour ,ITableVi
         else
         {
 
-            var newHeight = MessageLayout.gameObject.GetHeight();
-         
             float curScroll = this.MessageList.scrollY;
             // Moves scrollY by half a unit and puts it back in the delayed call. This makes the
             // table lay out its visible cells again before scrollPos is applied.
